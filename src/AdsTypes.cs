@@ -1,0 +1,9 @@
+/// <summary>
+/// Ad formats: a banner, a fullscreen ad, or a rewarded ad.
+/// </summary>
+public enum AdsTypes
+{
+	Banner,
+	Fullscreen,
+	Rewarded,
+}

@@ -1,0 +1,8 @@
+using System;
+
+public class AssertFailedException : Exception
+{
+    public AssertFailedException(string message) : base(message)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class BlockTypeResponseEvent : ClientGameEvent
+{
+    public BlockTypeResponseEvent()
+    {
+        EventType = 28;
+    }
+}

@@ -1,0 +1,6 @@
+internal class CactusBlock : Block
+{
+    public CactusBlock(byte id) : base(id, BlockMaterial.Cactus)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class ContainerBlockDispenser : DirectionalBlock
+{
+    public ContainerBlockDispenser(byte id) : base(id, BlockMaterial.Rock)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+internal class DirtBlock : Block
+{
+    public DirtBlock(byte id) : base(id, BlockMaterial.Ground)
+    {
+    }
+}

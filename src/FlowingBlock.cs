@@ -1,0 +1,7 @@
+public class FlowingBlock : FluidBlock
+{
+    public FlowingBlock(byte id, BlockMaterial blockMaterial)
+        : base(id, blockMaterial)
+    {
+    }
+}

@@ -1,0 +1,120 @@
+using UnityEngine;
+
+public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
+{
+    private readonly bool _isActive;
+
+    public FurnaceBlock(byte id, bool isActive)
+        : base(id, BlockMaterial.Rock)
+    {
+        _isActive = isActive;
+        BlockContainer = true;
+        if (_isActive)
+        {
+            NeedGenerateParticles = true;
+        }
+    }
+
+    public override bool CanBePlaced(Map map, CardinalDirections side, Vector3i hitPosition)
+    {
+        bool flag = !(map.GetBlock(hitPosition) is FurnaceBlock);
+        return base.CanBePlaced(map, side, hitPosition) && side != CardinalDirections.Bottom && flag;
+    }
+
+    public override byte IdDropped(byte blockMetaData)
+    {
+        return BlockSet[61].Id;
+    }
+
+    public TileEntity CreateNewTileEntity(Map map)
+    {
+        FurnaceTileEntity furnaceTileEntity = new FurnaceTileEntity();
+        return furnaceTileEntity;
+    }
+
+    public static void UpdateFurnaceBlockState(bool isBurning, Map map, int x, int y, int z)
+    {
+        BlockData data = (!isBurning) ? new BlockData(61, 0, 1, 1) : new BlockData(119, 0, 1, 1);
+        data.SetData(map.GetBlockData(x, y, z).Data);
+        if (!isBurning)
+        {
+            Vector3i vector3i = new Vector3i(x, y, z);
+            Chunk chunk = map.GetChunk(Chunk.ToChunkPosition(vector3i));
+            int count = chunk.NeedParticlesBlockList.Count;
+            vector3i = vector3i.InvertX();
+            for (int i = 0; i < count; i++)
+            {
+                InteractableItem item = chunk.NeedParticlesBlockList[i];
+                if (item.Position == vector3i)
+                {
+                    chunk.OnRemoveNeedParticlesBlock(item);
+                    break;
+                }
+            }
+        }
+        else
+        {
+            BlockSet[119].OnBlockAdded(map, x, y, z);
+        }
+        map.SetBlockAndRecompute(data, new Vector3i(x, y, z), updateData: false);
+    }
+
+    public override bool OnBlockActivated(Map map, Vector3i position, byte metadata)
+    {
+        OnBlockClicked(Id, position, metadata);
+        return Globals.GameType == GameType.Survival;
+    }
+
+    public override void GenerateParticle(Map map, Vector3i pos)
+    {
+        if (!_isActive)
+        {
+            return;
+        }
+        base.UpdateTick(map, pos);
+        if (Random.Range(0, 10) == 0)
+        {
+            int x = pos.x;
+            int y = pos.y;
+            int z = pos.z;
+            Vector3 position = default(Vector3);
+            int rotation = 0;
+            byte data = map.GetBlockData(-x, y, z).Data;
+            float x2 = x;
+            float y2 = (float)y - 0.16f;
+            float z2 = z;
+            float num = 0.45f;
+            if (data == 4)
+            {
+                position.Set(x2, y2, z2 - num);
+                rotation = 180;
+            }
+            else if (data == 5)
+            {
+                position.Set(x2, y2, z2 + num);
+            }
+            else if (data == 2)
+            {
+                position.Set(x2 - num, y2, z2);
+                rotation = 270;
+            }
+            else if (data == 3)
+            {
+                position.Set(x2 + num, y2, z2);
+                rotation = 90;
+            }
+            ParticleGenerator.Instance.GenerateParticle(ParticleGenerator.Instance.FurnaceParticle, map, position, rotation);
+        }
+    }
+
+    public override void OnBlockAdded(Map map, int x, int y, int z)
+    {
+        if (_isActive)
+        {
+            base.OnBlockAdded(map, x, y, z);
+            Vector2i chunkPosition = Chunk.ToChunkPosition(x, z);
+            Chunk chunk = map.GetChunk(chunkPosition);
+            chunk.OnAddNeedParticlesBlock(new InteractableItem(this, new Vector3i(-x, y, z)));
+        }
+    }
+}

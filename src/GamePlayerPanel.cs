@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GamePlayerPanel : MonoBehaviour
+{
+    private void Awake()
+    {
+
+    }
+}

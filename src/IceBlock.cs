@@ -1,0 +1,6 @@
+public class IceBlock : BreakableBlock
+{
+    public IceBlock(byte id) : base(id, BlockMaterial.Ice)
+    {
+    }
+}

@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+internal class ItemBuilder
+{
+    private const float Thickness = 0.0625f; // 1/16 of 1
+    private const int Width = 512;
+    private const int Height = 512;
+
+    public static MeshData BuildItem(Item item)
+    {
+        return BuildItem(item, Vector3.zero, Vector3.zero);
+    }
+
+    public static MeshData BuildItem(Item item, Vector3 offset, Vector3 rotation)
+    {
+        MeshData meshData = new MeshData();
+        Rect faceRect = item.GetFace();
+        float left = faceRect.xMin;
+        float right = faceRect.xMax;
+        float top = faceRect.yMin;
+        float bottom = faceRect.yMax;
+        List<Vector2> vector2List = new List<Vector2>();
+        float num1 = 512 * (right - left);
+        float num2 = 512 * (bottom - top);
+
+        for (int index = 0; index < num2; ++index)
+        {
+            float f = index / num2;
+            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            AddVertexWithUV(meshData, new Vector3[]
+            {
+                new Vector3(0f, f + 1f / num2, 0f),
+                new Vector3(1f, f + 1f / num2, 0f),
+                new Vector3(1f, f + 1f / num2, -0.0625f),
+                new Vector3(0f, f + 1f / num2, -0.0625f)
+            }, vector2List);
+            vector2List.Clear();
+        }
+
+        for (int index = 0; index < num2; ++index)
+        {
+            float f = index / num2;
+            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            AddVertexWithUV(meshData, new Vector3[]
+            {
+                new Vector3(1f, f, 0f),
+                new Vector3(0.0f, f, 0.0f),
+                new Vector3(0.0f, f, -0.0625f),
+                new Vector3(1f, f, -0.0625f)
+            }, vector2List);
+            vector2List.Clear();
+        }
+
+        for (int index = 0; index < num1; ++index)
+        {
+            float f = index / num1;
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            AddVertexWithUV(meshData, new Vector3[]
+            {
+                new Vector3(f + 1f / num1, 1f, -0.0625f),
+                new Vector3(f + 1f / num1, 1f, 0.0f),
+                new Vector3(f + 1f / num1, 0.0f, 0.0f),
+                new Vector3(f + 1f / num1, 0.0f, -0.0625f)
+            }, vector2List);
+            vector2List.Clear();
+        }
+
+        for (int index = 0; index < num1; ++index)
+        {
+            float f = index / num1;
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            AddVertexWithUV(meshData, new Vector3[]
+            {
+                new Vector3(f, 0.0f, -0.0625f),
+                new Vector3(f, 0.0f, 0.0f),
+                new Vector3(f, 1f, 0.0f),
+                new Vector3(f, 1f, -0.0625f)
+            }, vector2List);
+            vector2List.Clear();
+        }
+
+        AddVertexWithUV(meshData, new Vector3[]
+        {
+            new Vector3(0f, 1f, -0.0625f),
+            new Vector3(1f, 1f, -0.0625f),
+            new Vector3(1f, 0f, -0.0625f),
+            new Vector3(0f, 0f, -0.0625f)
+        }, new List<Vector2>()
+        {
+            new Vector2(right, top),
+            new Vector2(left, top),
+            new Vector2(left, bottom),
+            new Vector2(right, bottom)
+        });
+        vector2List.Clear();
+        AddVertexWithUV(meshData, new Vector3[]
+        {
+            new Vector3(0f, 0f, 0f),
+            new Vector3(1f, 0f, 0f),
+            new Vector3(1f, 1f, 0f),
+            new Vector3(0f, 1f, 0f)
+        }, new List<Vector2>()
+        {
+            new Vector2(right, bottom),
+            new Vector2(left, bottom),
+            new Vector2(left, top),
+            new Vector2(right, top)
+        });
+        vector2List.Clear();
+        BuildSimpleFaceLight(meshData);
+        meshData.Rotate(Quaternion.Euler(rotation));
+        meshData.Translate(offset);
+        return meshData;
+    }
+
+    private static void AddVertexWithUV(MeshData meshData, Vector3[] vertices, List<Vector2> uvCoord)
+    {
+        List<int> indices = meshData.GetIndices(0);
+        for (int index = 0; index < vertices.Length; ++index)
+        {
+            vertices[index] += new Vector3(-0.5f, -0.5f, 0.03125f);
+        }
+
+        BuildUtils.AddFaceIndices(meshData.vertices.Count, indices);
+        BuildUtils.AddVertices(meshData.vertices, vertices, Vector3.zero);
+        BuildUtils.AddFaceUV(uvCoord, meshData.uv);
+    }
+
+    protected static void BuildSimpleFaceLight(MeshData mesh)
+    {
+        Color32 color32 = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
+        for (int index = 0; index < mesh.vertices.Count; ++index)
+        {
+            mesh.colors.Add(color32);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public class ItemCoal : ItemRawMaterial
+{
+    public ItemCoal(byte id) : base(id)
+    {
+    }
+}

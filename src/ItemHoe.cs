@@ -1,0 +1,35 @@
+using UnityEngine;
+
+class ItemHoe : ItemTool
+{
+    public ItemHoe(byte id, ToolMaterial toolMaterial) : base(id, 1, toolMaterial)
+    {
+    }
+
+    public override void OnItemUse(Map map, ItemStack itemStack, Ray ray)
+    {
+        Vector3i? nullable, nullable2;
+        map.GetPositions(ray, out nullable, out nullable2);
+        if (nullable == null || nullable2 == null)
+        {
+            return;
+        }
+        var blockSide = RayBoxCollision.GetBlockSide(map, ray);
+        Vector3i vector4 = nullable.Value;
+        Vector3i position = nullable2.Value;
+        var block = map.GetBlock(position);
+        if (block != null && blockSide == CardinalDirections.Top && (block.Id == 3 || block.Id == 2))
+        {
+            itemStack.DamageItem(1);
+            if (map.SetBlockAndRecompute(new BlockData(60, 1, 1, 1), position, true))
+            {
+                map.NotifyBlockChange(vector4);
+            }
+        }
+    }
+
+    public override bool OnBlockDestroyed(Map map, ItemStack itemStack, byte id, Vector3i position)
+    {
+        return false;
+    }
+}

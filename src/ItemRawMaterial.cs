@@ -1,0 +1,6 @@
+public class ItemRawMaterial : Item
+{
+    public ItemRawMaterial(byte id) : base(id)
+    {
+    }
+}

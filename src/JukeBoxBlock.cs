@@ -1,0 +1,7 @@
+public class JukeBoxBlock : ContainerBlock
+{
+    public JukeBoxBlock(byte id)
+        : base(id, BlockMaterial.Wood)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class LeavesBaseBlock : Block
+{
+    public LeavesBaseBlock(byte id, BlockMaterial material)
+        : base(id, material)
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LivesUI : PoisonableStatsUIBase
+{
+    protected override void AwakeInternal()
+    {
+        SpritePrefix = "life";
+        base.AwakeInternal();
+    }    
+}

@@ -1,0 +1,7 @@
+public class NetherrackBlock : Block
+{
+    public NetherrackBlock(byte id)
+        : base(id, BlockMaterial.Rock)
+    {
+    }
+}

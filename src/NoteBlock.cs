@@ -1,0 +1,7 @@
+public class NoteBlock : ContainerBlock
+{
+    public NoteBlock(byte id)
+        : base(id, BlockMaterial.Wood)
+    {
+    }
+}

@@ -1,0 +1,5 @@
+public class OnScreenMessageItem
+{
+    public OnScreenMessage Item;
+    public int Key;
+}

@@ -1,0 +1,7 @@
+public class OreStorageBlock : Block
+{
+    public OreStorageBlock(byte id)
+        : base(id, BlockMaterial.Iron)
+    {
+    }
+}

@@ -1,0 +1,5 @@
+public class PlayerAction
+{
+    public int playerId;
+    public int action;
+}

@@ -1,0 +1,26 @@
+using Assets.Scripts.Controllers;
+
+internal class RemoveAdsStoreItem : StoreItem
+{
+    public RemoveAdsStoreItem(string id, string name, float price, string description, StoreItemType type,
+        bool consumable, int purchasedAmount) : base(id, name, price, description, type, consumable, purchasedAmount)
+    {
+        IsGameMarketItem = true;
+    }
+
+    public override string Name
+    {
+        get { return Language.Get("Store_RemoveAds"); }
+    }
+
+    public override string Description
+    {
+        get { return Language.Get("Store_RemoveAds_DESCRIPTION"); }
+    }
+
+    public override void Purchased(Account account, bool isRestored = false)
+    {
+        base.Purchased(account, isRestored);
+        account.RemoveAds();
+    }
+}

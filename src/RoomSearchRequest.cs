@@ -1,0 +1,5 @@
+public class RoomSearchRequest
+{
+    public string searchString;
+    public int fromIndex;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+internal class SandBlock : Block
+{
+    public SandBlock(byte id)
+        : base(id, BlockMaterial.Sand)
+    {
+    }
+}

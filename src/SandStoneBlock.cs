@@ -1,0 +1,6 @@
+internal class SandStoneBlock : Block
+{
+    public SandStoneBlock(byte id) : base(id, BlockMaterial.Rock)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+internal class SaplingBlock : FlowerBlock
+{
+    protected SaplingBlock(byte id) : base(id)
+    {
+    }
+}

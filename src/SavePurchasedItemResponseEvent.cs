@@ -1,0 +1,7 @@
+public class SavePurchasedItemResponseEvent : ClientGameEvent
+{
+    public SavePurchasedItemResponseEvent()
+    {
+        EventType = 59;
+    }
+}

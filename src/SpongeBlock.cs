@@ -1,0 +1,6 @@
+public class SpongeBlock : Block
+{
+    public SpongeBlock(byte id) : base(id, BlockMaterial.Sponge)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class StoneBrickBlock : Block
+{
+    public StoneBrickBlock(byte id) : base(id, BlockMaterial.Rock)
+    {
+    }
+}

@@ -1,0 +1,10 @@
+public class StubChunk : Chunk
+{
+    public StubChunk() : base(Vector2i.Zero, true) {
+    }
+
+    public void SetPosition(Vector2i position)
+    {
+        Position = position;
+    }
+}

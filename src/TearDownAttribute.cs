@@ -1,0 +1,3 @@
+public class TearDownAttribute : System.Attribute
+{
+}

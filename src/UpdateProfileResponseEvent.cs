@@ -1,0 +1,7 @@
+public class UpdateProfileResponseEvent : ClientGameEvent
+{
+    public UpdateProfileResponseEvent()
+    {
+        EventType = 56;
+    }
+}

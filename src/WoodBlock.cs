@@ -1,0 +1,6 @@
+internal class WoodBlock : Block
+{
+    public WoodBlock(byte id) : base(id, BlockMaterial.Wood)
+    {
+    }
+}

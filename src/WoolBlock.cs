@@ -1,0 +1,6 @@
+internal class WoolBlock : Block
+{
+    public WoolBlock(byte id) : base(id, BlockMaterial.Cloth)
+    {
+    }
+}

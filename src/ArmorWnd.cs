@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Assets.Scripts.Gui.Tooltips;
 using Assets.Scripts.Multiplayer;
 using Assets.Scripts.Tools;
 using UnityEngine;

@@ -5,7 +5,7 @@
  * the task body runs.
  */
 using Assets.Scripts.Tools.FileProcessing;
-using Assets.Scripts.Tools.Tools;
+using static Assets.Scripts.Tools.Tools;
 using System.Collections;
 using System.Linq;
 using UnityEngine;

@@ -8,7 +8,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.DataStructures;
 using Map = Assets.Scripts.Map.Map;
 
 /// <summary>

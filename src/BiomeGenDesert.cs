@@ -4,7 +4,6 @@
  * rain come from its registration in BiomeGenBase.
  */
 using System.Collections.Generic;
-using ProceduralWorldsLite;
 
 public class BiomeGenDesert : BiomeGenBase
 {

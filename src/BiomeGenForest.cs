@@ -3,7 +3,6 @@
  * in a decoration list of high trees, standard trees and flowers, passed the counts 5, 5 and 2.
  */
 using System.Collections.Generic;
-using ProceduralWorldsLite;
 
 public class BiomeGenForest : BiomeGenBase
 {

@@ -2,7 +2,6 @@
  * Biome with no decorator and empty spawn lists, so Decorate does nothing and any weighted pick
  * from its lists throws.
  */
-using ProceduralWorldsLite;
 
 public class BiomeGenNone : BiomeGenBase
 {

@@ -1,7 +1,6 @@
 /*
  * Ocean biome with the base defaults and no passive creatures; its monster list stays.
  */
-using Assets.Scripts.DataStructures;
 
 public class BiomeGenOcean : BiomeGenBase
 {

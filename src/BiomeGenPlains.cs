@@ -3,7 +3,6 @@
  * grass and flower decorators, given 10 and 4.
  */
 using System.Collections.Generic;
-using ProceduralWorldsLite;
 
 public class BiomeGenPlains : BiomeGenBase
 {

@@ -3,7 +3,6 @@
  * replaces the decoration list with savanna trees, flowers and grass, given 1, 4 and 40.
  */
 using System.Collections.Generic;
-using ProceduralWorldsLite;
 
 public class BiomeGenSavanna : BiomeGenBase
 {

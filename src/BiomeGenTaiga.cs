@@ -3,8 +3,6 @@
  * climate and height come from its BiomeGenBase registration.
  */
 using System.Collections.Generic;
-using Assets.Scripts.DataStructures;
-using ProceduralWorldsLite;
 
 public class BiomeGenTaiga : BiomeGenBase
 {

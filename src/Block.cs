@@ -442,7 +442,7 @@ public class Block
         return TileProvider;
     }
 
-    public TileEntity CreateTileEntity(Map map, int metadata)
+    public TileEntity CreateTileEntity(Map map)
     {
         return TileProvider ? ((ITileEntityProvider) this).CreateNewTileEntity(map) : null;
     }

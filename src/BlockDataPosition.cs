@@ -1,7 +1,6 @@
 /*
  * Pairs a block's data with the position where it is placed.
  */
-using Assets.xScripts.Blocks;
 
 public struct BlockDataPosition
 {

@@ -1,5 +1,4 @@
 using Assets.Scripts.Enums;
-using Assets.Scripts.UI.Windows;
 using UnityEngine;
 
 public class BottomItemLoader : MonoBehaviour

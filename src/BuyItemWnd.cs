@@ -1,4 +1,3 @@
-using Http.ProtocolData.Community;
 
 public class BuyItemWnd : UnityEngine.MonoBehaviour
 {

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using Assets.Scripts.Gui.Windows;
-using Assets.Scripts.Items;
 using Assets.Scripts.Multiplayer;
 using Assets.Scripts.Tools;
 

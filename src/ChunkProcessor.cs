@@ -351,7 +351,7 @@ public class ChunkProcessor : FileBase
 
     private Chunk CreateChunk(Vector2i chunkPos, NbtByteArray nbtBlocks, NbtByteArray datas, NbtByteArray skyLights, NbtByteArray blockLights, VersionPlatform versionPlatform, bool lightCalculated)
     {
-        var content = Map.ChunkContent.Create();
+        var content = Assets.Scripts.Map.Map.ChunkContent.Create();
         // Look: A player don't see changes in torches because there are no flame effect
         // and furnaces don't burn or cook (2)
         bool wasChanged = false;

@@ -3,7 +3,6 @@
  * saving a batch of chunks.
  */
 using System.Collections.Generic;
-using Assets.Scripts.DataStructures;
 
 public abstract class ChunkProviderBase
 {

@@ -8,10 +8,7 @@
  * world, chunklet and local coordinates with shifts and masks.
  */
 using System;
-using Assets.Scripts.Map.Environment;
-using Assets.Scripts.Map.TerrainGeneration;
 using Assets.Scripts.Tools;
-using Assets.Scripts.Tools.Serializer.Binary;
 using ProtoBuf;
 using UnityEngine;
 

@@ -7,7 +7,7 @@
  * that yields no face.
  */
 using System;
-using Assets.Scripts.Tools.Tools;
+using static Assets.Scripts.Tools.Tools;
 using UnityEngine;
 
 public class ChunkletBuilder

@@ -3,8 +3,6 @@
  * class.
  */
 using ProtoBuf;
-using Assets.Scripts.Tools.Serializer.Binary;
-using Assets.Scripts.Map.Chunklet;
 using Assets.Scripts.Tools;
 
 // Чанклет реальный, содержит блоки.

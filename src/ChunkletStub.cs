@@ -3,7 +3,6 @@
  * false, and returns one stub block for every coordinate. It starts at position zero until
  * SetPosition moves it, and it never subscribes to updates.
  */
-using Assets.Scripts.Map.Environment;
 using Assets.Scripts.Tools;
 
 // Чанклет-заглушка, используется в начале игры (пока еще не создан реальный чанклет)

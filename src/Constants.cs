@@ -8,13 +8,9 @@
  */
 using System.Linq;
 using Assets.Scripts;
-using Assets.Scripts.Tools.EncriptionTools;
-using Assets.Scripts.Tools.GoogleBilling;
-using Assets.Scripts.UI.Settings.Parental_control;
 using UnityEngine;
 using System;
 using System.Net.Sockets;
-using WocFacadeService.Tools;
 
 public class Constants
 {

@@ -2,14 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Inventory;
 using Assets.Scripts.Multiplayer;
 using Assets.Scripts.Tools;
-using Assets.Scripts.UI._2D.Features;
-using Assets.Scripts.UI._2D.Toolbox;
-using Assets.Scripts.UI.Base;
 using UnityEngine;
-using Assets.Scripts.UI.Tween;
 
 public class CraftWnd : ToolboxWnd
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Assets.Scripts.Mobs;
 using Holoville.HOTween;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -202,7 +203,7 @@ public class DroppableItem : Entity
 		var item = ItemStack.Item;
 		IsDrop = isDrop;
 
-		Model.SetMesh(item.BuildDrop((byte)itemStack.ItemDurability).ToMesh(), item.IsBlock ? AtlasResources.Instance.GetBlockMaterials() : AtlasResources.Instance.GetItemMaterials());
+		Model.SetMesh(item.BuildDrop((byte)itemStack.ItemDurability).ToMesh(null), item.IsBlock ? AtlasResources.Instance.GetBlockMaterials() : AtlasResources.Instance.GetItemMaterials());
 		Model.Scale = item.DroppabelItemScale;
 	}
 

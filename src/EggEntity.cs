@@ -45,7 +45,7 @@ public class EggEntity : ThrowableEntity
     /// <summary>
     /// Gets the entity item.
     /// </summary>
-    protected override global::Assets.Scripts.Items.Item Item
+    protected override global::Item Item
     {
         get
         {

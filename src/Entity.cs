@@ -1,8 +1,5 @@
 using System;
-using Assets.Scripts.InstancedAnimation;
-using Assets.Scripts.Managers;
 using Assets.Scripts.Map;
-using Assets.Scripts.Network;
 using Assets.Scripts.Tools;
 using UnityEngine;
 
@@ -30,12 +27,12 @@ public abstract class Entity : MonoBehaviour, IEquatable<Entity>, IThreadSafeEnt
 
     #region Unity messages
 
-    Vector3 IThreadSafeEntity.SafePosition
+    public Vector3 SafePosition
     {
         get { return _threadSafePosition; }
     }
 
-    Quaternion IThreadSafeEntity.SafeRotation
+    public Quaternion SafeRotation
     {
         get { return _threadSafeRotation; }
     }

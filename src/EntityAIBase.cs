@@ -2,7 +2,6 @@
  * Abstract base for scheduled tasks: ShouldExecute decides a start, ContinueExecuting defaults to
  * it, and MutexBits marks which tasks conflict.
  */
-using Assets.Scripts.Entity;
 
 public abstract class EntityAIBase
 {

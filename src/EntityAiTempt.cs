@@ -1,7 +1,5 @@
 using System;
-using Assets.Scripts.Items;
 using UnityEngine;
-using Bounds = Assets.Scripts.Bounds;
 
 public class EntityAiTempt : EntityAIBase
 {

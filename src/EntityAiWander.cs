@@ -1,7 +1,6 @@
 using Assets.Scripts;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
-using Bounds = Assets.Scripts.Bounds;
 
 /// <summary>
 /// Wandering around.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.InstancedAnimation;
 using Assets.Scripts.Tools;
 using UnityEngine;
 using Random = System.Random;
@@ -24,7 +23,7 @@ public class EntityList : MonoBehaviour
 
     #endregion
 
-    private readonly Dictionary<Type, Tuple<Vector3, Bounds>> _entityBoundsCache = new Dictionary<Type, Tuple<Vector3, Bounds>>();
+    private readonly Dictionary<Type, Assets.Scripts.Tools.Tuple<Vector3, Bounds>> _entityBoundsCache = new Dictionary<Type, Assets.Scripts.Tools.Tuple<Vector3, Bounds>>();
     private Dictionary<string, Entity> _entities;
 
     private List<Entity> _mobs = new List<Entity>();
@@ -41,7 +40,7 @@ public class EntityList : MonoBehaviour
 
     public Bounds GetBounds(Entity entity, Vector3 position)
     {
-        Tuple<Vector3, Bounds> cachedInfo;
+        Assets.Scripts.Tools.Tuple<Vector3, Bounds> cachedInfo;
         if (_entityBoundsCache.TryGetValue(entity.GetType(), out cachedInfo))
         {
             return new Bounds(cachedInfo.Second.center + (position - cachedInfo.First), cachedInfo.Second.size);

@@ -1,6 +1,4 @@
-using Assets.Scripts.UI.Tween;
 using UnityEngine;
-using Assets.Scripts.UI.Base;
 using Assets.Scripts.Multiplayer;
 
 public class FireIcon : ProgressSprite

@@ -27,18 +27,18 @@ public class FlatTerrainGenerator : ITerrainGenerationMethod
         _dirt = BlockSet.Instance[(byte) ItemId.TerrainDirt];
     }
 
-    public void GenerateTerrain(Vector2i chunkPos, int noiseBlockOffset, Map.ChunkContent chunkContent)
+    public void GenerateTerrain(Vector2i chunkPos, int noiseBlockOffset, Assets.Scripts.Map.Map.ChunkContent chunkContent)
     {
         if (!_map.IsCorrectChunkPosition(chunkPos))
         {
             return;
         }
 
-        for (int j = 0; j < Chunk.ChunkSizeXZ; j++)
+        for (int j = 0; j < Chunk.SIZE_X; j++)
         {
             int location = j << 11;
 
-            for (int k = 0; k < Chunk.ChunkSizeXZ; k++)
+            for (int k = 0; k < Chunk.SIZE_X; k++)
             {
                 bool isTopBlock = true;
 
@@ -48,7 +48,7 @@ public class FlatTerrainGenerator : ITerrainGenerationMethod
                 };
                 chunkContent.Blocks[k + location] = bottomBlockData;
 
-                for(int i = Chunk.ChunkSizeY - 1; i > GroundHeight; i--)
+                for(int i = Chunk.SIZE_Y - 1; i > GroundHeight; i--)
                 {
                     chunkContent.Blocks[k + (i << 4) + location].Light = 31;
                 }

@@ -1242,7 +1242,7 @@ public class Game : MonoBehaviour
         {
             if (Player.ReadyToEat || (Player.Inventory.CurrentItem != null && Player.Inventory.CurrentItem.ItemId == 158))
             {
-                Player.Model.ItemGo.EatAnimation();
+                Player.Model.ItemGo.EatAnimation(false);
                 _hud.HideHighlightBlock(Map, ray);
                 return;
             }
@@ -1253,7 +1253,7 @@ public class Game : MonoBehaviour
                 return;
             }
         }
-        Player.Model.ItemGo.DigAnimation();
+        Player.Model.ItemGo.DigAnimation(false);
         if (_target == null)
         {
             _digStartedBlockPosition =  RayBoxCollision.Raycast(Map, true, ray);

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Blocks;
 using UnityEngine;
 
 public class GrassDecorator : IDecorator

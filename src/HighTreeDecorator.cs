@@ -134,7 +134,7 @@ public class HighTreeDecorator : IDecorator
     private bool SpaceAboveIsEmpty(int blockX, int blockY, int blockZ, int depthAround, int widthAround, int heightAbove)
     {
         BlockData dirtBlock = GetBlock(blockX, blockY - 1, blockZ);
-        if (dirtBlock.Id == BlockSet.AirId ||
+        if (dirtBlock.Id == BlockSet.AIR_ID ||
             dirtBlock.Id != BiomeGenBase.BiomeList[_biomes[blockX][blockZ]].TopBlock.Id)
         {
             return false;

@@ -9,5 +9,5 @@ public interface ITerrainGenerationMethod
 {
 	List<ProbabilityItemF<IDecorator>> Decorations { get; set; }
 
-	void GenerateTerrain(Vector2i chunk, int noiseBlockOffset, Map.ChunkContent chunkContent);
+	void GenerateTerrain(Vector2i chunk, int noiseBlockOffset, Assets.Scripts.Map.Map.ChunkContent chunkContent);
 }

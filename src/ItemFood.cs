@@ -10,7 +10,7 @@ public class ItemFood : Item
     private float _potionEffectProbability;
     public bool IsWolfsFavoriteMeat { get; private set; }
 
-    public ItemFood(byte id, short healAmount, float saturationModifier, bool isWolfFavoriteMeat) : base(id)
+    public ItemFood(byte id, short healAmount, float saturationModifier, bool isWolfFavoriteMeat = false) : base(id)
     {
         _healAmount = healAmount;
         _saturationModifier = saturationModifier;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common;
 
 public class ItemShovel : ItemTool
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Assets.Scripts.Tools.FileProcessing;
 using LibNbt;
 using LibNbt.Tags;
-using MapDLX;
 using UnityEngine;
 
 public class Level : FileBase

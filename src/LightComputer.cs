@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using Assets.Scripts.Tools;
-using Assets.Scripts.Tools.Tools;
 using UnityEngine;
 using Timer = Assets.Scripts.Tools.Tools.Timer;
 
@@ -270,7 +269,7 @@ public class LightComputer
         {
             return;
         }
-        if (pos.y < 0 || pos.y >= Chunk.HEIGHT)
+        if (pos.y < 0 || pos.y >= Chunk.SIZE_Y)
         {
             return;
         }
@@ -310,7 +309,7 @@ public class LightComputer
         {
             return;
         }
-        if (pos.y < 0 || pos.y >= Chunk.HEIGHT)
+        if (pos.y < 0 || pos.y >= Chunk.SIZE_Y)
         {
             return;
         }
@@ -518,9 +517,9 @@ public class LightComputer
 
         x = pos.X*16;
         z = pos.Z*16;
-        for (int i = 0; i < Chunk.WIDTH; i++)
+        for (int i = 0; i < Chunk.SIZE_X; i++)
         {
-            for (int j = 0; j < Chunk.WIDTH; j++)
+            for (int j = 0; j < Chunk.SIZE_X; j++)
             {
                 for(int k = chunk.HeightMap[i][j]; k < 128; k++)
                 {
@@ -563,9 +562,9 @@ public class LightComputer
 
         x = chunk.Position.X * 16;
         z = chunk.Position.Z * 16;
-        for (int i = 0; i < Chunk.WIDTH; i++)
+        for (int i = 0; i < Chunk.SIZE_X; i++)
         {
-            for (int j = 0; j < Chunk.WIDTH; j++)
+            for (int j = 0; j < Chunk.SIZE_X; j++)
             {
                 LightComputer.Smooth(x + i, chunk.HeightMap[i][j], z + j, MAX_SMOOTH_LIGHT, null);
             }

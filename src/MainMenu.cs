@@ -6,7 +6,6 @@ using System.Linq;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Tools;
 using Assets.Scripts.Tools.FileProcessing;
-using Assets.Scripts.World;
 using UnityEngine;
 
 public class MainMenu : MonoBehaviour

@@ -496,7 +496,7 @@ public class Map : MonoBehaviour, IEnumerable<Chunk>
         return chunk;
     }
 
-    public bool SetBlockAndRecompute(BlockData blockDataToBuild, Vector3i pos, bool invokeEvent = true)
+    public bool SetBlockAndRecompute(BlockData blockDataToBuild, Vector3i pos, bool updateData = true)
     {
         BlockData orig = GetBlockData(pos);
 
@@ -525,7 +525,7 @@ public class Map : MonoBehaviour, IEnumerable<Chunk>
         blockDataToBuild.BlockLight = blockLight;
         blockDataToBuild.SkyLight = skyLight;
         Chunk chunk = SetBlock(blockDataToBuild, pos);
-        if (invokeEvent)
+        if (updateData)
         {
             if (orig.Id == blockDataToBuild.Id)
                 DoBlockActioned(pos, blockDataToBuild);
@@ -699,7 +699,7 @@ public class Map : MonoBehaviour, IEnumerable<Chunk>
 
                     if (block != null)
                     {
-                        block.AddCollisionBoxesToList(this, ix, iy, iz, entityAABB, _collidingBoundingBoxes);
+                        block.AddCollisionBoxesToList(this, ix, iy, iz, entityAABB, _collidingBoundingBoxes, null);
                     }
                 }
             }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Map;
-using Assets.Scripts.Tools.Tools;
+using static Assets.Scripts.Tools.Tools;
 
 public class MapGenerator
 {
@@ -51,25 +51,25 @@ public class MapGenerator
 
     private Chunk GenerateChunk(Vector2i pos, int noiseBlockOffset)
     {
-        var chunkContent = Map.ChunkContent.Create();
-        int[] ints = _biomeGenLayer.GetInts(pos.X * Chunk.ChunkSizeXZ, pos.Z * Chunk.ChunkSizeXZ, Chunk.ChunkSizeXZ,
-            Chunk.ChunkSizeXZ);
+        var chunkContent = Assets.Scripts.Map.Map.ChunkContent.Create();
+        int[] ints = _biomeGenLayer.GetInts(pos.X * Chunk.SIZE_X, pos.Z * Chunk.SIZE_X, Chunk.SIZE_X,
+            Chunk.SIZE_X);
 
         byte mainBiomeId = BiomeGenBase.None.BiomeId;
 
         if (_generatorType != GeneratorType.Flat)
         {
-            for (int i = 0; i < Chunk.ChunkSizeXZ; i++)
+            for (int i = 0; i < Chunk.SIZE_X; i++)
             {
-                for (int j = 0; j < Chunk.ChunkSizeXZ; j++)
+                for (int j = 0; j < Chunk.SIZE_X; j++)
                 {
-                    int index = (j*Chunk.ChunkSizeXZ) + i;
+                    int index = (j*Chunk.SIZE_X) + i;
                     chunkContent.Biomes[i][j] = (byte) ints[index];
                 }
             }
 
-            mainBiomeId = chunkContent.Biomes[pos.X + Chunk.ChunkSizeXZ & (Chunk.ChunkSizeXZ - 1)][
-                pos.Z + Chunk.ChunkSizeXZ & (Chunk.ChunkSizeXZ - 1)];
+            mainBiomeId = chunkContent.Biomes[pos.X + Chunk.SIZE_X & (Chunk.SIZE_X - 1)][
+                pos.Z + Chunk.SIZE_X & (Chunk.SIZE_X - 1)];
         }
 
         var biome = BiomeGenBase.BiomeList[mainBiomeId] ?? BiomeGenBase.Plains;

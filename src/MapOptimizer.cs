@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Map.Biomes.WorldGeneration.WorldOres;
-using Assets.Scripts.Tools.Tools;
-using Assets.Scripts.UI;
+using static Assets.Scripts.Tools.Tools;
 using System.Collections;
 using UnityEngine;
 
@@ -501,7 +499,7 @@ public class MapOptimizer : MonoBehaviour
                     break;
                 }
 
-                var bounds = new Bounds3i(Chunklet.ToChunkletBounds(chunklets).Center, Chunklet.ChunkletSize / 2);
+                var bounds = new Bounds3i(Chunklet.ToChunkletBounds(chunklets).Center, Chunklet.SIZE_X / 2);
                 if (!lookBounds.Contains(chunklets) 
                     || !IsInCameraFrustrum(bounds))
                 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Infrastucture.Interfaces;
+using Assets.Scripts.Mobs;
 using Assets.Scripts.Tools;
 using UnityEngine;
 

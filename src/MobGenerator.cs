@@ -243,7 +243,7 @@ public class MobGenerator : IDisposable
             return;
         }
         
-        var spawnList = new System.Collections.Generic.List<Tuple<Mob, Vector3>>();
+        var spawnList = new System.Collections.Generic.List<Assets.Scripts.Tools.Tuple<Mob, Vector3>>();
 
         for (int n = 0; n < Mathf.Clamp(numberToSpawn + 1, 0, GetAvailableGenerationAmount(type)); n++)
         {
@@ -309,7 +309,7 @@ public class MobGenerator : IDisposable
 
             if (points && light && distance)
             {
-                spawnList.Add(new Tuple<Mob, Vector3>(
+                spawnList.Add(new Assets.Scripts.Tools.Tuple<Mob, Vector3>(
                     creature,
                     Vector3i.Map2UnityPosition(Chunk.ToWorldPosition(chunk.Position, localPos))));
             }
@@ -319,7 +319,7 @@ public class MobGenerator : IDisposable
                             {
                                 for (int i = 0; i < spawnList.Count; i++)
                                 {
-                                    Tuple<Mob, Vector3> tuple = spawnList[i];
+                                    Assets.Scripts.Tools.Tuple<Mob, Vector3> tuple = spawnList[i];
                                     Mob mob = EntityList.Instantiate(tuple.First, tuple.Second);
                                     if (mob != null)
                                     {

@@ -1,4 +1,3 @@
-using Assets.Scripts.Infrastucture.Interfaces;
 using Assets.Scripts.Tools;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Gameplay;
 using UnityEngine;
 
 public sealed class MultiPlayerWnd : MonoBehaviour

@@ -1,5 +1,3 @@
-using KMEventParser;
-using MultiplayerStuff;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,6 @@ using Assets.Scripts.Map;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.TaskManager;
 
 public class ParticleGenerator : MonoBehaviour
 {
@@ -23,7 +22,7 @@ public class ParticleGenerator : MonoBehaviour
     private readonly Dictionary<ParticleType.EnumParticleType, Stack<ParticleType>> _cacheParticles =
         new Dictionary<ParticleType.EnumParticleType, Stack<ParticleType>>();
 
-    private readonly Random _rnd = new Random();
+    private readonly System.Random _rnd = new System.Random();
 
     private Vector2i _newChunkPos = new Vector2i();
 

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Items;
-using Assets.Scripts.Items.Building;
-using Assets.Scripts.Skins;
 using Holoville.HOTween;
 using UnityEngine;
 

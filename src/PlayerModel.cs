@@ -2,6 +2,7 @@
  * Shows an item stack on the player model. It copies the ItemGo's mesh and materials into the
  * model's renderer and keeps the mesh's vertex colours as base lighting for later light changes.
  */
+using Assets.Scripts.Mobs;
 using UnityEngine;
 
 public class PlayerModel : GeneratedModel

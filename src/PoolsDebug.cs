@@ -13,7 +13,7 @@ public class PoolsDebug : MonoBehaviour
     private UILabel _label;
 
     private ObjectPool<MeshData> _meshDataCache;
-    private ObjectPool<Map.ChunkContent> _chunkContentCache;
+    private ObjectPool<Assets.Scripts.Map.Map.ChunkContent> _chunkContentCache;
     private GameObjectPool<ChunkletGO> _chunkletgoCache;
 
     void Awake()
@@ -24,7 +24,7 @@ public class PoolsDebug : MonoBehaviour
     void Start()
     {
         _meshDataCache = MeshData.Cache;
-        _chunkContentCache = Map.ChunkContent.Cache;
+        _chunkContentCache = Assets.Scripts.Map.Map.ChunkContent.Cache;
         StartCoroutine(UpdateLabel());
     }
 

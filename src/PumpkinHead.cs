@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Infrastucture.Interfaces;
-using Assets.Scripts.Modding;
+using Assets.Scripts.Mobs;
 
 public class PumpkinHead : EntityMob, IRangedAttackMob
 {

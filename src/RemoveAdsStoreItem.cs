@@ -1,4 +1,3 @@
-using Assets.Scripts.Controllers;
 
 internal class RemoveAdsStoreItem : StoreItem
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Tools;
 using Assets.Scripts.Enums.LangResources;
-using Assets.Scripts.UI.HUD.Windows;
 using UnityEngine;
 
 public class ReportAbuseWnd : MonoBehaviour

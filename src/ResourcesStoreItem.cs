@@ -1,6 +1,4 @@
 using System.Linq;
-using Assets.Scripts.Controllers;
-using Assets.Scripts.Quest;
 using Assets.Scripts.Tools.FileProcessing;
 using Logger = Assets.Scripts.Logger;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Controllers;
 
 class ResurrectionsStoreItem : StoreItem
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Assets.Scripts.Infrastucture.Interfaces;
+using Assets.Scripts.Mobs;
 using UnityEngine;
 
 public class Sheep : AnimalEntity

@@ -1,3 +1,4 @@
+using Assets.Scripts.Mobs;
 using UnityEngine;
 
 public class SheepModel : ImportedModel

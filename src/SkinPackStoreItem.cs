@@ -1,5 +1,3 @@
-using Assets.Scripts.Controllers;
-using Assets.Scripts.Skins;
 
 class SkinPackStoreItem : StoreItem
 {

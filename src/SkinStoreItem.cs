@@ -1,6 +1,3 @@
-using Assets.Scripts.Controllers;
-using Assets.Scripts.Quest;
-using Assets.Scripts.Skins;
 
 class SkinStoreItem : StoreItem
 {

@@ -6,7 +6,6 @@
  * the fields.
  */
 using System;
-using Assets.xScripts.Blocks;
 
 public class StandardTreeDecorator : IDecorator
 {

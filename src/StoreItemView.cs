@@ -1,4 +1,3 @@
-using Http.ProtocolData.Community;
 using UnityEngine;
 
 public class StoreItemView : MonoBehaviour
@@ -47,7 +46,7 @@ public class StoreItemView : MonoBehaviour
 
         if (Constants.IsUndegroundBuild)
         {
-            if (storeItem.Type == StoreItem.StoreItemType.Skin)
+            if (storeItem.Type == StoreItemType.Skin)
             {
                 FreeGroup.gameObject.SetActive(true);
                 FreeLabel.text = "FREE";

@@ -4,7 +4,6 @@
  * column.
  */
 using UnityEngine;
-using Assets.xScripts.Blocks;
 
 public class TreeGenerator
 {

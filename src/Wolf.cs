@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Scripts.Mobs;
 using UnityEngine;
 public class Wolf : PassiveMob
 {

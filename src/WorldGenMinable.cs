@@ -1,6 +1,4 @@
 using System;
-using Assets.Scripts.Blocks;
-using Assets.Scripts.Blocks.Types;
 using UnityEngine;
 
 public class WorldGenMinable : IDecorator
@@ -65,7 +63,7 @@ public class WorldGenMinable : IDecorator
 
                         int index = localPos.z + (localPos.y << 4) + (localPos.x << 11);
                         BlockData tempData = blocks[index];
-                        if (!(d14 + d18 + d16 < 1.0F) || tempData.Id == BlockSet.AirId || tempData.Id == (byte) ItemId.TerrainBedrock)
+                        if (!(d14 + d18 + d16 < 1.0F) || tempData.Id == BlockSet.AIR_ID || tempData.Id == (byte) ItemId.TerrainBedrock)
                             continue;
                         blocks[index] = new BlockData(_minableBlockId, 0, 1, 1);
                     }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Mobs;
 using Assets.Scripts.Tools;
 using UnityEngine;
 public class Zombie : EntityMob

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Mobs.Effects;
-using Assets.Scripts.Mobs.Effects.Idle;
-using Assets.Scripts.Workbench;
 using UnityEngine;
 
 namespace Assets.Scripts.Mobs

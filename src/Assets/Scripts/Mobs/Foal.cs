@@ -1,4 +1,3 @@
-using Assets.Scripts.Mobs.Effects;
 
 namespace Assets.Scripts.Mobs
 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Mobs.Effects;
-using Assets.Scripts.Workbench;
 
 namespace Assets.Scripts.Mobs
 {

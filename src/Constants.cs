@@ -48,10 +48,13 @@ public class Constants
 
     public const string ProductionMultiplayerServerIp = "game-server.example";
     public const string MultiplayerServerIp = "game-server.example";
+    public static readonly string GameServer = System.Environment.GetEnvironmentVariable("GAME_SERVER");
+    public static readonly string GameServerPort = System.Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+    public static readonly string GameServerWebPort = System.Environment.GetEnvironmentVariable("GAME_SERVER_WEB_PORT");
 
     public const int MaxEventSize = 5000;
     public const int Port = 443;
-    public static readonly string WorldWebURL = "http://" + MultiplayerServerIp + ":" + WorldWebPort + "/worldcraft-web/";
+    public static readonly string WorldWebURL = "http://" + (GameServer ?? MultiplayerServerIp) + ":" + (GameServerWebPort ?? WorldWebPort.ToString()) + "/worldcraft-web/";
     /// <summary>
     /// The upload and download URLs read WorldWebURL during static initialization, which runs in
     /// textual order. They must stay below it, or they would be built from null and become just

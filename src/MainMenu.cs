@@ -1846,8 +1846,8 @@ public class MainMenu : MonoBehaviour
 			Multiplayer multiplayer = Multiplayer.Instance;
 		
 			bool connected = multiplayer.Connect(
-			                            "multiplayer.example",
-			                            443,
+			                            Constants.GameServer ?? "multiplayer.example",
+			                            Constants.GameServerPort != null ? int.Parse(Constants.GameServerPort) : 443,
 			                            2000);
 
 			multiplayer.ProcessEvents = true;

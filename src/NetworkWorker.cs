@@ -295,7 +295,7 @@ public class NetworkWorker : MonoBehaviour {
         yield return new WaitForSeconds(3f);
         try {
             if (!IsConnected) {
-                var res = _multiplayer.Connect(ReconnectHost, _port, _recvTimeout);
+                var res = _multiplayer.Connect(Constants.GameServer ?? ReconnectHost, _port, _recvTimeout);
 
                 if (res) {
                     OnReconnected();

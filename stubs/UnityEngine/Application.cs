@@ -1,0 +1,116 @@
+// Stand-in for the game engine's Application (UnityEngine): levels (the scenes registered with Host),
+// the data folders, the platform, quitting and opening links.
+using System;
+using System.IO;
+using System.Net.NetworkInformation;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        internal static bool _quitRequested;
+        internal static string _loadedLevelName = "";
+
+        public static string loadedLevelName => _loadedLevelName;
+
+        public static void LoadLevel(string name)
+        {
+            if (!Host.HasScene(name))
+            {
+                Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
+            Host.QueueLoad(name, false, null);
+        }
+
+        public static void LoadLevelAdditive(string name)
+        {
+            if (!Host.HasScene(name))
+            {
+                Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
+            Host.QueueLoad(name, true, null);
+        }
+
+        public static AsyncOperation LoadLevelAsync(string name) => LoadAsync(name, false);
+
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) => LoadAsync(name, true);
+
+        static AsyncOperation LoadAsync(string name, bool additive)
+        {
+            if (!Host.HasScene(name))
+            {
+                Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+                return null;
+            }
+            var op = new AsyncOperation();
+            Host.QueueLoad(name, additive, op);
+            return op;
+        }
+
+        public static bool isPlaying => true;
+
+        public static bool isEditor => false;
+
+        public static bool isMobilePlatform => false;
+
+        public static RuntimePlatform platform =>
+            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
+            : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer
+            : RuntimePlatform.LinuxPlayer;
+
+        public static bool runInBackground { get; set; }
+
+        public static int targetFrameRate { get; set; } = -1;
+
+        public static string version => "1.0";
+
+        public static string unityVersion => "5.6.0f3";
+
+        public static SystemLanguage systemLanguage => SystemLanguage.English;
+
+        public static NetworkReachability internetReachability =>
+            NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+                if (string.IsNullOrEmpty(dir))
+                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
+        public static string temporaryCachePath
+        {
+            get
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "game-cache");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
+        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
+
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+
+        public static void Quit() => _quitRequested = true;
+
+        public static void OpenURL(string url) => Console.WriteLine("open url: " + url);
+    }
+
+    public enum SystemLanguage
+    {
+        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
+        Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
+        Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26,
+        Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34,
+        Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41,
+        Unknown = 42, Hungarian = 18
+    }
+}

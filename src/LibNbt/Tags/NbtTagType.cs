@@ -1,0 +1,21 @@
+/*
+ * The type id byte that comes before each named tag and names the element type of a list.
+ * TAG_End is the single zero byte that closes a compound.
+ */
+namespace LibNbt.Tags
+{
+    public enum NbtTagType : byte
+    {
+        TAG_End = 0,
+        TAG_Byte = 1,
+        TAG_Short = 2,
+        TAG_Int = 3,
+        TAG_Long = 4,
+        TAG_Float = 5,
+        TAG_Double = 6,
+        TAG_Byte_Array = 7,
+        TAG_String = 8,
+        TAG_List = 9,
+        TAG_Compound = 10
+    }
+}

@@ -200,12 +200,14 @@ namespace LibNbt
                 else
                 {
                     // In compressed mode every position reads the next tag from the same stream in
-                    // order, so the positions only decide how many tags are read.
+                    // order, so the positions only cap how many tags are read; the end of the
+                    // stream ends the reading.
                     fileStream = stream;
                 }
                 // The first byte is the root tag's type id, and 0x0A, the compound id, is the only
                 // one accepted.
                 int version = fileStream.ReadByte();
+                if (compressed && version == -1) break;
 
                 if (version == 0x0A) //Compound
                 {

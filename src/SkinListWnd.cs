@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Enums;
 using Valdavio;
-using Valdavio.NullExtensions;
 using UnityEngine;
 
 public class SkinListWnd : MonoBehaviour 

@@ -1,7 +1,7 @@
 /*
  * Turns an entity and a target into a PathEntity of grid points. The public CreateEntityPathTo
  * overloads convert the target to block coordinates and reach one private routine. That routine
- * resets per-search state, opens start and end through OpenPoint, seeds the start in AddToPath and
+ * resets per-search state, opens start and end through OpenPoint, searches from the start in AddToPath and
  * reads back the Previous chain in CreateEntityPath. GetCollideBlockType classifies the blocks an
  * entity-sized box would cover, and GetSafePoint and FindPathOptions use it to accept neighbours,
  * step-ups and bounded drops. The point cache and buffers are instance state that each search
@@ -10,7 +10,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-internal class PathFinder  {
+internal partial class PathFinder  {
     private Map _map;
     private bool _isWoddenDoorAllowed;
     private bool _isMovementBlockAllowed;
@@ -86,8 +86,36 @@ internal class PathFinder  {
         start.DistanceToTarget = start.DistanceToNext;
         this._path.ClearPath();
         this._path.AddPoint(start);
-        // The result comes from following end's Previous links, not from _path.
-        return this.CreateEntityPath(start, end);
+        // Takes the open point nearest the target until end is reached; failing that, the path
+        // leads to the closest point reached, and to none when that is the start.
+        PathPoint closest = start;
+        while (!this._path.IsPathEmpty) {
+            PathPoint current = this._path.Dequeue();
+            if (current == end) {
+                return this.CreateEntityPath(start, end);
+            }
+            if (current.SqrDistanceTo(end) < closest.SqrDistanceTo(end)) {
+                closest = current;
+            }
+            current.IsFirst = true;
+            int count = this.FindPathOptions(entity, current, unused, end, maxDistance);
+            for (int i = 0; i < count; i++) {
+                PathPoint option = this._pathOptions[i];
+                float total = current.TotalPathDistance + current.SqrDistanceTo(option);
+                if (!option.IsAssigned || total < option.TotalPathDistance) {
+                    option.Previous = current;
+                    option.TotalPathDistance = total;
+                    option.DistanceToNext = option.SqrDistanceTo(end);
+                    if (option.IsAssigned) {
+                        this._path.ChangeDistance(option, total + option.DistanceToNext);
+                    } else {
+                        option.DistanceToTarget = total + option.DistanceToNext;
+                        this._path.AddPoint(option);
+                    }
+                }
+            }
+        }
+        return closest == start ? null : this.CreateEntityPath(start, closest);
     }
 
     private int FindPathOptions(Entity entity, PathPoint currentPoint, PathPoint pathPoint1, PathPoint targetPoint, float maxDistance) {

@@ -36,7 +36,7 @@ public class Audio : MonoBehaviour
         _audioPoolContainer = new GameObject("AudioPoolContainer");
         _audioPoolContainer.transform.parent = transform;
         _audioPoolContainer.transform.position = transform.position;
-        _audioPool = new GameObjectPool<SoundSource>(SoundSourcePrefab.gameObject, _audioPoolContainer); 
+        _audioPool = new GameObjectPool<SoundSource>(SoundSourcePrefab.gameObject, _audioPoolContainer, 0, uint.MaxValue); 
     }
 
     private void OnDestroy()

@@ -10,7 +10,6 @@ using Assets.Scripts.Tools.FileProcessing;
 using LibNbt;
 using LibNbt.Tags;
 using UnityEngine;
-using Logger = Assets.Scripts.Tools.Logger;
 
 /// <summary>
 /// Loads chunks from nbt files written on the HDD or in memory

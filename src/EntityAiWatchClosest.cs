@@ -3,7 +3,6 @@ using System.Collections;
 using Assets.Scripts.Tools;
 using UnityEngine;
 
-using Logger = Assets.Scripts.Logger;
 using Random = UnityEngine.Random;
 
 /// <summary>

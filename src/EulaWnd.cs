@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Logger = Assets.Scripts.Misc.Logger;
 
 public class EulaWnd : MonoBehaviour
 {

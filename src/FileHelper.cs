@@ -10,7 +10,6 @@ using Assets.Scripts.Tools.FileProcessing;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 using UnityEngine;
-using Logger = Assets.Scripts.Tools.FileProcessing.Logger;
 
 using Object = System.Object;
 using Environment = System.Environment;

@@ -2,7 +2,6 @@ using System.Linq;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Quest;
 using Assets.Scripts.Tools.FileProcessing;
-using Logger = Assets.Scripts.Logger;
 
 class ResourcesStoreItem : StoreItem
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Tools.FileProcessing;
 using UnityEngine;
-using Logger = Assets.Scripts.Logger;
 
 public class StoreItemSet
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Tools.FileProcessing;
 using UnityEngine;
-using Logger = Assets.Scripts.Logger;
 
 class WatchVideoFreeCoins : FreeCoinsItem
 {

@@ -8,4 +8,5 @@ public enum AdProvider
 	Appodeal,
 	Unityads,
 	Microsoftadvertising,
+	PlayHaven,
 }

@@ -49,7 +49,7 @@ public class ArmorIcons : MonoBehaviour
 	{
 		_icons.Add(ItemArmor.ArmorType.Helmet, transform.FindChild("Icons/0.HelmetBtn").GetComponent<ToolBtn>());
 		_icons.Add(ItemArmor.ArmorType.ChestPlate, transform.FindChild("Icons/1.ChestPlateBtn").GetComponent<ToolBtn>());
-		_icons.Add(ItemArmor.ArmorType.Leggings, transform.FindChild("Icons/2.LeggingsBtn").GetComponent<ToolBtn>());
+		_icons.Add(ItemArmor.ArmorType.Leggins, transform.FindChild("Icons/2.LeggingsBtn").GetComponent<ToolBtn>());
 		_icons.Add(ItemArmor.ArmorType.Boots, transform.FindChild("Icons/3.BootsBtn").GetComponent<ToolBtn>());
 
 		foreach (KeyValuePair<ItemArmor.ArmorType, ToolBtn> a in _icons)

@@ -1,4 +1,4 @@
-using Assets.Scripts.Enums.LangResources;
+using static Assets.Scripts.Enums.LangResources;
 
 /// <summary>
 /// event meaning a response to a version check from the client

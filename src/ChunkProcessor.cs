@@ -265,7 +265,7 @@ public class ChunkProcessor : FileBase
                             {
                                 if (key.Contains<NbtCompound>("//Items"))
                                 {
-                                    var furnace = (FurnaceTileEntity)BlockSet.Instance[BlockType.BurningFurnace].CreateTileEntity(null);
+                                    var furnace = (FurnaceTileEntity)BlockSet.Instance[(int)BlockType.BurningFurnace].CreateTileEntity(null);
                                     furnace.FurnaceBurnTime = key.Query<NbtShort>("//BurnTime").Value;
                                     furnace.FurnaceCookTime = key.Query<NbtShort>("//CookTime").Value;
                                     furnace.CurrentItemBurnTime = furnace.FurnaceBurnTime;
@@ -285,7 +285,7 @@ public class ChunkProcessor : FileBase
                             {
                                 if (key.Contains<NbtCompound>("//Items"))
                                 {
-                                    var chest = (ChestTileEntity)BlockSet.Instance[BlockType.Chest].CreateTileEntity(null);
+                                    var chest = (ChestTileEntity)BlockSet.Instance[(int)BlockType.Chest].CreateTileEntity(null);
                                     foreach (var data in key.Query<NbtCompound>("//Items").Tags)
                                     {
                                         var slot = data.Query<NbtByte>("//Slot").Value;

@@ -342,7 +342,7 @@ public class FileHelper : MonoBehaviour
             }
 
             var saved = new SavedGame(savedGame, savedGame.Name);
-            if (onlyCreative && saved.GameType == SavedGame.GameTypes.Survival)
+            if (onlyCreative && saved.GameType == GameType.Survival)
                 continue;
 
             resultDirSet.Add(saved);

@@ -1,4 +1,4 @@
-using Assets.Scripts.Enums.LangResources;
+using static Assets.Scripts.Enums.LangResources;
 
 public class FreeCoinsItem : StoreItem
 {

@@ -1,4 +1,4 @@
-using Assets.Scripts.Enums.LangResources;
+using static Assets.Scripts.Enums.LangResources;
 
 /// <summary>
 /// use as a formal response to a login attempt

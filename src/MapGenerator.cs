@@ -45,7 +45,7 @@ public class MapGenerator
     }
 
     public MapGenerator(GeneratorType generatorType, int seed, bool setChangedFlag)
-        : this(generatorType, seed, setChangedFlag, Globals.GameType != GameType.SinglePlayer ? null : new MobGenerator())
+        : this(generatorType, seed, setChangedFlag, Globals.GameType != GameType.Survival ? null : new MobGenerator())
     {
     }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
-using Assets.Scripts.Enums.LangResources;
+using static Assets.Scripts.Enums.LangResources;
 using UnityEngine;
 
 public class Multiplayer : Client

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Assets.Scripts.Enums.LangResources;
+using static Assets.Scripts.Enums.LangResources;
 using UnityEngine;
 
     public class PlayersListWnd : MonoBehaviour

@@ -40,7 +40,7 @@ public class SavedGameListItem : ListItem
         Text = savedGame.GameName;
         DateLabel.text = savedGame.DateTime.ToString("dd/MM/yyyy hh:mm tt");
         GameTypeLbl.text = savedGame.GameType.ToString();
-        if (savedGame.GameType == SavedGameType.Simple) Destroy(UploadOnlineButton.gameObject);
+        if (savedGame.GameType == GameType.Survival) Destroy(UploadOnlineButton.gameObject);
         SetValue(savedGame);
 
         if (!savedGame.Screenshot.Exists) return;

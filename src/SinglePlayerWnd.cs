@@ -120,7 +120,7 @@ public class SinglePlayerWnd : MonoBehaviour
             il.OnUploadOnlineButtonClick += OnUploadOnlineButtonClick;
 
             il.GameTypeLbl.text = savedGame.GameType == GameType.Creative ? string.Format("{0}", Language.Get("NewGameWnd_CREATIVE")) 
-                : string.Format("{0}{2}({1})", Language.Get("NewGameWnd_SURVIVAL"), Language.Get(savedGame.MobType == MobSpawnType.Peaceful ? "NewGameWnd_PEACEFUL" : "NewGameWnd_NORMAL"),
+                : string.Format("{0}{2}({1})", Language.Get("NewGameWnd_SURVIVAL"), Language.Get(savedGame.MobType == MobType.Peaceful ? "NewGameWnd_PEACEFUL" : "NewGameWnd_NORMAL"),
                 System.Environment.NewLine);
         }
 

@@ -361,7 +361,7 @@ public class SkinListWnd : MonoBehaviour
     {
         DialogWnd.Closed -= CriticalUpdateGameOnClosed;
 
-        if (btn == DefaultWnd.Result.OK)
+        if (btn == DefaultWnd.Result.LeftButton)
             Application.OpenURL("market://details?id=com.example.skinsgame");
 
         Close();
@@ -638,7 +638,7 @@ public class SkinListWnd : MonoBehaviour
     
 	private void OnStoreItemPreviewWndClosed(BuyItemWnd.Result result)
 	{
-		if (result == BuyItemWnd.Result.Yes)
+		if (result == BuyItemWnd.Result.Close)
 		{
 			StoreItemPreviewWnd.Enabled = false;
 			SetButtonsState(true);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Enums;
-using Assets.Scripts.Enums.LangResources;
+using static Assets.Scripts.Enums.LangResources;
 using Assets.Scripts.Localization;
 using Assets.Scripts.Networking;
 using UnityEngine;

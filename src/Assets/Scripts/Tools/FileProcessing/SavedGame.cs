@@ -40,10 +40,10 @@ namespace Assets.Scripts.Tools.FileProcessing
             Screenshot = new FileInfo(System.IO.Path.Combine(Path.ToString(), "screen.png"));
 
             // A folder whose parent is named Creative is a Creative game, and any other existing
-            // folder is Classic; when the folder is missing, GameType keeps its previous value.
+            // folder is Survival; when the folder is missing, GameType keeps its previous value.
             if (Path.Exists)
             {
-                GameType = Path.Parent.Name == "Creative" ? GameType.Creative : GameType.Classic;
+                GameType = Path.Parent.Name == "Creative" ? GameType.Creative : GameType.Survival;
             }
 
             if (LevelFile.Exists)

@@ -6,7 +6,6 @@ using System.Linq;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Tools;
 using Assets.Scripts.Tools.FileProcessing;
-using Assets.Scripts.World;
 using UnityEngine;
 
 public class MainMenu : MonoBehaviour
@@ -1846,8 +1845,8 @@ public class MainMenu : MonoBehaviour
 			Multiplayer multiplayer = Multiplayer.Instance;
 		
 			bool connected = multiplayer.Connect(
-			                            "multiplayer.example",
-			                            443,
+			                            Constants.GameServer ?? "multiplayer.example",
+			                            Constants.GameServerPort != null ? int.Parse(Constants.GameServerPort) : 443,
 			                            2000);
 
 			multiplayer.ProcessEvents = true;

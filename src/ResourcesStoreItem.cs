@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Tools.FileProcessing;
-using Logger = Assets.Scripts.Logger;
 
 class ResourcesStoreItem : StoreItem
 {

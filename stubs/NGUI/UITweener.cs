@@ -19,6 +19,7 @@ public abstract class UITweener : MonoBehaviour
 	public float duration = 1f;
 	public float delay;
 	public int tweenGroup;
+	public bool ignoreTimeScale = true;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mStarted;
@@ -53,8 +54,8 @@ public abstract class UITweener : MonoBehaviour
 
 	void Update()
 	{
-		float delta = mStarted ? Time.deltaTime : 0f;
-		float time = Time.time;
+		float delta = !mStarted ? 0f : ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
 		if (!mStarted)
 		{
 			mStarted = true;

@@ -384,6 +384,9 @@ namespace UnityEngine
     {
         Color[] _pixels;
 
+        // A blank texture, as a placeholder asset.
+        internal Texture2D() : this(0, 0) { }
+
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)

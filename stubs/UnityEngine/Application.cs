@@ -53,22 +53,12 @@ namespace UnityEngine
 
         public static bool isEditor => false;
 
-        public static bool isMobilePlatform => false;
-
         public static RuntimePlatform platform =>
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
             : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer
             : RuntimePlatform.LinuxPlayer;
 
-        public static bool runInBackground { get; set; }
-
         public static int targetFrameRate { get; set; } = -1;
-
-        public static string version => "1.0";
-
-        public static string unityVersion => "5.6.0f3";
-
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         public static NetworkReachability internetReachability =>
             NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
@@ -102,15 +92,5 @@ namespace UnityEngine
         public static void Quit() => _quitRequested = true;
 
         public static void OpenURL(string url) => Console.WriteLine("open url: " + url);
-    }
-
-    public enum SystemLanguage
-    {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
-        Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15, Greek = 16, Hebrew = 17,
-        Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26,
-        Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34,
-        Swedish = 35, Thai = 36, Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41,
-        Unknown = 42, Hungarian = 18
     }
 }

@@ -37,21 +37,9 @@ namespace UnityEngine
 
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
-
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
 
     public static class SleepTimeout
     {

@@ -221,7 +221,8 @@ namespace UnityEngine
                 if (e.Owner._destroyed) { _invokes.Remove(e); continue; }
                 if (e.Rate >= 0f) e.Time += Math.Max(e.Rate, FrameTime);
                 else _invokes.Remove(e);
-                e.Owner.CallMessage(e.Method);
+                if (!e.Owner.CallMessage(e.Method))
+                    Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
             }
         }
 

@@ -8,6 +8,8 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> _pendingKeys = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> _lastKeys = new HashSet<KeyCode>();
         static bool _touching, _pressPending, _releasePending, _pressed, _released;
         static Vector2 _position, _framePosition, _delta;
 
@@ -29,8 +31,11 @@ namespace UnityEngine
             _releasePending = true;
         }
 
+        // A key line presses the key for one frame; it is up again the frame after.
         internal static void BeginFrame()
         {
+            _keysUp.Clear();
+            _keysUp.UnionWith(_lastKeys);
             _keysDown.Clear();
             _keysDown.UnionWith(_pendingKeys);
             _pendingKeys.Clear();
@@ -43,7 +48,10 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
+            _lastKeys.Clear();
+            _lastKeys.UnionWith(_keysDown);
             _keysDown.Clear();
+            _keysUp.Clear();
             _pressed = _released = false;
             _delta = new Vector2(0f, 0f);
         }
@@ -52,6 +60,8 @@ namespace UnityEngine
         {
             _pendingKeys.Clear();
             _keysDown.Clear();
+            _keysUp.Clear();
+            _lastKeys.Clear();
             _touching = _pressPending = _releasePending = _pressed = _released = false;
             _position = _framePosition = _delta = new Vector2(0f, 0f);
         }
@@ -60,7 +70,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => _keysDown.Contains(key);
 
-        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetKeyUp(KeyCode key) => _keysUp.Contains(key);
 
         public static bool GetKey(string name) => System.Enum.TryParse(name, true, out KeyCode k) && GetKey(k);
 
@@ -77,10 +87,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && _released;
 
         public static Vector3 mousePosition => new Vector3(_position.x, _position.y, 0f);
-
-        public static bool touchSupported => true;
-
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static int touchCount => _touching || _pressed || _released ? 1 : 0;
 
@@ -111,17 +117,6 @@ namespace UnityEngine
 
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
-        public static bool GetButton(string buttonName) => buttonName == "Fire1" ? GetMouseButton(0) : buttonName == "Jump" && GetKey(KeyCode.Space);
-
-        public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" ? GetMouseButtonDown(0) : buttonName == "Jump" && GetKeyDown(KeyCode.Space);
-
-        public static Vector3 acceleration => new Vector3(0f, 0f, -1f);
-
-        public static string inputString => "";
-
-        public static bool imeIsSelected => false;
-
-        public static string compositionString => "";
     }
 
     public struct Touch

@@ -21,8 +21,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => _instanceId;
 
         public override int GetHashCode() => _instanceId;
@@ -228,12 +226,5 @@ namespace UnityEngine
         }
 
         #endregion
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
     }
 }

@@ -72,6 +72,7 @@ namespace UnityEngine
         }
     }
 
+#pragma warning disable CS0282 // the field order of this struct does not matter: it is never laid out for outside code
     public partial struct RaycastHit
     {
         internal Collider _collider;
@@ -80,16 +81,11 @@ namespace UnityEngine
 
         public Transform transform => _collider != null ? _collider.transform : null;
     }
+#pragma warning restore CS0282
 
     public class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
-
-        public bool useGravity { get; set; } = true;
-
-        public Vector3 velocity { get; set; }
-
-        public float mass { get; set; } = 1f;
     }
 
     public static class Physics

@@ -373,11 +373,6 @@ namespace UnityEngine
 
         public virtual int height { get; set; }
 
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-        public TextureWrapMode wrapMode { get; set; }
-
-        public int anisoLevel { get; set; } = 1;
     }
 
     public class Texture2D : Texture

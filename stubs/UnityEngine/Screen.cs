@@ -21,14 +21,6 @@ namespace UnityEngine
 
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
-        public static bool autorotateToPortrait { get; set; }
-
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-
-        public static bool autorotateToLandscapeRight { get; set; } = true;
-
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
@@ -49,13 +41,9 @@ namespace UnityEngine
 
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
 
-        public static int graphicsMemorySize => 0;
-
         public static string deviceModel => "PC";
 
         public static string deviceName => Environment.MachineName;
-
-        public static DeviceType deviceType => DeviceType.Desktop;
 
         public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
 
@@ -73,17 +61,11 @@ namespace UnityEngine
 
     public static class RenderSettings
     {
-        public static bool fog { get; set; }
-
         public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
-
-        public static float fogDensity { get; set; } = 0.01f;
 
         public static float fogStartDistance { get; set; }
 
         public static float fogEndDistance { get; set; } = 300f;
-
-        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
     }
 
     public static class Gizmos
@@ -93,10 +75,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
 
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-
-        public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
     // The memory figures come from the .NET runtime of this process.
@@ -113,10 +91,6 @@ namespace UnityEngine
         public static uint GetTotalUnusedReservedMemory() => (uint)Math.Max(0, Math.Min(uint.MaxValue, Environment.WorkingSet - GC.GetTotalMemory(false)));
 
         public static int GetRuntimeMemorySize(Object o) => 0;
-
-        public static void BeginSample(string name) { }
-
-        public static void EndSample() { }
     }
 
     public static class Network

@@ -18,19 +18,11 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime => _unscaledDeltaTime;
 
-        public static float smoothDeltaTime => _deltaTime;
-
         public static int frameCount => _frameCount;
-
-        public static float timeSinceLevelLoad => _time;
 
         public static float realtimeSinceStartup => (float)_real.Elapsed.TotalSeconds;
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        public static float fixedTime => _time;
-
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
 
         public static float timeScale
         {

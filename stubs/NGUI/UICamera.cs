@@ -50,7 +50,10 @@ public class UICamera : MonoBehaviour
 			go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
 
+	// The host knows nothing of the UI; the UI hooks in as soon as the stand-ins are loaded.
+#pragma warning disable CA2255
 	[ModuleInitializer]
+#pragma warning restore CA2255
 	internal static void HookIntoHost()
 	{
 		Host.ClickHandler = Click;

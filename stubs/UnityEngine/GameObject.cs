@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
         internal bool _isAsset;
+        internal bool _dying;
         Transform _transform;
 
         public GameObject() : this("New Game Object") { }

@@ -127,14 +127,16 @@ namespace UnityEngine
 
         internal static void DestroyGameObject(GameObject go)
         {
-            if (go._destroyed) return;
-            go._destroyed = true;
+            // The object stays usable in its scripts' OnDisable/OnDestroy; it reads as null afterwards.
+            if (go._destroyed || go._dying) return;
+            go._dying = true;
             foreach (Component c in go._components.ToArray())
                 if (c is MonoBehaviour mb) mb.DoDisable();
             foreach (Component c in go._components.ToArray())
                 if (!(c is Transform)) DestroyComponent(c);
             foreach (Transform child in go.transform._children.ToArray())
                 DestroyGameObject(child.gameObject);
+            go._destroyed = true;
             go.transform._destroyed = true;
             go.transform._parent?._children.Remove(go.transform);
             _objects.Remove(go);

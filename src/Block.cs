@@ -325,7 +325,7 @@ public class Block
                 throw new ArgumentOutOfRangeException("tc", "Block " + Name + " (" + Id + ") contains incompartible faces params!");
         }
         for (int i = 0; i < CubicBlockBuilder.Faces.Length; i++)
-            SetFace(ConvertCoords(Atlas, (short) faces[CubicBlockBuilder.Faces[i]*2], (short) faces[CubicBlockBuilder.Faces[i]*2 + 1]),
+            SetFace(ConvertCoords(Atlas, (short) faces[(int)CubicBlockBuilder.Faces[i]*2], (short) faces[(int)CubicBlockBuilder.Faces[i]*2 + 1]),
                 CubicBlockBuilder.Faces[i]);
     }
 

@@ -259,8 +259,8 @@ public abstract class Item
 
 		for (var i = 0; i < CubicBlockBuilder.Faces.Length; i++)
 		{
-			SetFace(ConvertCoords(Atlas, textureCoordinates[CubicBlockBuilder.Faces[i] * 2],
-									textureCoordinates[CubicBlockBuilder.Faces[i] * 2 + 1]));
+			SetFace(ConvertCoords(Atlas, textureCoordinates[(int)CubicBlockBuilder.Faces[i] * 2],
+									textureCoordinates[(int)CubicBlockBuilder.Faces[i] * 2 + 1]));
 		}
 	}
 

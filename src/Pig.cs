@@ -51,6 +51,6 @@ public class Pig : AnimalEntity
 
     public override AgeableEntity CreateChild(AgeableEntity ageableEntity)
     {
-        return MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Piglet"), Position);
+        return (AgeableEntity)MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Piglet"), Position);
     }
 }

@@ -170,6 +170,21 @@ public class Player : PlayerEntity
         return _camera;
     }
 
+    /// <summary>
+    /// The position in the saved world's frame (x mirrored, block centres at .5) and the yaw in
+    /// degrees in that frame; true when either changed since the last call.
+    /// </summary>
+    public bool GetCurrentPositionAndRotation(out Vector3 position, out float rotation)
+    {
+        var enginePosition = transform.position;
+        position = new Vector3(0.5f - enginePosition.x, enginePosition.y, enginePosition.z + 0.5f);
+        rotation = 360f - Rotation.eulerAngles.y;
+        var changed = position != _lastSentPosition || !Mathf.Approximately(rotation, _lastSentRotationY);
+        _lastSentPosition = position;
+        _lastSentRotationY = rotation;
+        return changed;
+    }
+
     private float GetCurrentRotation()
     {
         var r = (float)Math.Round(Rotation.eulerAngles.y * (Mathf.PI / 180f) % 6.28, 2);

@@ -38,7 +38,7 @@ public class PotatoBlock : CropsBlock
         for (int i = 0; i < _textures.Length - 1; i++)
         {
             ref Rect reference = ref Textures[i];
-            reference = ConvertCoords(Atlas, 8 + i, 12);
+            reference = ConvertCoords(Atlas, (short)(8 + i), 12);
         }
         ref Rect reference2 = ref Textures[_textures.Length - 1];
         reference2 = ConvertCoords(Atlas, 12, 12);

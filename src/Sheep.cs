@@ -105,6 +105,6 @@ public class Sheep : AnimalEntity
 
     public override AgeableEntity CreateChild(AgeableEntity ageableEntity)
     {
-        return MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Lamb"), Position);
+        return (AgeableEntity)MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Lamb"), Position);
     }
 }

@@ -31,6 +31,20 @@ public class PlayTests
 		return atlas;
 	}
 
+	/// <summary>
+	/// A mob prefab's model: the renderers holding the skin and the animation of its clips.
+	/// </summary>
+	private static void AddImportedModel(GameObject mob)
+	{
+		var model = new GameObject("Model");
+		model.transform.parent = mob.transform;
+		model.AddComponent<Animation>();
+		var renderers = new GameObject("Renderers");
+		renderers.transform.parent = model.transform;
+		renderers.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/Vertex color unlit"));
+		model.AddComponent<Assets.Scripts.Mobs.ImportedModel>().RenderersContainer = renderers.transform;
+	}
+
 	private static InventorySurvival NewInventory()
 	{
 		// what PlayerEntity.InitInventory makes in survival, before a player exists
@@ -116,6 +130,65 @@ public class PlayTests
 		Host.Frames(30);
 		Assert.True(TimeController.IsNight());
 		Assert.True(TimeController.CanSleep());
+		Host.Reset();
+	}
+
+	[Fact]
+	public void ZombiePathGoesAroundAWall()
+	{
+		Zombie zombie = null;
+		var start = Vector3i.Map2UnityPosition(new Vector3i(3, 2, 0)) - new Vector3(0f, 0.5f, 0f);	// feet on the ground
+		Host.Reset();
+		Host.RegisterScene("PlayPath", () =>
+		{
+			new GameObject("TimeController").AddComponent<TimeController>();
+			var mapObject = new GameObject("Map");
+			var itemSet = mapObject.AddComponent<ItemSet>();
+			itemSet.AtlasOpaque = NewAtlas();
+			itemSet.AtlasTransparent = NewAtlas();
+			itemSet.AtlasTranslucent = NewAtlas();
+			itemSet.AtlasItem = NewAtlas();
+			mapObject.AddComponent<Map>();
+			new GameObject("ScriptHost").AddComponent<ScriptHost>();
+			var zombieObject = new GameObject("Zombie");
+			zombieObject.transform.position = start;
+			zombie = zombieObject.AddComponent<Zombie>();
+			AddImportedModel(zombieObject);
+		});
+		Application.LoadLevel("PlayPath");
+		var map = Map.Instance;
+		map.Init(new Bounds2i(new Vector2i(-1, -1), new Vector2i(1, 1)), new Bounds2i(new Vector2i(-1, -1), new Vector2i(1, 1)), 1);
+		var stone = new BlockData(BlockSet.Instance[1], 0, 15, 0);
+		for (var x = -8; x <= 8; x++)
+		{
+			for (var z = -8; z <= 8; z++)
+			{
+				map.GetChunkInstance(Chunk.ToChunkPosition(x, z));
+				map.SetBlockLite(stone, new Vector3i(x, 1, z));
+			}
+		}
+		for (var z = -3; z <= 3; z++)	// a wall at map x 0, two high, across the straight way
+		{
+			map.SetBlockLite(stone, new Vector3i(0, 2, z));
+			map.SetBlockLite(stone, new Vector3i(0, 3, z));
+		}
+		zombie.SetPosition(map.GetChunk(new Vector2i(0, 0)), start);
+
+		// to map (-3, 2, 0) behind the wall; path points are in the engine's x
+		var path = zombie.PathNavigate.GetPathToXYZ(3f, 2f, 0f);
+		Assert.NotNull(path);
+		var points = new System.Collections.Generic.List<string>();
+		var aroundTheEnd = false;
+		for (var i = 0; i < path.PathLength; i++)
+		{
+			var point = path.GetPathPointFromIndex(i);
+			points.Add(point.X + "," + point.Y + "," + point.Z);
+			Assert.False(point.X == 0 && point.Z >= -3 && point.Z <= 3, string.Join(" ", points));
+			aroundTheEnd |= point.Z > 3 || point.Z < -3;
+		}
+		Assert.True(aroundTheEnd, string.Join(" ", points));
+		Assert.Equal("3,2,0", points[points.Count - 1]);
+
 		Host.Reset();
 	}
 }

@@ -3,7 +3,7 @@
 /// </summary>
 public enum BaseBlocks
 {
-	Grass = BlockSet.DIRT_WITH_GRASS_ID,
-	Dirt = BlockSet.DIRT_ID,
-	Sand = BlockSet.SAND_ID,
+	Grass = 2,
+	Dirt = 3,
+	Sand = 12,
 }

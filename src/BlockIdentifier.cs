@@ -3,10 +3,10 @@
 /// </summary>
 public static class BlockIdentifier
 {
-	public const byte Stone = BlockSet.STONE_ID;
-	public const byte DirtGrass = BlockSet.DIRT_WITH_GRASS_ID;
-	public const byte Bedrock = BlockSet.BEDROCK_ID;
-	public const byte WoodenLog = BlockSet.WOOD_ID;
-	public const byte SparseLeaves = BlockSet.LEAVES_ID;
-	public const byte DenseLeaves = BlockSet.LEAVES_JUNGLE_ID;
+	public const byte Stone = 1;
+	public const byte DirtGrass = 2;
+	public const byte Bedrock = 7;
+	public const byte WoodenLog = 17;
+	public const byte SparseLeaves = 18;
+	public const byte DenseLeaves = 118;
 }

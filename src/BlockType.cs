@@ -10,14 +10,14 @@ public enum BlockType
 	Item,
 	Voxel = Cube,
 
-	Air = BlockSet.AIR_ID,
-	Bedrock = BlockSet.BEDROCK_ID,
-	Hardslab = BlockSet.DOUBLE_SLAB_ID,
-	Slab = BlockSet.SLAB_ID,
-	Chest = BlockSet.CHEST_ID,
-	Furnace = BlockSet.FURNACE_ID,
-	BurningFurnace = BlockSet.FURNACE_ACTIVE_ID,
-	Torch = BlockSet.TORCH_ID,
+	Air = 0,
+	Bedrock = 7,
+	Hardslab = 43,
+	Slab = 44,
+	Chest = 54,
+	Furnace = 61,
+	BurningFurnace = 119,
+	Torch = 90,
 	// No block has this id now (BlockSet has no burning torch); a saved one becomes a torch.
 	BurningTorch = 6,
 }

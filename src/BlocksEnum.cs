@@ -3,5 +3,5 @@
 /// </summary>
 public enum BlocksEnum : byte
 {
-	Grass_Dark = BlockSet.DIRT_WITH_GRASS_ID,
+	Grass_Dark = 2,
 }

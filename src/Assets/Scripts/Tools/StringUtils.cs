@@ -12,7 +12,7 @@ namespace Assets.Scripts.Tools
         /// </summary>
         public static bool IsASCIIString(this string str)
         {
-            return Tools.IsASCIIString(str);
+            return str.All(c => c < 128);
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using Assets.Scripts.Tools.FileProcessing;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 using UnityEngine;
-using Logger = Assets.Scripts.Tools.FileProcessing.Logger;
 
 using Object = System.Object;
 using Environment = System.Environment;
@@ -343,7 +342,7 @@ public class FileHelper : MonoBehaviour
             }
 
             var saved = new SavedGame(savedGame, savedGame.Name);
-            if (onlyCreative && saved.GameType == SavedGame.GameTypes.Survival)
+            if (onlyCreative && saved.GameType == GameType.Survival)
                 continue;
 
             resultDirSet.Add(saved);

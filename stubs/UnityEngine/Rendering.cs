@@ -373,16 +373,14 @@ namespace UnityEngine
 
         public virtual int height { get; set; }
 
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-        public TextureWrapMode wrapMode { get; set; }
-
-        public int anisoLevel { get; set; } = 1;
     }
 
     public class Texture2D : Texture
     {
         Color[] _pixels;
+
+        // A blank texture, as a placeholder asset.
+        internal Texture2D() : this(0, 0) { }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 

@@ -214,7 +214,10 @@ namespace UnityEngine
                 foreach (Component c in go._components)
                     if (type.IsInstanceOfType(c)) result.Add(c);
             }
-            return result.ToArray();
+            // An array of the type asked for, as the engine gives, so callers may cast it to T[].
+            var typed = (Object[])Array.CreateInstance(type, result.Count);
+            result.CopyTo(typed);
+            return typed;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

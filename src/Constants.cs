@@ -8,13 +8,9 @@
  */
 using System.Linq;
 using Assets.Scripts;
-using Assets.Scripts.Tools.EncriptionTools;
-using Assets.Scripts.Tools.GoogleBilling;
-using Assets.Scripts.UI.Settings.Parental_control;
 using UnityEngine;
 using System;
 using System.Net.Sockets;
-using WocFacadeService.Tools;
 
 public class Constants
 {
@@ -48,10 +44,13 @@ public class Constants
 
     public const string ProductionMultiplayerServerIp = "game-server.example";
     public const string MultiplayerServerIp = "game-server.example";
+    public static readonly string GameServer = System.Environment.GetEnvironmentVariable("GAME_SERVER");
+    public static readonly string GameServerPort = System.Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+    public static readonly string GameServerWebPort = System.Environment.GetEnvironmentVariable("GAME_SERVER_WEB_PORT");
 
     public const int MaxEventSize = 5000;
     public const int Port = 443;
-    public static readonly string WorldWebURL = "http://" + MultiplayerServerIp + ":" + WorldWebPort + "/worldcraft-web/";
+    public static readonly string WorldWebURL = "http://" + (GameServer ?? MultiplayerServerIp) + ":" + (GameServerWebPort ?? WorldWebPort.ToString()) + "/worldcraft-web/";
     /// <summary>
     /// The upload and download URLs read WorldWebURL during static initialization, which runs in
     /// textual order. They must stay below it, or they would be built from null and become just

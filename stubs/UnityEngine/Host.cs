@@ -324,14 +324,6 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        internal static void Pause(bool paused) => CallAll("OnApplicationPause", paused);
-
-        static void CallAll(string message, object value)
-        {
-            foreach (MonoBehaviour mb in LiveBehaviours(message))
-                if (mb._live && !mb._destroyed) mb.CallMessage(message, value, true);
-        }
-
         #endregion
 
         #region Input lines

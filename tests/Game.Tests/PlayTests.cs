@@ -45,6 +45,72 @@ public class PlayTests
 		model.AddComponent<Assets.Scripts.Mobs.ImportedModel>().RenderersContainer = renderers.transform;
 	}
 
+	/// <summary>
+	/// The Game scene's world objects as the start builds them (clock, script host, Map with its
+	/// ItemSet, the Player with its model and head camera, the sounds), then a map of 3x3 chunks with
+	/// a stone floor at y 1; the player stands at map (6, 2, 6).
+	/// </summary>
+	private static Map LoadWorldScene(System.Action build = null)
+	{
+		Host.Reset();
+		Host.RegisterScene("PlayWorld", () =>
+		{
+			new GameObject("TimeController").AddComponent<TimeController>();
+			new GameObject("ScriptHost").AddComponent<ScriptHost>();
+			new GameObject("AudioContainer").AddComponent<AudioContainer>();
+			var mapObject = new GameObject("Map");
+			var itemSet = mapObject.AddComponent<ItemSet>();
+			itemSet.AtlasOpaque = NewAtlas();
+			itemSet.AtlasTransparent = NewAtlas();
+			itemSet.AtlasTranslucent = NewAtlas();
+			itemSet.AtlasItem = NewAtlas();
+			mapObject.AddComponent<Map>();
+			var playerObject = new GameObject("Player");
+			playerObject.transform.position = Vector3i.Map2UnityPosition(new Vector3i(6, 2, 6)) - new Vector3(0f, 0.5f, 0f);
+			var model = new GameObject("Model");
+			model.transform.parent = playerObject.transform;
+			model.AddComponent<MeshFilter>();
+			model.AddComponent<MeshRenderer>();
+			model.AddComponent<PlayerModel>();
+			var head = new GameObject("Head");
+			head.tag = "MainCamera";
+			head.transform.parent = playerObject.transform;
+			head.AddComponent<Camera>();
+			playerObject.AddComponent<Player>();
+			if (build != null)
+			{
+				build();
+			}
+		});
+		Application.LoadLevel("PlayWorld");
+		var map = Map.Instance;
+		map.Init(new Bounds2i(new Vector2i(-1, -1), new Vector2i(1, 1)), new Bounds2i(new Vector2i(-1, -1), new Vector2i(1, 1)), 1);
+		for (var x = -1; x <= 1; x++)
+		{
+			for (var z = -1; z <= 1; z++)
+			{
+				map.SetChunk(new Chunk(new Vector2i(x, z), new Assets.Scripts.Map.Map.ChunkContent()));	// as the generator hands them over
+			}
+		}
+		var stone = new BlockData(BlockSet.Instance[1], 0, 15, 0);
+		for (var x = -8; x <= 8; x++)
+		{
+			for (var z = -8; z <= 8; z++)
+			{
+				map.SetBlockLite(stone, new Vector3i(x, 1, z));
+			}
+		}
+		return map;
+	}
+
+	/// <summary>
+	/// A tap straight down on the map cell's top from above.
+	/// </summary>
+	private static Ray RayDownOnto(Vector3i block)
+	{
+		return new Ray(Vector3i.Map2UnityPosition(block) + new Vector3(0f, 3f, 0f), Vector3.down);
+	}
+
 	private static InventorySurvival NewInventory()
 	{
 		// what PlayerEntity.InitInventory makes in survival, before a player exists
@@ -138,35 +204,14 @@ public class PlayTests
 	{
 		Zombie zombie = null;
 		var start = Vector3i.Map2UnityPosition(new Vector3i(3, 2, 0)) - new Vector3(0f, 0.5f, 0f);	// feet on the ground
-		Host.Reset();
-		Host.RegisterScene("PlayPath", () =>
+		var map = LoadWorldScene(() =>
 		{
-			new GameObject("TimeController").AddComponent<TimeController>();
-			var mapObject = new GameObject("Map");
-			var itemSet = mapObject.AddComponent<ItemSet>();
-			itemSet.AtlasOpaque = NewAtlas();
-			itemSet.AtlasTransparent = NewAtlas();
-			itemSet.AtlasTranslucent = NewAtlas();
-			itemSet.AtlasItem = NewAtlas();
-			mapObject.AddComponent<Map>();
-			new GameObject("ScriptHost").AddComponent<ScriptHost>();
 			var zombieObject = new GameObject("Zombie");
 			zombieObject.transform.position = start;
 			zombie = zombieObject.AddComponent<Zombie>();
 			AddImportedModel(zombieObject);
 		});
-		Application.LoadLevel("PlayPath");
-		var map = Map.Instance;
-		map.Init(new Bounds2i(new Vector2i(-1, -1), new Vector2i(1, 1)), new Bounds2i(new Vector2i(-1, -1), new Vector2i(1, 1)), 1);
 		var stone = new BlockData(BlockSet.Instance[1], 0, 15, 0);
-		for (var x = -8; x <= 8; x++)
-		{
-			for (var z = -8; z <= 8; z++)
-			{
-				map.GetChunkInstance(Chunk.ToChunkPosition(x, z));
-				map.SetBlockLite(stone, new Vector3i(x, 1, z));
-			}
-		}
 		for (var z = -3; z <= 3; z++)	// a wall at map x 0, two high, across the straight way
 		{
 			map.SetBlockLite(stone, new Vector3i(0, 2, z));
@@ -189,6 +234,105 @@ public class PlayTests
 		Assert.True(aroundTheEnd, string.Join(" ", points));
 		Assert.Equal("3,2,0", points[points.Count - 1]);
 
+		Host.Reset();
+	}
+
+	[Fact]
+	public void TapPlacesTheSelectedBlockOnTopOfTheGroundAndUsesOneOfTheStack()
+	{
+		var map = LoadWorldScene();
+		Globals.GameType = GameType.Survival;
+		Player.Instance.InitInventory();
+		var cobblestone = new ItemStack(4, 2);
+
+		map.UseItem(RayDownOnto(new Vector3i(2, 1, 2)), cobblestone);
+
+		Assert.Equal(4, map.GetBlockData(new Vector3i(2, 2, 2)).Id);
+		Assert.Equal(1, cobblestone.StackSize);
+		Host.Reset();
+	}
+
+	[Fact]
+	public void TapOnADoorOpensItAndTheNextTapClosesIt()
+	{
+		var map = LoadWorldScene();
+		map.SetBlockLite(new BlockData(BlockSet.Instance[62], 0, 15, 0), new Vector3i(2, 2, 2));
+		map.SetBlockLite(new BlockData(BlockSet.Instance[62], 8, 15, 0), new Vector3i(2, 3, 2));
+		var door = (DoorBlock)BlockSet.Instance[62];
+		var doorCentre = Vector3i.Map2UnityPosition(new Vector3i(2, 2, 2));
+		var tap = new Ray(doorCentre + new Vector3(3f, 0f, 3f), new Vector3(-1f, 0f, -1f));	// across the cell, through the panel
+
+		Assert.True(map.PerformActionOnBlock(tap));
+		Assert.True(door.IsDoorOpen(map, 2, 2, 2));
+		Assert.True(door.IsDoorOpen(map, 2, 3, 2));
+		map.PerformActionOnBlock(tap);
+		Assert.False(door.IsDoorOpen(map, 2, 2, 2));
+		Host.Reset();
+	}
+
+	[Fact]
+	public void DiggingStoneNeedsAPickaxeToDropItsItemAndRemovesTheBlock()
+	{
+		var map = LoadWorldScene();
+		Globals.GameType = GameType.Survival;
+		Hotkeys.Count = 8;	// as HUD.InitCoroutine sets it from the screen width
+		Player.Instance.InitInventory();
+		var inventory = Player.Instance.Inventory;
+		var harvested = new System.Collections.Generic.List<ItemStack>();
+		map.BlockHarvested += (position, stacks, id) => harvested.AddRange(stacks);	// as SurvivalController drops them
+		var stone = BlockSet.Instance[1];
+		Assert.False(inventory.CanHarvestBlock(stone));
+
+		inventory.CurrentItem = new ItemStack(ItemSet.Instance[28]);	// wooden pickaxe
+		var position = new Vector3i(2, 1, 2);
+		Assert.True(inventory.CanHarvestBlock(stone));
+		// Game.DigBlock
+		stone.HarvestBlock(map, position);
+		stone.BreakBlock(map, position, null);
+
+		Assert.Equal(0, map.GetBlockData(position).Id);
+		Assert.Single(harvested);
+		Assert.Equal(4, harvested[0].ItemId);	// stone drops cobblestone
+		Assert.True(inventory.AddItemStackToInventory(harvested[0]));	// picked up
+		Assert.Equal(1, inventory.GetItemCount(4, 0));
+		Host.Reset();
+	}
+
+	[Fact]
+	public void ChestKeepsItsItemsThroughASaveAndReloadOfItsChunk()
+	{
+		ChunkProcessor chunkProcessor = null;
+		var map = LoadWorldScene(() => chunkProcessor = new GameObject("ChunkProcessor").AddComponent<ChunkProcessor>());
+		Globals.GameType = GameType.Survival;
+		Player.Instance.InitInventory();
+		var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "play-chest-" + System.Guid.NewGuid().ToString("N"));
+		FileBase.Init(new Assets.Scripts.Tools.FileProcessing.SavedGame(folder, "Chest"));
+		chunkProcessor.Init(new VersionPlatform("1.0", "u"));
+		var position = new Vector3i(2, 2, 2);
+		map.SetBlockLite(new BlockData(BlockSet.Instance[54], 0, 15, 0), position);
+		var chunk = map.GetChunk(Chunk.ToChunkPosition(position));
+		var chest = (ChestTileEntity)BlockSet.Instance[54].CreateTileEntity(map);
+		chunk.AddTileEntity(chest, position);	// as SurvivalController.AddTileEntity
+		var cobblestone = new ItemStack(4, 10);
+		Assert.True(chest.AddItemStack(cobblestone, 10));	// ChestWnd.MoveItem
+
+		chunkProcessor.SaveChunks(new System.Collections.Generic.List<Chunk> { chunk });
+		var loaded = new System.Collections.Generic.List<TileEntity>();
+		System.Action<TileEntity, Chunk, Vector3i> onAdd = (tileEntity, c, p) => loaded.Add(tileEntity);
+		Chunk.NotifyAddTileEntity += onAdd;
+		try
+		{
+			chunkProcessor.LoadChunks(new[] { chunk.Position });
+		}
+		finally
+		{
+			Chunk.NotifyAddTileEntity -= onAdd;
+			System.IO.Directory.Delete(folder, true);
+		}
+
+		var reloaded = Assert.IsType<ChestTileEntity>(Assert.Single(loaded));
+		Assert.Equal(4, reloaded[0].ItemId);
+		Assert.Equal(10, reloaded[0].StackSize);
 		Host.Reset();
 	}
 }

@@ -335,4 +335,31 @@ public class PlayTests
 		Assert.Equal(10, reloaded[0].StackSize);
 		Host.Reset();
 	}
+
+	[Fact]
+	public void PoisonHurtsThePlayerOnTheTicksUntilItRunsOutAndMilkCuresIt()
+	{
+		LoadWorldScene();
+		Globals.GameType = GameType.Survival;
+		var player = Player.Instance;
+		player.InitInventory();
+		TimeController.Instance.Init(6000);	// the saved clock, long past the immortal start
+		player.Enabled = true;
+		var health = player.Health;
+		var poisoned = new System.Collections.Generic.List<bool>();
+		player.NotifyPoisonStateChanged += (state, entity) => poisoned.Add(state);
+
+		player.AddPotionEffect(new PotionEffect(Potion.Poison.Id, 60, 0));	// as ItemFood.OnEaten, 3 s
+		player.AddPotionEffect(new PotionEffect(Potion.Poison.Id, 30, 0));	// a shorter one does not shorten it
+		Host.Frames(120);
+
+		Assert.True(player.Health < health);
+		Assert.Equal(new[] { true, true, false }, poisoned);
+		Assert.False(player.HasPotionEffects);
+
+		player.AddPotionEffect(new PotionEffect(Potion.Hunger.Id, 600, 0));
+		player.CurePotionEffects(new ItemStack(158, 1));	// milk
+		Assert.False(player.HasPotionEffects);
+		Host.Reset();
+	}
 }

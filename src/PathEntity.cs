@@ -50,11 +50,11 @@ public class PathEntity
 
     public Vector3 GetVectorFromIndex(Entity entity, int index)
     {
-        // Each horizontal coordinate is offset by half of width plus one. For width 0.6, point X 5
-        // gives 5.8; Y is used unchanged.
-        var x = _points[index].X + (entity.Width + 1.0f) * 0.5f;
+        // Blocks are centred on whole numbers: the centre of the floor(width + 1) cells from the
+        // point. For width 0.6, point X 5 gives 5; for width 1.4, 5.5. Y is used unchanged.
+        var x = _points[index].X + ((int)(entity.Width + 1.0f) - 1) * 0.5f;
         var y = _points[index].Y;
-        var z = _points[index].Z + (entity.Width + 1.0f) * 0.5f;
+        var z = _points[index].Z + ((int)(entity.Width + 1.0f) - 1) * 0.5f;
         return new Vector3(x, y, z);
     }
 

@@ -37,7 +37,7 @@ internal partial class PathFinder  {
     }
 
     public PathEntity CreateEntityPathTo(Entity fromEntity, Entity toEntity, float minDistance) {
-        return this.CreateEntityPathTo(fromEntity, toEntity.Position.x, toEntity.BoundingBox.MinY, toEntity.Position.z, minDistance);
+        return this.CreateEntityPathTo(fromEntity, toEntity.Position.x + 0.5f, toEntity.BoundingBox.MinY + 0.5f, toEntity.Position.z + 0.5f, minDistance);
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ internal partial class PathFinder  {
             pathingInWater = this._isPathingInWater;
             this._isPathingInWater = false;
         }
-        PathPoint start = this.OpenPoint(Mathf.FloorToInt(entity.BoundingBox.MinX), num, Mathf.FloorToInt(entity.BoundingBox.MinZ));
+        PathPoint start = this.OpenPoint(Mathf.FloorToInt(entity.BoundingBox.MinX + 0.5f), num, Mathf.FloorToInt(entity.BoundingBox.MinZ + 0.5f));
         // Subtracting half the width aligns the target with the entity's minimum corner, the
         // reference the start uses: x 10.5 with width 0.6 gives floor(10.2) = 10.
         PathPoint end = this.OpenPoint(Mathf.FloorToInt(x - entity.Width * 0.5f), Mathf.FloorToInt(y), Mathf.FloorToInt(z - entity.Width * 0.5f));

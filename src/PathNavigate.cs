@@ -122,17 +122,14 @@ public class PathNavigate
 	}
 
 	/// <summary>
-	/// Passes the points the mob has reached, and drops the path when the mob has not moved for
-	/// 100 ticks.
+	/// Passes the points the mob has reached (within one block, as MoveEntityHelper counts them),
+	/// and drops the path when the mob has not moved for 100 ticks.
 	/// </summary>
 	private void PathFollow()
 	{
 		var position = _entity.Position;
-		var reach = _entity.Width * _entity.Width;
-		if (reach < 0.25f)
-		{
-			reach = 0.25f;
-		}
+		// the move helper counts a point within one block as reached and then drops the path
+		const float reach = 1f;
 		for (var i = CurrentPath.CurrentPathIndex; i < CurrentPath.PathLength; i++)
 		{
 			var point = CurrentPath.GetVectorFromIndex(_entity, i);

@@ -38,7 +38,11 @@ public class PlayTests
 	{
 		var model = new GameObject("Model");
 		model.transform.parent = mob.transform;
-		model.AddComponent<Animation>();
+		var animation = model.AddComponent<Animation>();
+		foreach (var clip in new[] { "Walk", "Idle" })
+		{
+			animation.AddClip(new AnimationClip(), clip);
+		}
 		var renderers = new GameObject("Renderers");
 		renderers.transform.parent = model.transform;
 		renderers.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Custom/Vertex color unlit"));
@@ -148,7 +152,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void FurnaceSmeltsOreWithCoalOnTheGameTicksAndGoesOutWhenDone()
+	public void FurnaceSmeltsOreWithCoalOnTheGameTicks()
 	{
 		LoadItemSetScene();
 		NewInventory();	// the survival inventory lets stacks change
@@ -196,44 +200,6 @@ public class PlayTests
 		Host.Frames(30);
 		Assert.True(TimeController.IsNight());
 		Assert.True(TimeController.CanSleep());
-		Host.Reset();
-	}
-
-	[Fact]
-	public void ZombiePathGoesAroundAWall()
-	{
-		Zombie zombie = null;
-		var start = Vector3i.Map2UnityPosition(new Vector3i(3, 2, 0)) - new Vector3(0f, 0.5f, 0f);	// feet on the ground
-		var map = LoadWorldScene(() =>
-		{
-			var zombieObject = new GameObject("Zombie");
-			zombieObject.transform.position = start;
-			zombie = zombieObject.AddComponent<Zombie>();
-			AddImportedModel(zombieObject);
-		});
-		var stone = new BlockData(BlockSet.Instance[1], 0, 15, 0);
-		for (var z = -3; z <= 3; z++)	// a wall at map x 0, two high, across the straight way
-		{
-			map.SetBlockLite(stone, new Vector3i(0, 2, z));
-			map.SetBlockLite(stone, new Vector3i(0, 3, z));
-		}
-		zombie.SetPosition(map.GetChunk(new Vector2i(0, 0)), start);
-
-		// to map (-3, 2, 0) behind the wall; path points are in the engine's x
-		var path = zombie.PathNavigate.GetPathToXYZ(3f, 2f, 0f);
-		Assert.NotNull(path);
-		var points = new System.Collections.Generic.List<string>();
-		var aroundTheEnd = false;
-		for (var i = 0; i < path.PathLength; i++)
-		{
-			var point = path.GetPathPointFromIndex(i);
-			points.Add(point.X + "," + point.Y + "," + point.Z);
-			Assert.False(point.X == 0 && point.Z >= -3 && point.Z <= 3, string.Join(" ", points));
-			aroundTheEnd |= point.Z > 3 || point.Z < -3;
-		}
-		Assert.True(aroundTheEnd, string.Join(" ", points));
-		Assert.Equal("3,2,0", points[points.Count - 1]);
-
 		Host.Reset();
 	}
 
@@ -360,6 +326,46 @@ public class PlayTests
 		player.AddPotionEffect(new PotionEffect(Potion.Hunger.Id, 600, 0));
 		player.CurePotionEffects(new ItemStack(158, 1));	// milk
 		Assert.False(player.HasPotionEffects);
+		Host.Reset();
+	}
+
+	[Fact]
+	public void ZombieFindsAndWalksAPathAroundAWall()
+	{
+		Zombie zombie = null;
+		var start = Vector3i.Map2UnityPosition(new Vector3i(3, 2, 0)) - new Vector3(0f, 0.5f, 0f);
+		var map = LoadWorldScene(() =>
+		{
+			var zombieObject = new GameObject("Zombie");
+			zombieObject.transform.position = start;
+			zombie = zombieObject.AddComponent<Zombie>();
+			AddImportedModel(zombieObject);
+		});
+		Globals.GameType = GameType.Creative;	// no sun burn without the sky's light
+		var stone = new BlockData(BlockSet.Instance[1], 0, 15, 0);
+		for (var z = -3; z <= 3; z++)
+		{
+			map.SetBlockLite(stone, new Vector3i(0, 2, z));
+			map.SetBlockLite(stone, new Vector3i(0, 3, z));
+		}
+		zombie.SetPosition(map.GetChunk(new Vector2i(0, 0)), start);
+		zombie.Tasks = new EntityAITasks();	// only the navigation, no task choosing other targets
+		zombie.TargetTasks = new EntityAITasks();
+		zombie.Enabled = true;
+
+		Assert.True(zombie.PathNavigate.TryMoveToXYZ(3f, 2f, 0f, 0.23f));
+		var furthestAside = 0f;
+		for (var i = 0; i < 20; i++)
+		{
+			Host.Frames(30);
+			furthestAside = Mathf.Max(furthestAside, Mathf.Abs(zombie.Position.z));
+		}
+
+		Assert.True(furthestAside > 3.5f);	// round the wall's end, not through it
+		// arrived (within the block the move helper counts as reached) on the other side
+		var target = new Vector3(3f, zombie.Position.y, 0f);
+		Assert.True((zombie.Position - target).sqrMagnitude < 1f, zombie.Position.ToString());
+		Assert.True(zombie.PathNavigate.NoPath());
 		Host.Reset();
 	}
 }

@@ -592,7 +592,8 @@ public class MainMenu : MonoBehaviour
 			AdsManager.ShowBannerAd(LocationType.MainMenu);
 		}, 0.5f);
 		
-		SetMainButtonsState(true);
+		SetMainButtonsState(OptionsStorage.EulaAccepted);
+		if (!OptionsStorage.EulaAccepted) EulaWnd.Enabled = true;
 		
 		transform.ChangeLabelFont();
 

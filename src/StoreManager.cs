@@ -96,9 +96,9 @@ public class StoreManager
         return _itemSet.GetItem(id);
     }
 
-    public IEnumerable<StoreItem> AllItems()
+    public Dictionary<string, StoreItem> AllItems()
     {
-        return _itemSet.AllItems().Values;
+        return _itemSet.AllItems();
     }
 
     public void Purchase(string id)

@@ -127,7 +127,7 @@ public class StoreWnd : MonoBehaviour
         }
         _views.Clear();
 
-        foreach (var item in StoreManager.Instance.AllItems())
+        foreach (var item in StoreManager.Instance.AllItems().Values)
         {
             if (!IsShown(item))
                 continue;

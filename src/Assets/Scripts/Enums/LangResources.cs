@@ -8,6 +8,14 @@ namespace Assets.Scripts.Enums
 {
     public static class LangResources
     {
+        public static class BanMessages
+        {
+            public const string AbuseReported = "AbuseReported";
+            public const string BadWords = "BadWords";
+            public const string BadWordsInName = "BadWordsInName";
+            public const string InappropriateBehavior = "InappropriateBehavior";
+        }
+
         public static class Blocks
         {
             public const string Asphalt = "Asphalt";

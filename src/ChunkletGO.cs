@@ -17,6 +17,12 @@ public class ChunkletGO : MonoBehaviour, IPoolable
     public static GameObjectPool<ChunkletGO> Cache { get; private set; }
 
     /// <summary>
+    /// The map whose object holds the pooled objects; a new map (the Game scene loaded again)
+    /// gets a new pool.
+    /// </summary>
+    private static Map _cacheMap;
+
+    /// <summary>
     /// Active while it shows a mesh near the player.
     /// </summary>
     public bool IsActive
@@ -60,8 +66,9 @@ public class ChunkletGO : MonoBehaviour, IPoolable
     /// </summary>
     public static ChunkletGO Create(Vector3i position, Map map, Chunklet chunklet)
     {
-        if (Cache == null)
+        if (Cache == null || _cacheMap != map)
         {
+            _cacheMap = map;
             var lookDiameter = (uint)(OptionsStorage.ChunkletLookRadius * 2 + 1);
             Cache = new GameObjectPool<ChunkletGO>(MapResources.Instance.ChunkletGoPrefab.gameObject, map.gameObject, 0, lookDiameter * lookDiameter * 8);
         }

@@ -150,6 +150,8 @@ public class WorldTests
 		for (var i = 0; i < 600 && !completed; i++)
 			Host.Frame();
 		Assert.True(completed);
+		// Game lets the player move once the HUD is up after the initial build.
+		Player.Instance.Enabled = true;
 		return mapOptimizer;
 	}
 

@@ -68,7 +68,7 @@ public class PlayTests
 			itemSet.AtlasTransparent = NewAtlas();
 			itemSet.AtlasTranslucent = NewAtlas();
 			itemSet.AtlasItem = NewAtlas();
-			mapObject.AddComponent<Map>();
+			mapObject.AddComponent<Map>().ItemSet = itemSet;
 			var playerObject = new GameObject("Player");
 			playerObject.transform.position = Vector3i.Map2UnityPosition(new Vector3i(6, 2, 6)) - new Vector3(0f, 0.5f, 0f);
 			var model = new GameObject("Model");
@@ -113,6 +113,22 @@ public class PlayTests
 	private static Ray RayDownOnto(Vector3i block)
 	{
 		return new Ray(Vector3i.Map2UnityPosition(block) + new Vector3(0f, 3f, 0f), Vector3.down);
+	}
+
+	/// <summary>
+	/// A stats bar of the HUD prefab: the ten sprites named "0".."9" it fills.
+	/// </summary>
+	private static T AddStatsBar<T>(HUD hud, string name) where T : StatsUIBase
+	{
+		var bar = new GameObject(name);
+		bar.transform.parent = hud.transform;
+		for (var i = 0; i < 10; i++)
+		{
+			var sprite = new GameObject(i.ToString());
+			sprite.transform.parent = bar.transform;
+			sprite.AddComponent<UISprite>();
+		}
+		return bar.AddComponent<T>();
 	}
 
 	private static InventorySurvival NewInventory()
@@ -366,6 +382,79 @@ public class PlayTests
 		var target = new Vector3(3f, zombie.Position.y, 0f);
 		Assert.True((zombie.Position - target).sqrMagnitude < 1f, zombie.Position.ToString());
 		Assert.True(zombie.PathNavigate.NoPath());
+		Host.Reset();
+	}
+
+	[Fact]
+	public void EatingFoodRestoresHunger()
+	{
+		LoadWorldScene(() =>
+		{
+			new GameObject("PlayerInput").AddComponent<PlayerInput>();
+			var hud = new GameObject("HUD").AddComponent<HUD>();
+			hud.HungerUI = AddStatsBar<HungerUI>(hud, "HungerUI");
+		});
+		Globals.GameType = GameType.Survival;
+		Hotkeys.Count = 8;
+		var player = Player.Instance;
+		player.InitInventory();
+		player.FoodLevel = 10;
+		player.Inventory.CurrentItem = new ItemStack(ItemSet.Instance[156], 2);	// bread
+		Assert.True(player.ReadyToEat);
+
+		player.Eat();
+
+		Assert.Equal(15, player.FoodLevel);
+		Assert.Equal(1, player.Inventory.CurrentItem.StackSize);
+		Assert.Equal("eat-half", HUD.Instance.HungerUI.FirstSprite.transform.parent.Find("7").GetComponent<UISprite>().spriteName);
+		Host.Reset();
+	}
+
+	[Fact]
+	public void ArmorSoftensTheBlowsAndThePlayerDiesAtNoHealth()
+	{
+		LoadWorldScene(() =>
+		{
+			new GameObject("PlayerInput").AddComponent<PlayerInput>();
+			new GameObject("AtlasResources").AddComponent<AtlasResources>();
+			var hud = new GameObject("HUD").AddComponent<HUD>();
+			hud.LivesUI = AddStatsBar<LivesUI>(hud, "LivesUI");
+			var hand = new GameObject("ItemGO");	// the first-person hand inside the HUD prefab
+			hand.transform.parent = hud.transform;
+			var handModel = new GameObject("Model");
+			handModel.transform.parent = hand.transform;
+			handModel.AddComponent<MeshFilter>();
+			handModel.AddComponent<MeshRenderer>();
+			var animation = hand.AddComponent<Animation>();
+			foreach (var clip in new[] { "BuildTool", "DigTool", "EatAnimation", "WalkTool" })
+			{
+				animation.AddClip(new AnimationClip(), clip);
+			}
+			hand.AddComponent<ItemGO>().Model = handModel.transform;
+		});
+		Globals.GameType = GameType.Survival;
+		TimeController.Instance.Init(6000);	// past the immortal start
+		var player = Player.Instance;
+		player.InitInventory();
+		player.Enabled = true;
+		player.Model.ItemGo = HUD.Instance.GetComponentInChildren<ItemGO>();	// as Game.Awake
+		player.HealthsChanged += HUD.Instance.PlayerEntityHealthsChanged;	// as Game.Start
+		player.Inventory.WearArmor(new ItemStack(ItemSet.Instance[149]));	// diamond chest plate: 8
+		var died = 0;
+		Map.Instance.SurvivalController.PlayerDie += () => died++;
+		Host.Frame();	// SurvivalController starts
+
+		player.DamageEntity(10);
+		var armored = 20 - player.Health;
+		Assert.True(armored > 0 && armored < 10);
+		player.Inventory.ArmorInventory[1] = null;
+		player.DamageEntity(25);
+		Assert.True(player.Health <= 0);
+		Host.Frames(3);
+
+		Assert.Equal(1, died);
+		Assert.False(player.Enabled);
+		Assert.Equal("life-empty", HUD.Instance.LivesUI.FirstSprite.spriteName);
 		Host.Reset();
 	}
 }

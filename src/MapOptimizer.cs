@@ -368,10 +368,12 @@ public class MapOptimizer : MonoBehaviour
         Vector3i centerPos = Chunklet.ToChunkletPosition(transform.Position);
         var lookBounds = new ChunkletsBounds3i(centerPos, _lookDistance);
         var loadBounds = new ChunkletsBounds3i(centerPos, _loadDistance);
-        loadBounds.Substract(lookBounds, ref _chunkletBoundsList);
-        for (int i = 0; i < _chunkletBoundsList.Count; i++)
+        // Runs on the worker while InitialBuild may still walk _chunkletBoundsList on the main thread.
+        var hiddenChunklets = new List<Vector3i>();
+        loadBounds.Substract(lookBounds, ref hiddenChunklets);
+        for (int i = 0; i < hiddenChunklets.Count; i++)
         {
-            var chunklet = _map.GetChunkletData(_chunkletBoundsList[i]);
+            var chunklet = _map.GetChunkletData(hiddenChunklets[i]);
             chunklet.NearPlayer = false;
             chunklet.Disable();
         }

@@ -226,15 +226,23 @@ public class WorldTests
 	{
 		Host.Reset();
 		UseDataDir();
-		StartWorld("light", MapType.Flat, GameType.Creative);
+		StartWorld("light", MapType.Flat, GameType.Survival);
 		var feet = Player.Instance.Position3i;
 		var roofed = feet + new Vector3i(3, 0, 3);
 		Map.Instance.SetBlockAndRecompute(new BlockData(BlockSet.Instance[BlockSet.STONE_ID], 0, 1, 1), roofed + new Vector3i(0, 2, 0));
 		WaitForWorker();
 
-		var ground = Chunklet.ToChunkletPosition(feet + Vector3i.Down);
-		var chunkletGo = Object.FindObjectsOfType<ChunkletGO>().Single(c => c.name == "Chunklet " + ground);
-		Assert.True(chunkletGo.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
+		// Every section with visible blocks within two sections of the player has a mesh.
+		var meshed = Object.FindObjectsOfType<ChunkletGO>()
+			.Where(c => c.GetComponent<MeshFilter>().sharedMesh != null && c.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0)
+			.Select(c => c.name).ToList();
+		var center = Chunklet.ToChunkletPosition(feet);
+		var near = new ChunkletsBounds3i(center, 2);
+		var sections = new System.Collections.Generic.List<Vector3i>();
+		near.GetVectorsIntoList(ref sections);
+		var visible = sections.Where(p => Map.Instance.GetChunkletData(p).IsVisible).ToList();
+		Assert.Contains(Chunklet.ToChunkletPosition(feet + Vector3i.Down), visible);
+		Assert.All(visible, p => Assert.Contains("Chunklet " + p, meshed));
 		Assert.Equal(15, Map.Instance.GetBlockData(feet).SkyLight);
 		Assert.InRange(Map.Instance.GetBlockData(roofed).SkyLight, 1, 14);
 		EndWorld();

@@ -14,6 +14,7 @@ namespace UnityEngine
         public bool legacy { get; set; } = true;
     }
 
+    [System.Serializable]
     public class AnimationState
     {
         internal float _startTime;
@@ -41,7 +42,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> _states = new List<AnimationState>();
+        List<AnimationState> _states = new List<AnimationState>(); // copied with the object, each state its own
 
         public AnimationClip clip { get; set; }
 

@@ -34,6 +34,10 @@ namespace UnityEngine
         /// <summary>What typing text into an object does (set by the UI toolkit).</summary>
         public static Action<GameObject, string> TypeHandler;
 
+        /// <summary>What a scene file gives a script's object beyond its fields (children found by name, arrays):
+        /// set by the start, called for each component of a loading scene before its null fields are filled.</summary>
+        public static Action<Component> Shaping;
+
         /// <summary>Raised by the `screen` command after its header: each part of the UI adds what it shows.</summary>
         public static event Action<TextWriter> ScreenPrinting;
 
@@ -442,14 +446,22 @@ namespace UnityEngine
             try
             {
                 _scenes[name]();
-                var depth = new Dictionary<Component, int>();
+                // A field's object is filled in turn, unless its type is already on the way to it (a loop) or it
+                // lies behind more than two prefab fields.
+                var way = new Dictionary<Component, (int prefabs, Type[] types)>();
                 for (int i = 0; i < _held.Count; i++)
                 {
                     Component c = _held[i];
-                    depth.TryGetValue(c, out int d);
+                    way.TryGetValue(c, out var w);
+                    Type[] types = w.types ?? Type.EmptyTypes;
                     int before = _held.Count;
-                    if (d < 3 && !c._destroyed) FillSerializedFields(c);
-                    for (int j = before; j < _held.Count; j++) depth[_held[j]] = d + 1;
+                    if (w.prefabs <= 2 && Array.IndexOf(types, c.GetType()) < 0 && !c._destroyed) { Shaping?.Invoke(c); FillSerializedFields(c); }
+                    var next = new Type[types.Length + 1];
+                    types.CopyTo(next, 0);
+                    next[types.Length] = c.GetType();
+                    for (int j = before; j < _held.Count; j++)
+                        if (!way.ContainsKey(_held[j]))
+                            way[_held[j]] = (w.prefabs + (_held[j]._gameObject._isAsset && _held[j].transform._parent == null ? 1 : 0), next);
                 }
             }
             finally
@@ -476,17 +488,22 @@ namespace UnityEngine
                 if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
                 if (ft.IsAbstract || f.GetValue(c) != null) continue;
                 bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                GameObject go;
-                if (prefab) go = GameObject.CreateAsset(f.Name);
-                else
-                {
-                    go = c._gameObject._isAsset ? GameObject.CreateAsset(f.Name) : new GameObject(f.Name);
-                    go.transform.SetParentRaw(c.transform);
-                    go.transform._activeInHierarchy = c.transform._activeInHierarchy;
-                }
+                GameObject go = prefab ? GameObject.CreateAsset(f.Name) : AddChild(c._gameObject, f.Name);
                 object value = ft == typeof(GameObject) ? go : ft == typeof(Transform) ? go.transform : (object)go.AddComponent(ft);
                 f.SetValue(c, value);
             }
+        }
+
+        /// <summary>A prefab as a scene refers to it: outside the scene, never awake, the source of clones.</summary>
+        public static GameObject NewPrefab(string name) => GameObject.CreateAsset(name);
+
+        /// <summary>A new child object of a scene object or of a prefab (then part of the prefab).</summary>
+        public static GameObject AddChild(GameObject parent, string name)
+        {
+            GameObject go = parent._isAsset ? GameObject.CreateAsset(name) : new GameObject(name);
+            go.transform.SetParentRaw(parent.transform);
+            go.transform._activeInHierarchy = parent.transform._activeInHierarchy;
+            return go;
         }
 
         #endregion

@@ -214,7 +214,10 @@ namespace UnityEngine
                 foreach (Component c in go._components)
                     if (type.IsInstanceOfType(c)) result.Add(c);
             }
-            return result.ToArray();
+            // An array of the type asked for, as the engine gives it (callers cast it to T[]).
+            var array = (Object[])Array.CreateInstance(type, result.Count);
+            result.CopyTo(array);
+            return array;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

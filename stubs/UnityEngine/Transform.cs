@@ -115,20 +115,27 @@ namespace UnityEngine
         public Transform FindChild(string name) => Find(name);
 
         // Recomputes activeInHierarchy below here; objects that become active wake and enable, the others disable.
+        // The whole hierarchy takes its new activity first, then its objects hear of it, parents first: an Awake
+        // or OnEnable finds the object's active children, as in the engine.
         internal void ApplyActivity()
         {
-            Propagate(_parent == null || _parent._activeInHierarchy);
+            var changed = new List<(Transform t, bool now)>();
+            Propagate(_parent == null || _parent._activeInHierarchy, changed);
+            foreach (var (t, now) in changed)
+            {
+                if (t._activeInHierarchy != now) continue;
+                if (now) Host.Activated(t._gameObject);
+                else Host.Deactivated(t._gameObject);
+            }
         }
 
-        void Propagate(bool parentActive)
+        void Propagate(bool parentActive, List<(Transform, bool)> changed)
         {
             bool now = parentActive && _gameObject._activeSelf;
-            bool was = _activeInHierarchy;
+            if (now != _activeInHierarchy) changed.Add((this, now));
             _activeInHierarchy = now;
-            if (now && !was) Host.Activated(_gameObject);
-            if (!now && was) Host.Deactivated(_gameObject);
             foreach (Transform child in _children.ToArray())
-                if (child._parent == this) child.Propagate(_activeInHierarchy);
+                if (child._parent == this) child.Propagate(_activeInHierarchy, changed);
         }
 
         #endregion

@@ -214,10 +214,10 @@ namespace UnityEngine
                 foreach (Component c in go._components)
                     if (type.IsInstanceOfType(c)) result.Add(c);
             }
-            // An array of the type asked for, as the engine gives it (callers cast it to T[]).
-            var array = (Object[])Array.CreateInstance(type, result.Count);
-            result.CopyTo(array);
-            return array;
+            // An array of the type asked for, as the engine gives, so callers may cast it to T[].
+            var typed = (Object[])Array.CreateInstance(type, result.Count);
+            result.CopyTo(typed);
+            return typed;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

@@ -35,7 +35,23 @@ public abstract class UIRect : MonoBehaviour
 	public AnchorPoint bottomAnchor = new AnchorPoint(0f);
 	public AnchorPoint topAnchor = new AnchorPoint(1f);
 
-	public Camera anchorCamera;
+	Camera mCam;
+
+	/// <summary>The camera that draws this rect: the UI camera of its root (else the scene's UI camera).</summary>
+	public Camera anchorCamera
+	{
+		get
+		{
+			if (mCam == null)
+			{
+				UIRoot root = NGUITools.FindInParents<UIRoot>(gameObject);
+				UICamera ui = root != null ? root.GetComponentInChildren<UICamera>() : null;
+				if (ui == null) ui = Object.FindObjectOfType<UICamera>();
+				mCam = ui != null ? ui.GetComponent<Camera>() : null;
+			}
+			return mCam;
+		}
+	}
 
 	public Transform cachedTransform { get { return transform; } }
 

@@ -265,18 +265,24 @@ namespace UnityEngine
                 CallAll("LateUpdate");
                 RunCoroutines(Coroutine.Wait.EndOfFrame);
 
-                foreach (var d in _destroys.ToArray())
-                {
-                    if (d.time > Time.time) continue;
-                    _destroys.Remove(d);
-                    if (Object.Alive(d.obj)) d.obj.DestroyNow();
-                }
+                RunDestroys();
                 RunLoads();
+                RunDestroys(); // what a loaded scene's Awake destroyed is gone before its first Start
                 Input.EndFrame();
             }
             finally
             {
                 _inFrame = false;
+            }
+        }
+
+        static void RunDestroys()
+        {
+            foreach (var d in _destroys.ToArray())
+            {
+                if (d.time > Time.time) continue;
+                _destroys.Remove(d);
+                if (Object.Alive(d.obj)) d.obj.DestroyNow();
             }
         }
 

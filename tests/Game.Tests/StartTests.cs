@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class StartTests
+{
+	// Job 1 through Program's own scenes: the menu, Single player, New game, a name, Create; "Empty" loads "Game",
+	// whose world is built and whose HUD replaces the progress bar.
+	[Fact]
+	public void NewWorldFromTheMenuOpensTheGameSceneWithABuiltWorld()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
+		Host.Reset();
+		try
+		{
+			Program.RegisterScenes();
+			Application.LoadLevel("Menu");
+			Host.Frames(5);
+			GameObject eula = Host.Find("UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
+			if (eula != null) Host.Execute("click UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
+			Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
+			Host.Frames(5);
+			Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
+			Host.Frames(5);
+			Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/Input TestWorld");
+			Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
+			for (int i = 0; i < 600 && (HUD.Instance == null || ProgressBar.Instance != null); i++)
+				Host.Frame();
+
+			Assert.Equal("Game", Application.loadedLevelName);
+			Assert.NotNull(HUD.Instance);
+			Assert.True(ProgressBar.Instance == null);
+			Assert.Contains(Object.FindObjectsOfType<ChunkletGO>(), c => !c.IsEmpty);
+			Assert.NotEmpty(Directory.GetDirectories(data, "TestWorld", SearchOption.AllDirectories));
+		}
+		finally
+		{
+			Host.Reset();
+			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+		}
+	}
+}

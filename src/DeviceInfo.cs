@@ -36,7 +36,7 @@ public static class DeviceInfo {
   public static bool IsTablet {
     get {
       if(_isTablet == null) {
-        _isTablet = Application.platform == RuntimePlatform.Android && IsAndroidTablet();
+        _isTablet = IsAndroidTablet();
       }
 
       return _isTablet.Value;

@@ -218,8 +218,9 @@ public static class Program
 				break;
 			case CrossAd ad:
 				ad.gameObject.AddComponent<UISprite>();
-				Child<TweenRotation>(ad.gameObject, "RightActor");
-				if (ad is PVPCrossAd) Child<TweenRotation>(ad.gameObject, "LeftActor");
+				// The actors swing between two angles (the ad plays its tween back and forth until they differ).
+				Child<TweenRotation>(ad.gameObject, "RightActor").to = new Vector3(0f, 0f, 30f);
+				if (ad is PVPCrossAd) Child<TweenRotation>(ad.gameObject, "LeftActor").to = new Vector3(0f, 0f, -30f);
 				Collider(ad.gameObject);
 				break;
 			case SkinPackItemView item:

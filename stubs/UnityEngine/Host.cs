@@ -1,7 +1,7 @@
 // The host loop of the engine stand-in (stands in for the engine's player loop, renderer and touch screen):
 // it keeps the scene's objects, ticks frames (a fixed 1/30 s each) calling the scripts' messages, coroutines,
 // invokes and destroys, loads the registered scenes, and reads the user's input as lines:
-// click PATH, type PATH TEXT, press X Y, move X Y, release, key NAME, wait N, screen, quit.
+// click PATH, type PATH TEXT, press X Y (or press PATH: hold a button), move X Y, release, key NAME, wait N, screen, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,6 +27,7 @@ namespace UnityEngine
         static bool _inFrame;
         static float _fixedAccumulator;
         static int _waitFrames;
+        static GameObject _pressedObject;
 
         /// <summary>What a click on an object does (set by the UI toolkit). Default: OnPress(true), OnPress(false), OnClick.</summary>
         public static Action<GameObject> ClickHandler;
@@ -374,7 +375,11 @@ namespace UnityEngine
                     if (xy.Length < 2 || !float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x)
                         || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
                     {
-                        Console.WriteLine(parts[0] + ": X Y expected");
+                        // press PATH: a finger held on that object (a button kept down) until `release`.
+                        GameObject held = parts[0] == "press" ? Find(arg) : null;
+                        if (held == null) { Console.WriteLine(parts[0] + ": X Y or an object's path expected"); return; }
+                        _pressedObject = held;
+                        held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                         return;
                     }
                     var pos = new Vector2(x, y);
@@ -383,6 +388,13 @@ namespace UnityEngine
                     return;
                 }
                 case "release":
+                    if (_pressedObject != null)
+                    {
+                        GameObject held = _pressedObject;
+                        _pressedObject = null;
+                        if (!held._destroyed) held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                        return;
+                    }
                     Input.Release();
                     FingerUp?.Invoke();
                     return;
@@ -521,6 +533,7 @@ namespace UnityEngine
             _inFrame = false;
             _fixedAccumulator = 0f;
             _waitFrames = 0;
+            _pressedObject = null;
             Application._quitRequested = false;
             Application._loadedLevelName = "";
             Time.Reset();

@@ -247,6 +247,10 @@ public static class Program
 			case ToolBtn toolBtn:
 				Collider(toolBtn.gameObject);
 				break;
+			case SearchWnd search:
+				// Its results come into the window itself: MainMenu hides it on every way out but a search.
+				search.HideOnClose = false;
+				break;
 			case CreateRoomWnd createRoom:
 				Child<UILabel>(Host.AddChild(createRoom.gameObject, "_WindowLabel"), "Label");
 				break;

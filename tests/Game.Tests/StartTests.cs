@@ -14,6 +14,7 @@ public class StartTests
 	{
 		string data = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
+		OptionsStorage._persistentDataPath = null;
 		Host.Reset();
 		try
 		{

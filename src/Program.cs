@@ -247,6 +247,9 @@ public static class Program
 			case ToolBtn toolBtn:
 				Collider(toolBtn.gameObject);
 				break;
+			case CubeCursor cursor:
+				Mesh(cursor.gameObject);
+				break;
 			case SearchWnd search:
 				// Its results come into the window itself: MainMenu hides it on every way out but a search.
 				search.HideOnClose = false;

@@ -492,6 +492,7 @@ namespace GameServer
 			int x = r.Int16(), y = r.Int16(), z = r.Int16(), chunkX = r.Int16(), chunkZ = r.Int16();
 			var block = data.Take(12).ToArray();
 			room.Blocks[((chunkX << 4) + x, y, (chunkZ << 4) + z)] = block;
+			Log("player " + player.Id + " set block (" + ((chunkX << 4) + x) + ", " + y + ", " + ((chunkZ << 4) + z) + ") to " + block[10]);
 			SendToOthers(player, 29, block);
 		}
 

@@ -179,19 +179,6 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void NewFlatWorldPutsThePlayerOnTheGrass()
-	{
-		Host.Reset();
-		UseDataDir();
-		StartWorld("flat", MapType.Flat, GameType.Creative);
-
-		var feet = Player.Instance.Position3i;
-		Assert.Equal(FlatTerrainGenerator.GroundHeight + 1, feet.y);
-		Assert.Equal(BlockSet.DIRT_WITH_GRASS_ID, Map.Instance.GetBlockData(feet + Vector3i.Down).Id);
-		EndWorld();
-	}
-
-	[Fact]
 	public void NewRandomWorldHasBiomesTreesAndOresAndThePlayerOnTheGround()
 	{
 		Host.Reset();
@@ -284,6 +271,8 @@ public class WorldTests
 		UseDataDir();
 		StartWorld("saved", MapType.Flat, GameType.Creative);
 		var feet = Player.Instance.Position3i;
+		Assert.Equal(FlatTerrainGenerator.GroundHeight + 1, feet.y);
+		Assert.Equal(BlockSet.DIRT_WITH_GRASS_ID, Map.Instance.GetBlockData(feet + Vector3i.Down).Id);
 		var placed = feet + new Vector3i(2, 0, 1);
 		Map.Instance.SetBlockAndRecompute(new BlockData(BlockSet.Instance[BlockSet.STONE_ID], 0, 1, 1), placed);
 		TimeController.Instance.Init(12345);

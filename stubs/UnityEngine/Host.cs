@@ -1,7 +1,7 @@
 // The host loop of the engine stand-in (stands in for the engine's player loop, renderer and touch screen):
 // it keeps the scene's objects, ticks frames (a fixed 1/30 s each) calling the scripts' messages, coroutines,
 // invokes and destroys, loads the registered scenes, and reads the user's input as lines:
-// click PATH, type PATH TEXT, press X Y, move X Y, release, key NAME, wait N, screen, quit.
+// click PATH, type PATH TEXT, press X Y (or press PATH: hold a button), move X Y, release, key NAME, wait N, screen, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,12 +27,17 @@ namespace UnityEngine
         static bool _inFrame;
         static float _fixedAccumulator;
         static int _waitFrames;
+        static GameObject _pressedObject;
 
         /// <summary>What a click on an object does (set by the UI toolkit). Default: OnPress(true), OnPress(false), OnClick.</summary>
         public static Action<GameObject> ClickHandler;
 
         /// <summary>What typing text into an object does (set by the UI toolkit).</summary>
         public static Action<GameObject, string> TypeHandler;
+
+        /// <summary>What a scene file gives a script's object beyond its fields (children found by name, arrays):
+        /// set by the start, called for each component of a loading scene before its null fields are filled.</summary>
+        public static Action<Component> Shaping;
 
         /// <summary>Raised by the `screen` command after its header: each part of the UI adds what it shows.</summary>
         public static event Action<TextWriter> ScreenPrinting;
@@ -261,18 +266,24 @@ namespace UnityEngine
                 CallAll("LateUpdate");
                 RunCoroutines(Coroutine.Wait.EndOfFrame);
 
-                foreach (var d in _destroys.ToArray())
-                {
-                    if (d.time > Time.time) continue;
-                    _destroys.Remove(d);
-                    if (Object.Alive(d.obj)) d.obj.DestroyNow();
-                }
+                RunDestroys();
                 RunLoads();
+                RunDestroys(); // what a loaded scene's Awake destroyed is gone before its first Start
                 Input.EndFrame();
             }
             finally
             {
                 _inFrame = false;
+            }
+        }
+
+        static void RunDestroys()
+        {
+            foreach (var d in _destroys.ToArray())
+            {
+                if (d.time > Time.time) continue;
+                _destroys.Remove(d);
+                if (Object.Alive(d.obj)) d.obj.DestroyNow();
             }
         }
 
@@ -364,7 +375,11 @@ namespace UnityEngine
                     if (xy.Length < 2 || !float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x)
                         || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
                     {
-                        Console.WriteLine(parts[0] + ": X Y expected");
+                        // press PATH: a finger held on that object (a button kept down) until `release`.
+                        GameObject held = parts[0] == "press" ? Find(arg) : null;
+                        if (held == null) { Console.WriteLine(parts[0] + ": X Y or an object's path expected"); return; }
+                        _pressedObject = held;
+                        held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                         return;
                     }
                     var pos = new Vector2(x, y);
@@ -373,6 +388,13 @@ namespace UnityEngine
                     return;
                 }
                 case "release":
+                    if (_pressedObject != null)
+                    {
+                        GameObject held = _pressedObject;
+                        _pressedObject = null;
+                        if (!held._destroyed) held.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                        return;
+                    }
                     Input.Release();
                     FingerUp?.Invoke();
                     return;
@@ -434,14 +456,22 @@ namespace UnityEngine
             try
             {
                 _scenes[name]();
-                var depth = new Dictionary<Component, int>();
+                // A field's object is filled in turn, unless its type is already on the way to it (a loop) or it
+                // lies behind more than two prefab fields.
+                var way = new Dictionary<Component, (int prefabs, Type[] types)>();
                 for (int i = 0; i < _held.Count; i++)
                 {
                     Component c = _held[i];
-                    depth.TryGetValue(c, out int d);
+                    way.TryGetValue(c, out var w);
+                    Type[] types = w.types ?? Type.EmptyTypes;
                     int before = _held.Count;
-                    if (d < 3 && !c._destroyed) FillSerializedFields(c);
-                    for (int j = before; j < _held.Count; j++) depth[_held[j]] = d + 1;
+                    if (w.prefabs <= 2 && Array.IndexOf(types, c.GetType()) < 0 && !c._destroyed) { Shaping?.Invoke(c); FillSerializedFields(c); }
+                    var next = new Type[types.Length + 1];
+                    types.CopyTo(next, 0);
+                    next[types.Length] = c.GetType();
+                    for (int j = before; j < _held.Count; j++)
+                        if (!way.ContainsKey(_held[j]))
+                            way[_held[j]] = (w.prefabs + (_held[j]._gameObject._isAsset && _held[j].transform._parent == null ? 1 : 0), next);
                 }
             }
             finally
@@ -468,17 +498,22 @@ namespace UnityEngine
                 if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
                 if (ft.IsAbstract || f.GetValue(c) != null) continue;
                 bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                GameObject go;
-                if (prefab) go = GameObject.CreateAsset(f.Name);
-                else
-                {
-                    go = c._gameObject._isAsset ? GameObject.CreateAsset(f.Name) : new GameObject(f.Name);
-                    go.transform.SetParentRaw(c.transform);
-                    go.transform._activeInHierarchy = c.transform._activeInHierarchy;
-                }
+                GameObject go = prefab ? GameObject.CreateAsset(f.Name) : AddChild(c._gameObject, f.Name);
                 object value = ft == typeof(GameObject) ? go : ft == typeof(Transform) ? go.transform : (object)go.AddComponent(ft);
                 f.SetValue(c, value);
             }
+        }
+
+        /// <summary>A prefab as a scene refers to it: outside the scene, never awake, the source of clones.</summary>
+        public static GameObject NewPrefab(string name) => GameObject.CreateAsset(name);
+
+        /// <summary>A new child object of a scene object or of a prefab (then part of the prefab).</summary>
+        public static GameObject AddChild(GameObject parent, string name)
+        {
+            GameObject go = parent._isAsset ? GameObject.CreateAsset(name) : new GameObject(name);
+            go.transform.SetParentRaw(parent.transform);
+            go.transform._activeInHierarchy = parent.transform._activeInHierarchy;
+            return go;
         }
 
         #endregion
@@ -498,6 +533,7 @@ namespace UnityEngine
             _inFrame = false;
             _fixedAccumulator = 0f;
             _waitFrames = 0;
+            _pressedObject = null;
             Application._quitRequested = false;
             Application._loadedLevelName = "";
             Time.Reset();

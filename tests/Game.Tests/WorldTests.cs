@@ -160,6 +160,14 @@ public class WorldTests
 		var dir = Path.Combine(Path.GetTempPath(), "world-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		// OptionsStorage keeps the folder it first read.
+		OptionsStorage._persistentDataPath = null;
+	}
+
+	private static void LeaveDataDir()
+	{
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+		OptionsStorage._persistentDataPath = null;
 	}
 
 	/// <summary>
@@ -206,6 +214,7 @@ public class WorldTests
 		Assert.Contains(BlockSet.WOOD_ID, ids);
 		Assert.Contains(BlockSet.COAL_ORE_ID, ids);
 		EndWorld();
+		LeaveDataDir();
 	}
 
 	[Fact]
@@ -233,6 +242,7 @@ public class WorldTests
 		Assert.Equal(15, Map.Instance.GetBlockData(feet).SkyLight);
 		Assert.InRange(Map.Instance.GetBlockData(roofed).SkyLight, 1, 14);
 		EndWorld();
+		LeaveDataDir();
 	}
 
 	[Fact]
@@ -240,14 +250,16 @@ public class WorldTests
 	{
 		Host.Reset();
 		UseDataDir();
+		// A view distance of 4 sections loads 5 chunks around the player, so 100 blocks leave the start behind.
+		OptionsStorage.ChunkletLookRadius = 4;
 		StartWorld("walk", MapType.Flat, GameType.Survival);
 		var start = Player.Instance.Position3i;
 		var placed = start + new Vector3i(2, 0, 0);
 		Map.Instance.SetBlockAndRecompute(new BlockData(BlockSet.Instance[BlockSet.STONE_ID], 0, 1, 1), placed);
 
-		for (var step = 1; step <= 10; step++)
+		for (var step = 1; step <= 25; step++)
 		{
-			Player.Instance.SetPosition(Vector3i.Map2UnityPosition(start + new Vector3i(0, 0, step * 10)));
+			Player.Instance.SetPosition(Vector3i.Map2UnityPosition(start + new Vector3i(0, 0, step * 4)));
 			Host.Frames(3);
 			WaitForWorker();
 		}
@@ -262,6 +274,7 @@ public class WorldTests
 		WaitForWorker();
 		Assert.Equal(BlockSet.STONE_ID, Map.Instance.GetBlockData(placed).Id);
 		EndWorld();
+		LeaveDataDir();
 	}
 
 	[Fact]
@@ -290,5 +303,6 @@ public class WorldTests
 		Assert.True(Vector3.Distance(position, Player.Instance.Position) < 0.01f);
 		Assert.Equal(12345, TimeController.Instance.Ticks);
 		EndWorld();
+		LeaveDataDir();
 	}
 }

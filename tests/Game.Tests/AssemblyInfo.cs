@@ -1,4 +1,13 @@
+using System.Reflection;
 using Xunit;
+using Xunit.Sdk;
 
-// The engine stand-in keeps its objects, time and scenes in static state, as the engine does: one test at a time.
+// The engine stand-in keeps its objects, time and scenes in static state, as the engine does: one test at a time,
+// and no test's objects are left to the next.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: ResetEngineAfterTest]
+
+public class ResetEngineAfterTestAttribute : BeforeAfterTestAttribute
+{
+	public override void After(MethodInfo methodUnderTest) => UnityEngine.Host.Reset();
+}

@@ -160,6 +160,9 @@ public class WorldTests
 		var dir = Path.Combine(Path.GetTempPath(), "world-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		OptionsStorage._persistentDataPath = null;
+		// The default view distance, whatever an earlier test chose in the options.
+		OptionsStorage.ChunkletLookRadius = 4;
 	}
 
 	/// <summary>

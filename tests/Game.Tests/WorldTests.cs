@@ -160,14 +160,9 @@ public class WorldTests
 		var dir = Path.Combine(Path.GetTempPath(), "world-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-		// OptionsStorage keeps the folder it first read.
 		OptionsStorage._persistentDataPath = null;
-	}
-
-	private static void LeaveDataDir()
-	{
-		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-		OptionsStorage._persistentDataPath = null;
+		// The default view distance, whatever an earlier test chose in the options.
+		OptionsStorage.ChunkletLookRadius = 4;
 	}
 
 	/// <summary>
@@ -184,6 +179,19 @@ public class WorldTests
 	{
 		WaitForWorker();
 		Host.Reset();
+	}
+
+	[Fact]
+	public void NewFlatWorldPutsThePlayerOnTheGrass()
+	{
+		Host.Reset();
+		UseDataDir();
+		StartWorld("flat", MapType.Flat, GameType.Creative);
+
+		var feet = Player.Instance.Position3i;
+		Assert.Equal(FlatTerrainGenerator.GroundHeight + 1, feet.y);
+		Assert.Equal(BlockSet.DIRT_WITH_GRASS_ID, Map.Instance.GetBlockData(feet + Vector3i.Down).Id);
+		EndWorld();
 	}
 
 	[Fact]
@@ -214,7 +222,6 @@ public class WorldTests
 		Assert.Contains(BlockSet.WOOD_ID, ids);
 		Assert.Contains(BlockSet.COAL_ORE_ID, ids);
 		EndWorld();
-		LeaveDataDir();
 	}
 
 	[Fact]
@@ -242,7 +249,6 @@ public class WorldTests
 		Assert.Equal(15, Map.Instance.GetBlockData(feet).SkyLight);
 		Assert.InRange(Map.Instance.GetBlockData(roofed).SkyLight, 1, 14);
 		EndWorld();
-		LeaveDataDir();
 	}
 
 	[Fact]
@@ -250,16 +256,14 @@ public class WorldTests
 	{
 		Host.Reset();
 		UseDataDir();
-		// A view distance of 4 sections loads 5 chunks around the player, so 100 blocks leave the start behind.
-		OptionsStorage.ChunkletLookRadius = 4;
 		StartWorld("walk", MapType.Flat, GameType.Survival);
 		var start = Player.Instance.Position3i;
 		var placed = start + new Vector3i(2, 0, 0);
 		Map.Instance.SetBlockAndRecompute(new BlockData(BlockSet.Instance[BlockSet.STONE_ID], 0, 1, 1), placed);
 
-		for (var step = 1; step <= 25; step++)
+		for (var step = 1; step <= 10; step++)
 		{
-			Player.Instance.SetPosition(Vector3i.Map2UnityPosition(start + new Vector3i(0, 0, step * 4)));
+			Player.Instance.SetPosition(Vector3i.Map2UnityPosition(start + new Vector3i(0, 0, step * 10)));
 			Host.Frames(3);
 			WaitForWorker();
 		}
@@ -274,7 +278,6 @@ public class WorldTests
 		WaitForWorker();
 		Assert.Equal(BlockSet.STONE_ID, Map.Instance.GetBlockData(placed).Id);
 		EndWorld();
-		LeaveDataDir();
 	}
 
 	[Fact]
@@ -284,8 +287,6 @@ public class WorldTests
 		UseDataDir();
 		StartWorld("saved", MapType.Flat, GameType.Creative);
 		var feet = Player.Instance.Position3i;
-		Assert.Equal(FlatTerrainGenerator.GroundHeight + 1, feet.y);
-		Assert.Equal(BlockSet.DIRT_WITH_GRASS_ID, Map.Instance.GetBlockData(feet + Vector3i.Down).Id);
 		var placed = feet + new Vector3i(2, 0, 1);
 		Map.Instance.SetBlockAndRecompute(new BlockData(BlockSet.Instance[BlockSet.STONE_ID], 0, 1, 1), placed);
 		TimeController.Instance.Init(12345);
@@ -303,6 +304,5 @@ public class WorldTests
 		Assert.True(Vector3.Distance(position, Player.Instance.Position) < 0.01f);
 		Assert.Equal(12345, TimeController.Instance.Ticks);
 		EndWorld();
-		LeaveDataDir();
 	}
 }

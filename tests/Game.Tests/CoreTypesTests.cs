@@ -73,4 +73,14 @@ public class CoreTypesTests
 		Assert.True(night.IsContains(new TimeDate(2, 0, 0)));
 		Assert.Equal(0.5f, sunrise.InverseLerp(new TimeDate(5, 15, 0)), 3);
 	}
+
+	[Fact]
+	public void BlockLightIsTheHighNibbleAndSkyLightTheLow()
+	{
+		var data = new BlockData(BlockSet.DIRT_ID, 0, 15, 1);
+		Assert.Equal(31, data.Light);          // FlatTerrainGenerator's "Light = 31": sky 15, block 1
+		data.BlockLight = 14;
+		Assert.Equal(15, data.SkyLight);
+		Assert.Equal(0xEF, data.Light);
+	}
 }

@@ -291,6 +291,7 @@ public class WorldTests
 		Map.Instance.SetBlockAndRecompute(new BlockData(BlockSet.Instance[BlockSet.STONE_ID], 0, 1, 1), placed);
 		TimeController.Instance.Init(12345);
 		var position = Player.Instance.Position;
+		var seed = Map.Instance.Seed;
 		WaitForWorker();
 
 		// Game.SaveGame for a single-player creative world: every chunk, and the world becomes a saved one.
@@ -303,6 +304,8 @@ public class WorldTests
 		Assert.Equal(BlockSet.STONE_ID, Map.Instance.GetBlockData(placed).Id);
 		Assert.True(Vector3.Distance(position, Player.Instance.Position) < 0.01f);
 		Assert.Equal(12345, TimeController.Instance.Ticks);
+		Assert.Equal(seed, FileProcessor.Instance.Level.Seed);
+		Assert.Equal(GameType.Creative, FileProcessor.Instance.Level.GameType);
 		EndWorld();
 	}
 }

@@ -160,6 +160,9 @@ public class WorldTests
 		var dir = Path.Combine(Path.GetTempPath(), "world-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		OptionsStorage._persistentDataPath = null;
+		// The default view distance, whatever an earlier test chose in the options.
+		OptionsStorage.ChunkletLookRadius = 4;
 	}
 
 	/// <summary>
@@ -288,6 +291,7 @@ public class WorldTests
 		Map.Instance.SetBlockAndRecompute(new BlockData(BlockSet.Instance[BlockSet.STONE_ID], 0, 1, 1), placed);
 		TimeController.Instance.Init(12345);
 		var position = Player.Instance.Position;
+		var seed = Map.Instance.Seed;
 		WaitForWorker();
 
 		// Game.SaveGame for a single-player creative world: every chunk, and the world becomes a saved one.
@@ -300,6 +304,8 @@ public class WorldTests
 		Assert.Equal(BlockSet.STONE_ID, Map.Instance.GetBlockData(placed).Id);
 		Assert.True(Vector3.Distance(position, Player.Instance.Position) < 0.01f);
 		Assert.Equal(12345, TimeController.Instance.Ticks);
+		Assert.Equal(seed, FileProcessor.Instance.Level.Seed);
+		Assert.Equal(GameType.Creative, FileProcessor.Instance.Level.GameType);
 		EndWorld();
 	}
 }

@@ -1,0 +1,337 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+// The multiplayer jobs through the client's own Multiplayer/NetworkWorker/FileHelper against the server stand-in
+// (stubs/GameServer) on loopback ports chosen free at run time. The other player is a bare socket speaking
+// with the client's own EventFactory and EventParser.
+public class MultiplayerTests : IDisposable
+{
+	// Constants reads the map service's address once, so it is set before any test runs.
+	internal static class Ports
+	{
+		public static int Web;
+
+		[ModuleInitializer]
+		internal static void Init()
+		{
+			Web = FreePort();
+			System.Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1");
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_WEB_PORT", Web.ToString());
+		}
+
+		static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+	}
+
+	readonly GameServer.Server _server = new GameServer.Server();
+	readonly GameServer.MapService _maps;
+	readonly Multiplayer _mp = Multiplayer.Instance;
+
+	public MultiplayerTests()
+	{
+		Host.Reset();
+		_server.Start(0);
+		_maps = new GameServer.MapService(_server);
+		_maps.Start(Ports.Web);
+		// The client keeps the worker it found first; each test has its own scene.
+		typeof(Client).GetField("_worker", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_mp, null);
+		// The menu scene holds the NetworkWorker, the FileHelper and the progress bar the upload reports to.
+		Program.RegisterScenes();
+		Application.LoadLevel("Menu");
+		Host.Frames(3);
+	}
+
+	public void Dispose()
+	{
+		_mp.HardDisconnect();
+		_server.Stop();
+		_maps.Stop();
+		Host.Reset();
+	}
+
+	static void Until(Func<bool> done, string what)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(clock.ElapsedMilliseconds < 10000, "timed out waiting for " + what);
+			Host.Frame();
+			System.Threading.Thread.Sleep(10);
+		}
+	}
+
+	int GoOnline(string name)
+	{
+		bool versionOk = false;
+		int id = -1;
+		_mp.CheckVersionOk += () => versionOk = true;
+		_mp.LoginOk += playerId => id = playerId;
+		Assert.True(_mp.Connect("127.0.0.1", _server.Port, 2000));
+		_mp.ProcessEvents = true;
+		_mp.CheckVersion("GooglePlay", 28);
+		Until(() => versionOk, "the version check");
+		_mp.Login(name, 0, "2.6", name + "-device");
+		Until(() => id > 0, "the login");
+		return id;
+	}
+
+	// A saved world's two files, packed by the client's FileHelper as it does before the upload.
+	static byte[] PackedWorld()
+	{
+		var world = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mp-world-" + Guid.NewGuid().ToString("N")));
+		Directory.CreateDirectory(Path.Combine(world.FullName, "region"));
+		File.WriteAllText(Path.Combine(world.FullName, "level.dat"), "level");
+		File.WriteAllText(Path.Combine(world.FullName, "region", "r.0.0.mcr"), "region");
+		return File.ReadAllBytes(FileHelper.Instance.CompressMap(world).FullName);
+	}
+
+	/// <summary>The other player: a socket that frames the client's own events as NetworkWriter does.</summary>
+	sealed class Peer : IDisposable
+	{
+		readonly TcpClient _tcp = new TcpClient();
+		readonly NetworkStream _stream;
+		public int Id;
+
+		public Peer(int port, string name)
+		{
+			_tcp.Connect(IPAddress.Loopback, port);
+			_tcp.ReceiveTimeout = 5000;
+			_stream = _tcp.GetStream();
+			Send(EventFactory.Login(name, 0, "2.6", name + "-device", "pc", "os", "GooglePlay"));
+			Id = ((LoginResponseEvent)Expect(GameEvent.S_LOGIN_RESP)).LoginId;
+		}
+
+		public void Send(ClientGameEvent ev)
+		{
+			var body = new MemoryStream();
+			int length = ev.Write(new BEBinaryWriter(body));
+			var frame = new MemoryStream();
+			var writer = new BEBinaryWriter(frame);
+			writer.Write(28);
+			writer.Write(length);
+			writer.Write(body.ToArray(), 0, length);
+			_stream.Write(frame.ToArray());
+		}
+
+		/// <summary>The next event of that type, parsed by the client's EventParser; keep-alives are passed over.</summary>
+		public ClientGameEvent Expect(byte type)
+		{
+			while (true)
+			{
+				var prefix = new byte[8];
+				_stream.ReadExactly(prefix);
+				var body = new byte[(prefix[4] << 24) | (prefix[5] << 16) | (prefix[6] << 8) | prefix[7]];
+				_stream.ReadExactly(body);
+				var ev = EventParser.Parse(new BEBinaryReader(new MemoryStream(body)));
+				if (ev != null && ev.EventType == type)
+					return ev;
+			}
+		}
+
+		/// <summary>Creates a room holding the world and enters it.</summary>
+		public void HostRoom(GameServer.Server server, string room, string password, byte[] world)
+		{
+			Send(EventFactory.CreateRoom(Id, room, password, false));
+			Assert.True(server.StoreWorld(((CreateRoomResponseEvent)Expect(GameEvent.S_CREATE_ROOM_RESP)).getUploadToken(), world));
+			Send(EventFactory.GraphicsInited(Id, Vector3.one, new Vector3(0.5f, 70f, 0.5f), Vector3.up));
+			Expect(GameEvent.S_PLAYER_GRAPHICS_INITED_RESP);
+		}
+
+		public void Dispose() => _tcp.Close();
+	}
+
+	// The client joins the peer's room and enters it; returns the players it was told of.
+	List<PlayerInfo> EnterPeersRoom(Peer peer)
+	{
+		peer.HostRoom(_server, "Castle", "", PackedWorld());
+		bool joined = false;
+		List<PlayerInfo> players = null;
+		_mp.RoomJoined += () => joined = true;
+		_mp.PlayersListReceived += list => players = list;
+		_mp.JoinRoom("Castle", null);
+		Until(() => joined, "the join");
+		_mp.GraphicsInitialized(Vector3.one, new Vector3(0.5f, 70f, 0.5f), Vector3.up);
+		Until(() => players != null, "the players in the room");
+		return players;
+	}
+
+	[Fact]
+	public void EnteringANameGoesOnlineWithAPlayerId()
+	{
+		int id = GoOnline("Alice");
+
+		Assert.True(id > 0);
+		Assert.Equal(id, _mp.PlayerId);
+	}
+
+	[Fact]
+	public void CreatingARoomUploadsTheSavedWorldForJoiners()
+	{
+		GoOnline("Alice");
+		string token = null;
+		bool uploaded = false;
+		_mp.CreateRoomOk += t => token = t;
+		FileHelper.Instance.FileUploadOk += () => uploaded = true;
+		byte[] world = PackedWorld();
+		_mp.CreateRoom("Castle", "secret", false);
+		Until(() => token != null, "the upload token");
+		var archive = new FileInfo(Path.Combine(OptionsStorage.PersistentDataPath, "Upload", "game.tar.gz"));
+		File.WriteAllBytes(archive.FullName, world);
+		FileHelper.Instance.UploadMapfile(archive, token);
+		Until(() => uploaded, "the upload's OK");
+
+		Assert.Equal(world, _server.GetWorld(1));
+		Assert.True(_mp.IsOwner);
+	}
+
+	[Fact]
+	public void RoomsAreListedAndFoundByName()
+	{
+		using var peer = new Peer(_server.Port, "Bob");
+		peer.HostRoom(_server, "Castle", "secret", PackedWorld());
+		GoOnline("Alice");
+		List<RoomPack> listed = null, found = null;
+		_mp.RoomListed += (type, rooms) => { if (type == RoomType.RoomsByPlayerNumber) listed = rooms.ToList(); };
+		_mp.SearchRoomListed += rooms => found = rooms.ToList();
+		_mp.ListRooms(RoomType.RoomsByPlayerNumber, 0);
+		_mp.ListRooms(RoomType.RoomsReadOnly, 0);
+		_mp.ListRooms(RoomType.RoomsByRating, 0);
+		_mp.RoomSearch("cast", 0);
+		Until(() => listed != null && found != null, "the room lists");
+
+		Assert.Equal("Castle", Assert.Single(listed).Name);
+		Assert.True(listed[0].HasPassword);
+		Assert.Equal("Castle", Assert.Single(found).Name);
+	}
+
+	[Fact]
+	public void AWrongPasswordIsRefused()
+	{
+		using var peer = new Peer(_server.Port, "Bob");
+		peer.HostRoom(_server, "Castle", "secret", PackedWorld());
+		GoOnline("Alice");
+		sbyte error = 0;
+		_mp.RoomJoinFailed += (code, message) => error = code;
+		_mp.JoinRoom("Castle", "wrong");
+		Until(() => error != 0, "the refusal");
+
+		Assert.Equal(-3, error);
+	}
+
+	[Fact]
+	public void JoiningWithThePasswordDownloadsTheWorldAndEntersWithTheOthers()
+	{
+		using var peer = new Peer(_server.Port, "Bob");
+		byte[] world = PackedWorld();
+		peer.HostRoom(_server, "Castle", "secret", world);
+		GoOnline("Alice");
+		bool joined = false, entered = false;
+		FileInfo downloaded = null;
+		List<PlayerInfo> players = null;
+		_mp.RoomJoined += () => joined = true;
+		_mp.GraphicsInitializedResponse += () => entered = true;
+		_mp.PlayersListReceived += list => players = list;
+		FileHelper.Instance.DownloadFileCompleted += file => downloaded = file;
+		_mp.JoinRoom("Castle", "secret");
+		Until(() => joined, "the join");
+		bool accessError = false;
+		FileHelper.Instance.DownLoadMapFile(1, ref accessError);
+		Until(() => downloaded != null, "the world's download");
+		byte[] archive = File.ReadAllBytes(downloaded.FullName);
+		var level = FileHelper.Instance.DecompressMap(downloaded);
+		_mp.GraphicsInitialized(Vector3.one, new Vector3(0.5f, 70f, 0.5f), Vector3.up);
+		Until(() => entered && players != null, "the room");
+
+		Assert.Equal(world, archive);
+		Assert.True(File.Exists(Path.Combine(level.FullName, "region", "r.0.0.mcr")));
+		Assert.Equal("Bob", Assert.Single(players).Name);
+		Assert.Equal(_mp.PlayerId, ((PlayerJoinedRoomEvent)peer.Expect(GameEvent.SB_PLAYER_JOINED_ROOM)).Player.Id);
+	}
+
+	[Fact]
+	public void ABlockPlacedByOneAppearsForTheOther()
+	{
+		using var peer = new Peer(_server.Port, "Bob");
+		GoOnline("Alice");
+		EnterPeersRoom(peer);
+		BlockInfo received = null;
+		_mp.ModifiedBlock += block => received = block;
+
+		_mp.SetBlock(new Vector3i(18, 40, -3), 5, 0, 0, 0);
+		var atPeer = ((SetBlockTypeEvent)peer.Expect(GameEvent.S_SET_BLOCK_TYPE)).BlockInfo;
+		peer.Send(EventFactory.BlockType(peer.Id, 2, 41, 13, 1, -1, 0, 5, 0, 0));
+		Until(() => received != null, "the peer's block");
+
+		Assert.Equal((18, 40, -3, 5), ((atPeer.chunkX << 4) + atPeer.x, (int)atPeer.y, (atPeer.chunkZ << 4) + atPeer.z, atPeer.blockType));
+		Assert.Equal((18, 41, -3, 0), ((received.chunkX << 4) + received.x, (int)received.y, (received.chunkZ << 4) + received.z, received.blockType));
+	}
+
+	[Fact]
+	public void MovesAreSeenAtTheEnginePositionOfTheMover()
+	{
+		using var peer = new Peer(_server.Port, "Bob");
+		GoOnline("Alice");
+		EnterPeersRoom(peer);
+		MultiplayerCamera seen = null;
+		_mp.EnemyMoved += camera => seen = camera;
+
+		// On the wire a position is in the saved world's convention, as Player.GetCurrentPositionAndRotation gives it.
+		var engine = new Vector3(-12f, 65f, 30f);
+		peer.Send(EventFactory.Move(peer.Id, new Vector3(0.5f - engine.x, engine.y, engine.z + 0.5f), Vector3.forward, Vector3.up));
+		Until(() => seen != null, "the peer's move");
+		_mp.MyLocationChanged(new Vector3(1f, 66f, 2f), Vector3.forward);
+
+		Assert.Equal(peer.Id, seen.playerId);
+		Assert.Equal(engine, seen.at);
+		Assert.Equal(_mp.PlayerId, ((PlayerMoveEvent)peer.Expect(GameEvent.S_PLAYER_MOVE)).getCamera().playerId);
+	}
+
+	[Fact]
+	public void ChatArrivesAtBothWithTheSendersName()
+	{
+		using var peer = new Peer(_server.Port, "Bob");
+		GoOnline("Alice");
+		EnterPeersRoom(peer);
+		var lines = new List<string>();
+		_mp.ChatMsgReceived += (text, system) => lines.Add(text);
+
+		_mp.SendChatMessage("[FFFFFF]hello");
+		Until(() => lines.Count == 1, "the chat line");
+
+		Assert.Equal("Alice> [FFFFFF]hello", lines[0]);
+		var atPeer = (ChatEvent)peer.Expect(GameEvent.SB_CHAT_MSG);
+		if (atPeer.IsSystemMessage) atPeer = (ChatEvent)peer.Expect(GameEvent.SB_CHAT_MSG); // Alice's "joined" line
+		Assert.Equal("Alice> [FFFFFF]hello", atPeer.getChatMessage());
+	}
+
+	[Fact]
+	public void PlayersListHasTheOtherAndLosesHimWhenHeLeaves()
+	{
+		var peer = new Peer(_server.Port, "Bob");
+		GoOnline("Alice");
+		EnterPeersRoom(peer);
+		Assert.Equal("Bob", _mp.Enemies[peer.Id].Name);
+		int left = 0;
+		_mp.PlayerLeftRoom += id => left = id;
+
+		peer.Dispose();
+		Until(() => left != 0, "the leave");
+
+		Assert.Equal(peer.Id, left);
+		Assert.Empty(_mp.Enemies);
+	}
+}

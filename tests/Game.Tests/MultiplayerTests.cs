@@ -49,14 +49,19 @@ public class MultiplayerTests : IDisposable
 		_maps.Start(Ports.Web);
 		// The client keeps the worker it found first; each test has its own scene.
 		typeof(Client).GetField("_worker", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_mp, null);
-		// The menu scene holds the NetworkWorker, the FileHelper and the progress bar the upload reports to.
-		Program.RegisterScenes();
-		Application.LoadLevel("Menu");
-		Host.Frames(3);
+		new GameObject("NetworkWorker").AddComponent<NetworkWorker>();
+		new GameObject("FileHelper").AddComponent<FileHelper>();
+		Host.Frame();
+	}
+
+	sealed class QuietProgressBar : ProgressBar
+	{
+		public override void SetProgress(int value, string text = null) { }
 	}
 
 	public void Dispose()
 	{
+		ProgressBar.SetTestInstance(null);
 		_mp.HardDisconnect();
 		_server.Stop();
 		_maps.Stop();
@@ -187,6 +192,10 @@ public class MultiplayerTests : IDisposable
 		_mp.CreateRoomOk += t => token = t;
 		FileHelper.Instance.FileUploadOk += () => uploaded = true;
 		byte[] world = PackedWorld();
+		// The upload reports its progress to the menu's bar; here a bar that shows nothing, never woken.
+		var bar = new GameObject("ProgressBar");
+		bar.SetActive(false);
+		ProgressBar.SetTestInstance(bar.AddComponent<QuietProgressBar>());
 		_mp.CreateRoom("Castle", "secret", false);
 		Until(() => token != null, "the upload token");
 		var archive = new FileInfo(Path.Combine(OptionsStorage.PersistentDataPath, "Upload", "game.tar.gz"));

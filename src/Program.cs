@@ -247,6 +247,12 @@ public static class Program
 			case ToolBtn toolBtn:
 				Collider(toolBtn.gameObject);
 				break;
+			case Enemy enemy:
+				GameObject body = Mesh(Host.AddChild(enemy.gameObject, "Model"));
+				var animation = body.AddComponent<Animation>();
+				foreach (string clip in new[] { "Idle", "Walk", "Dig" })
+					animation.AddClip(new AnimationClip { name = clip }, clip);
+				break;
 			case CubeCursor cursor:
 				Mesh(cursor.gameObject);
 				break;

@@ -181,6 +181,7 @@ public static class Program
 	static T Model<T>(GameObject owner, string name) where T : ModelBase
 	{
 		var model = Child<T>(owner, name);
+		model.gameObject.AddComponent<Animation>();
 		Mesh(Host.AddChild(model.gameObject, "Mesh"));
 		if (model is ImportedModel imported) imported.RenderersContainer = model.transform;
 		return model;
@@ -208,6 +209,7 @@ public static class Program
 		{
 			case UIButtonAdv button:
 				if (button.GetComponentInChildren<UILabel>(true) == null) Child<UILabel>(button.gameObject, "Label");
+				button.Content = new UIWidget[0];
 				Collider(button.gameObject);
 				break;
 			case StatsUIBase stats:
@@ -228,6 +230,7 @@ public static class Program
 				break;
 			case CraftButton craft:
 				craft.Items = Enumerable.Range(0, 4).Select(i => Child<ToolBtn>(craft.gameObject, i.ToString())).ToArray();
+				Collider(craft.gameObject);
 				break;
 			case Toolbox toolbox:
 				toolbox.PrefabWindows = new ToolboxWnd[]
@@ -331,6 +334,18 @@ public static class Program
 				stars.StarPrefab = Host.NewPrefab("Star");
 				Mesh(Host.AddChild(stars.StarPrefab, "Mesh"));
 				Mesh(stars.gameObject);
+				break;
+			case CraftRecipesList recipes:
+				recipes.Table = Child<UITablePositioned>(recipes.gameObject, "Table");
+				recipes.Table.gameObject.AddComponent<UIPanel>();
+				recipes.Table.gameObject.AddComponent<UIScrollView>();
+				break;
+			case CubeCursor cursor:
+				Mesh(cursor.gameObject);
+				break;
+			case MaterialsLibrary skins:
+				foreach (FieldInfo f in typeof(MaterialsLibrary).GetFields().Where(f => f.FieldType == typeof(Material[])))
+					f.SetValue(skins, new[] { new Material(Shader.Find("Diffuse")) { name = f.Name } });
 				break;
 			case MoonController moon:
 				moon.MoonPhases = new[] { new Material(Shader.Find("Diffuse")) };

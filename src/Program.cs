@@ -340,6 +340,24 @@ public static class Program
 				recipes.Table.gameObject.AddComponent<UIPanel>();
 				recipes.Table.gameObject.AddComponent<UIScrollView>();
 				break;
+			case OptionsWnd options:
+				// The sliders' items hold a UISlider as their value; the window's own windows wait hidden until opened.
+				foreach (string name in new[] { "Music", "DarkAreaBrightness" })
+				{
+					var item = Child<OptionWndItem>(options.gameObject, name);
+					item.Value = Child<UISlider>(item.gameObject, "Value").gameObject;
+					Set(options, name, item);
+				}
+				foreach (Type window in new[] { typeof(ParentalControlWnd), typeof(ParentalControlRegisterWnd), typeof(ParentalControlInputWnd), typeof(MessageWnd), typeof(OnlineHelpWnd) })
+				{
+					GameObject hidden = Host.AddChild(options.gameObject, window.Name);
+					hidden.SetActive(false);
+					Set(options, window.Name, hidden.AddComponent(window));
+				}
+				break;
+			case OptionWndItem optionItem:
+				if (optionItem.Value == null) optionItem.Value = Child<UILabel>(optionItem.gameObject, "Value").gameObject;
+				break;
 			case CubeCursor cursor:
 				Mesh(cursor.gameObject);
 				break;

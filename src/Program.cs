@@ -205,6 +205,15 @@ public static class Program
 	// find by name or index, the colliders that taps reach, the art (clips, materials) as blank assets.
 	static void Shape(Component c)
 	{
+		foreach (var (owner, field, prefab) in Referenced)
+		{
+			if (!owner.IsInstanceOfType(c)) continue;
+			FieldInfo f = owner.GetField(field);
+			if (f.GetValue(c) != null) continue;
+			GameObject go = prefab ? Host.NewPrefab(field) : Host.AddChild(c.gameObject, field);
+			if (!prefab) go.SetActive(false);
+			f.SetValue(c, go.AddComponent(f.FieldType));
+		}
 		switch (c)
 		{
 			case UIButtonAdv button:
@@ -391,6 +400,15 @@ public static class Program
 			c.gameObject.AddComponent<UIAnchor>();
 		Art(c);
 	}
+
+	// References whose names do not tell what they are: list items that are prefabs, windows waiting hidden.
+	static readonly (Type owner, string field, bool prefab)[] Referenced =
+	{
+		(typeof(SkinListWnd), "SkinItem", true), (typeof(SkinPackDropDownMenu), "SkinPackItemView", true),
+		(typeof(FreeCoinsWnd), "FreeCoinsItemView", true), (typeof(MultiPlayerWnd), "ListItem", true),
+		(typeof(SearchWnd), "ListItem", true), (typeof(CreateRoomWnd), "ListItem", true),
+		(typeof(StoreWnd), "PreviewStoreItem", false), (typeof(StoreWnd), "SkinListWnd", false)
+	};
 
 	// The art a scene refers to (sounds, materials, textures, fonts, atlases): a blank asset of that type.
 	static void Art(Component c)

@@ -41,6 +41,7 @@ public static class Program
 		Root<FileHelper>("FileHelper");
 		Sound();
 		Root<PlayerMaterialsLibrary>("PlayerMaterialsLibrary");
+		Atlases(); // the skin windows' player icons hold an ItemGO, which takes the item atlas
 		GameObject ui = UiRoot("UIRoot");
 		var ads = Child<AdsService>(ui, "AdsService");
 		var menu = Child<MainMenu>(Child<UIAnchor>(ui, "Anchor").gameObject, "MainMenu");
@@ -59,10 +60,7 @@ public static class Program
 		Root<ChunkProcessor>("ChunkProcessor");
 		Root<Level>("Level");
 		Root<SavedChunks>("SavedChunks");
-		GameObject atlases = Root<AtlasResources>("AtlasResources").gameObject;
-		var atlasResources = atlases.GetComponent<AtlasResources>();
-		atlasResources.BlockAtlases = Atlases("Blocks");
-		atlasResources.ItemAtlases = Atlases("Items");
+		Atlases();
 		if (Object.FindObjectOfType<AudioContainer>() == null) Sound();
 		Root<ScriptHost>("ScriptHost");
 	}
@@ -151,12 +149,7 @@ public static class Program
 		hud.CurrentCamera = Child<Camera>(hud.gameObject, "Camera");
 		hud.CurrentCamera.gameObject.AddComponent<UICamera>();
 		hud.UiCameraPanel = Child<UIPanel>(hud.CurrentCamera.gameObject, "Panel");
-		var hand = Child<ItemGO>(hud.gameObject, "ItemGO");
-		hand.Model = Host.AddChild(hand.gameObject, "Model").transform;
-		Mesh(hand.Model.gameObject);
-		var animation = hand.gameObject.AddComponent<Animation>();
-		foreach (string clip in new[] { "BuildTool", "DigTool", "EatAnimation", "WalkTool" })
-			animation.AddClip(new AnimationClip { name = clip }, clip);
+		Child<ItemGO>(hud.gameObject, "ItemGO");
 		hud.ProgressBarPrefab = ProgressBarPrefab();
 		hud.TopLeftButtons = Child<UITablePositioned>(hud.gameObject, "TopLeftButtons").transform;
 		return hud;
@@ -185,6 +178,13 @@ public static class Program
 		Mesh(Host.AddChild(model.gameObject, "Mesh"));
 		if (model is ImportedModel imported) imported.RenderersContainer = model.transform;
 		return model;
+	}
+
+	static void Atlases()
+	{
+		var atlasResources = Root<AtlasResources>("AtlasResources");
+		atlasResources.BlockAtlases = Atlases("Blocks");
+		atlasResources.ItemAtlases = Atlases("Items");
 	}
 
 	static Atlas[] Atlases(string name) =>
@@ -366,6 +366,12 @@ public static class Program
 				break;
 			case OptionWndItem optionItem:
 				if (optionItem.Value == null) optionItem.Value = Child<UILabel>(optionItem.gameObject, "Value").gameObject;
+				break;
+			case ItemGO hand:
+				hand.Model = Mesh(Host.AddChild(hand.gameObject, "Model")).transform;
+				var animation = hand.gameObject.AddComponent<Animation>();
+				foreach (string clip in new[] { "BuildTool", "DigTool", "EatAnimation", "WalkTool" })
+					animation.AddClip(new AnimationClip { name = clip }, clip);
 				break;
 			case CubeCursor cursor:
 				Mesh(cursor.gameObject);

@@ -457,7 +457,7 @@ namespace UnityEngine
             {
                 _scenes[name]();
                 // A field's object is filled in turn, unless its type is already on the way to it (a loop) or it
-                // lies behind more than two prefab fields.
+                // lies behind more than three prefab fields.
                 var way = new Dictionary<Component, (int prefabs, Type[] types)>();
                 for (int i = 0; i < _held.Count; i++)
                 {
@@ -465,7 +465,7 @@ namespace UnityEngine
                     way.TryGetValue(c, out var w);
                     Type[] types = w.types ?? Type.EmptyTypes;
                     int before = _held.Count;
-                    if (w.prefabs <= 2 && Array.IndexOf(types, c.GetType()) < 0 && !c._destroyed) { Shaping?.Invoke(c); FillSerializedFields(c); }
+                    if (w.prefabs <= 3 && Array.IndexOf(types, c.GetType()) < 0 && !c._destroyed) { Shaping?.Invoke(c); FillSerializedFields(c); }
                     var next = new Type[types.Length + 1];
                     types.CopyTo(next, 0);
                     next[types.Length] = c.GetType();

@@ -48,6 +48,9 @@ public static class Program
 		menu.AdsService = ads;
 		menu.CrossAdContainer = Child<CrossAdContainer>(ui, "CrossAdContainer");
 		menu.ProgressBarPrefab = ProgressBarPrefab();
+		var languages = Child<UIPopupList>(menu.gameObject, "_languageList");
+		languages.items.AddRange(Enum.GetNames(typeof(LanguageCode)));
+		Set(menu, "_languageList", languages);
 	}
 
 	// "Empty" holds the loader of "Game" and what must wake before Game.Awake.

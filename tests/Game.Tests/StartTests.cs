@@ -41,6 +41,7 @@ public class StartTests
 		finally
 		{
 			Host.Reset();
+			Host.Shaping = null;
 			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
 		}
 	}

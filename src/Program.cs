@@ -34,7 +34,7 @@ public static class Program
 	// whose Awake reads PlayerInput.Instance); the kept objects (Immortal, NetworkWorker) are made once.
 	static void BuildMenu()
 	{
-		if (PlayerInput.Instance == null) Root<PlayerInput>("PlayerInput");
+		Root<PlayerInput>("PlayerInput");
 		if (Immortal.Instance == null) Root<Immortal>("Immortal");
 		if (Object.FindObjectOfType<NetworkWorker>() == null) Root<NetworkWorker>("NetworkWorker");
 		Root<MemoryController>("MemoryController");
@@ -64,7 +64,7 @@ public static class Program
 		Root<Level>("Level");
 		Root<SavedChunks>("SavedChunks");
 		Atlases();
-		if (Object.FindObjectOfType<AudioContainer>() == null) Sound();
+		Sound();
 		Root<ScriptHost>("ScriptHost");
 	}
 

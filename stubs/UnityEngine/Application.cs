@@ -91,6 +91,9 @@ namespace UnityEngine
 
         public static void Quit() => _quitRequested = true;
 
+        // The screen here is text: there is no picture to save, so no file is written.
+        public static void CaptureScreenshot(string filename) => Console.WriteLine("screenshot: no picture to save as " + filename);
+
         public static void OpenURL(string url) => Console.WriteLine("open url: " + url);
     }
 }

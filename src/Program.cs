@@ -34,19 +34,23 @@ public static class Program
 	// whose Awake reads PlayerInput.Instance); the kept objects (Immortal, NetworkWorker) are made once.
 	static void BuildMenu()
 	{
-		if (PlayerInput.Instance == null) Root<PlayerInput>("PlayerInput");
+		Root<PlayerInput>("PlayerInput");
 		if (Immortal.Instance == null) Root<Immortal>("Immortal");
 		if (Object.FindObjectOfType<NetworkWorker>() == null) Root<NetworkWorker>("NetworkWorker");
 		Root<MemoryController>("MemoryController");
 		Root<FileHelper>("FileHelper");
 		Sound();
 		Root<PlayerMaterialsLibrary>("PlayerMaterialsLibrary");
+		Atlases(); // the skin windows' player icons hold an ItemGO, which takes the item atlas
 		GameObject ui = UiRoot("UIRoot");
 		var ads = Child<AdsService>(ui, "AdsService");
 		var menu = Child<MainMenu>(Child<UIAnchor>(ui, "Anchor").gameObject, "MainMenu");
 		menu.AdsService = ads;
 		menu.CrossAdContainer = Child<CrossAdContainer>(ui, "CrossAdContainer");
 		menu.ProgressBarPrefab = ProgressBarPrefab();
+		var languages = Child<UIPopupList>(menu.gameObject, "_languageList");
+		languages.items.AddRange(Enum.GetNames(typeof(LanguageCode)));
+		Set(menu, "_languageList", languages);
 	}
 
 	// "Empty" holds the loader of "Game" and what must wake before Game.Awake.
@@ -59,11 +63,8 @@ public static class Program
 		Root<ChunkProcessor>("ChunkProcessor");
 		Root<Level>("Level");
 		Root<SavedChunks>("SavedChunks");
-		GameObject atlases = Root<AtlasResources>("AtlasResources").gameObject;
-		var atlasResources = atlases.GetComponent<AtlasResources>();
-		atlasResources.BlockAtlases = Atlases("Blocks");
-		atlasResources.ItemAtlases = Atlases("Items");
-		if (Object.FindObjectOfType<AudioContainer>() == null) Sound();
+		Atlases();
+		Sound();
 		Root<ScriptHost>("ScriptHost");
 	}
 
@@ -151,12 +152,7 @@ public static class Program
 		hud.CurrentCamera = Child<Camera>(hud.gameObject, "Camera");
 		hud.CurrentCamera.gameObject.AddComponent<UICamera>();
 		hud.UiCameraPanel = Child<UIPanel>(hud.CurrentCamera.gameObject, "Panel");
-		var hand = Child<ItemGO>(hud.gameObject, "ItemGO");
-		hand.Model = Host.AddChild(hand.gameObject, "Model").transform;
-		Mesh(hand.Model.gameObject);
-		var animation = hand.gameObject.AddComponent<Animation>();
-		foreach (string clip in new[] { "BuildTool", "DigTool", "EatAnimation", "WalkTool" })
-			animation.AddClip(new AnimationClip { name = clip }, clip);
+		Child<ItemGO>(hud.gameObject, "ItemGO");
 		hud.ProgressBarPrefab = ProgressBarPrefab();
 		hud.TopLeftButtons = Child<UITablePositioned>(hud.gameObject, "TopLeftButtons").transform;
 		return hud;
@@ -181,9 +177,17 @@ public static class Program
 	static T Model<T>(GameObject owner, string name) where T : ModelBase
 	{
 		var model = Child<T>(owner, name);
+		model.gameObject.AddComponent<Animation>();
 		Mesh(Host.AddChild(model.gameObject, "Mesh"));
 		if (model is ImportedModel imported) imported.RenderersContainer = model.transform;
 		return model;
+	}
+
+	static void Atlases()
+	{
+		var atlasResources = Root<AtlasResources>("AtlasResources");
+		atlasResources.BlockAtlases = Atlases("Blocks");
+		atlasResources.ItemAtlases = Atlases("Items");
 	}
 
 	static Atlas[] Atlases(string name) =>
@@ -204,10 +208,20 @@ public static class Program
 	// find by name or index, the colliders that taps reach, the art (clips, materials) as blank assets.
 	static void Shape(Component c)
 	{
+		foreach (var (owner, field, prefab) in Referenced)
+		{
+			if (!owner.IsInstanceOfType(c)) continue;
+			FieldInfo f = owner.GetField(field);
+			if (f.GetValue(c) != null) continue;
+			GameObject go = prefab ? Host.NewPrefab(field) : Host.AddChild(c.gameObject, field);
+			if (!prefab) go.SetActive(false);
+			f.SetValue(c, go.AddComponent(f.FieldType));
+		}
 		switch (c)
 		{
 			case UIButtonAdv button:
 				if (button.GetComponentInChildren<UILabel>(true) == null) Child<UILabel>(button.gameObject, "Label");
+				button.Content = new UIWidget[0];
 				Collider(button.gameObject);
 				break;
 			case StatsUIBase stats:
@@ -228,6 +242,7 @@ public static class Program
 				break;
 			case CraftButton craft:
 				craft.Items = Enumerable.Range(0, 4).Select(i => Child<ToolBtn>(craft.gameObject, i.ToString())).ToArray();
+				Collider(craft.gameObject);
 				break;
 			case Toolbox toolbox:
 				toolbox.PrefabWindows = new ToolboxWnd[]
@@ -345,6 +360,42 @@ public static class Program
 				Mesh(Host.AddChild(stars.StarPrefab, "Mesh"));
 				Mesh(stars.gameObject);
 				break;
+			case CraftRecipesList recipes:
+				recipes.Table = Child<UITablePositioned>(recipes.gameObject, "Table");
+				recipes.Table.gameObject.AddComponent<UIPanel>();
+				recipes.Table.gameObject.AddComponent<UIScrollView>();
+				break;
+			case OptionsWnd options:
+				// The sliders' items hold a UISlider as their value; the window's own windows wait hidden until opened.
+				foreach (string name in new[] { "Music", "DarkAreaBrightness" })
+				{
+					var item = Child<OptionWndItem>(options.gameObject, name);
+					item.Value = Child<UISlider>(item.gameObject, "Value").gameObject;
+					Set(options, name, item);
+				}
+				foreach (Type window in new[] { typeof(ParentalControlWnd), typeof(ParentalControlRegisterWnd), typeof(ParentalControlInputWnd), typeof(MessageWnd), typeof(OnlineHelpWnd) })
+				{
+					GameObject hidden = Host.AddChild(options.gameObject, window.Name);
+					hidden.SetActive(false);
+					Set(options, window.Name, hidden.AddComponent(window));
+				}
+				break;
+			case OptionWndItem optionItem:
+				if (optionItem.Value == null) optionItem.Value = Child<UILabel>(optionItem.gameObject, "Value").gameObject;
+				break;
+			case ItemGO hand:
+				hand.Model = Mesh(Host.AddChild(hand.gameObject, "Model")).transform;
+				var animation = hand.gameObject.AddComponent<Animation>();
+				foreach (string clip in new[] { "BuildTool", "DigTool", "EatAnimation", "WalkTool" })
+					animation.AddClip(new AnimationClip { name = clip }, clip);
+				break;
+			case CubeCursor cursor:
+				Mesh(cursor.gameObject);
+				break;
+			case MaterialsLibrary skins:
+				foreach (FieldInfo f in typeof(MaterialsLibrary).GetFields().Where(f => f.FieldType == typeof(Material[])))
+					f.SetValue(skins, new[] { new Material(Shader.Find("Diffuse")) { name = f.Name } });
+				break;
 			case MoonController moon:
 				moon.MoonPhases = new[] { new Material(Shader.Find("Diffuse")) };
 				break;
@@ -371,6 +422,15 @@ public static class Program
 			c.gameObject.AddComponent<UIAnchor>();
 		Art(c);
 	}
+
+	// References whose names do not tell what they are: list items that are prefabs, windows waiting hidden.
+	static readonly (Type owner, string field, bool prefab)[] Referenced =
+	{
+		(typeof(SkinListWnd), "SkinItem", true), (typeof(SkinPackDropDownMenu), "SkinPackItemView", true),
+		(typeof(FreeCoinsWnd), "FreeCoinsItemView", true), (typeof(MultiPlayerWnd), "ListItem", true),
+		(typeof(SearchWnd), "ListItem", true), (typeof(CreateRoomWnd), "ListItem", true),
+		(typeof(StoreWnd), "PreviewStoreItem", false), (typeof(StoreWnd), "SkinListWnd", false)
+	};
 
 	// The art a scene refers to (sounds, materials, textures, fonts, atlases): a blank asset of that type.
 	static void Art(Component c)

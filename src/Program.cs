@@ -264,12 +264,9 @@ public static class Program
 				break;
 			case Enemy enemy:
 				GameObject body = Mesh(Host.AddChild(enemy.gameObject, "Model"));
-				var animation = body.AddComponent<Animation>();
+				var clips = body.AddComponent<Animation>();
 				foreach (string clip in new[] { "Idle", "Walk", "Dig" })
-					animation.AddClip(new AnimationClip { name = clip }, clip);
-				break;
-			case CubeCursor cursor:
-				Mesh(cursor.gameObject);
+					clips.AddClip(new AnimationClip { name = clip }, clip);
 				break;
 			case SearchWnd search:
 				// Its results come into the window itself: MainMenu hides it on every way out but a search.

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class GameSceneTests
+{
+	/// <summary>
+	/// Program's own scenes: the menu, Single player, New game, Survival, Create, until the Game scene's HUD shows.
+	/// </summary>
+	private static string StartSurvivalWorld()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
+		OptionsStorage._persistentDataPath = null;
+		Host.Reset();
+		Program.RegisterScenes();
+		Application.LoadLevel("Menu");
+		Host.Frames(5);
+		if (Host.Find("UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton") != null) Host.Execute("click UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
+		Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
+		Host.Frames(5);
+		Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
+		Host.Frames(5);
+		Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/Input TestWorld");
+		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
+		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
+		for (int i = 0; i < 600 && (HUD.Instance == null || ProgressBar.Instance != null); i++)
+			Host.Frame();
+		Assert.Equal("Game", Application.loadedLevelName);
+		Assert.Equal(GameType.Survival, Globals.GameType);
+		return data;
+	}
+
+	private static void End()
+	{
+		Host.Reset();
+		Host.Shaping = null;
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+	}
+
+	[Fact]
+	public void ToolboxSlotSelectsAndTheInventoryOpensAndCloses()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			foreach (var id in new byte[] { 4, 5, 17, 3 })	// cobblestone, planks, wood, dirt picked up
+				Assert.True(Player.Instance.Inventory.AddItemStackToInventory(new ItemStack(id, 1)));
+			Player.Instance.Inventory.DoNotifyInventoryChanged();	// the toolbox syncs as after a pick-up
+			Host.Frames(2);
+			Host.Execute("click UI/Toolbox/Hotkeys/Items/003");
+			Host.Frames(2);
+			Assert.Equal(3, Player.Instance.Inventory.CurrentItemIndex);
+			Assert.Equal(3, Player.Instance.Inventory.CurrentItem.ItemId);
+			Host.Execute("click UI/Toolbox/Hotkeys/ShowPaletteBtn");
+			Host.Frames(5);
+			Assert.Equal(Toolbox.WindowType.Inventory, ToolboxWnd.ActiveWindow);
+			Assert.True(Host.Find("UI/Toolbox/InventoryWnd(Clone)").activeInHierarchy);
+			Host.Execute("click UI/Toolbox/InventoryWnd(Clone)/CloseButton");
+			Host.Frames(5);
+			Assert.Equal(Toolbox.WindowType.None, ToolboxWnd.ActiveWindow);
+			Assert.False(Host.Find("UI/Toolbox/InventoryWnd(Clone)").activeInHierarchy);
+		}
+		finally
+		{
+			End();
+		}
+	}
+}

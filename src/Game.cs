@@ -162,7 +162,7 @@ public class Game : MonoBehaviour
                 Player.RespawnAction -= OnPlayerRespawn;
             }
 
-            _randomTicksController.UnSubscribeEvent();
+            if (TimeController.Instance != null) _randomTicksController.UnSubscribeEvent();
         }
         if (!Globals.IsMultiplayerMode)
         {

@@ -161,7 +161,12 @@ public static class Program
 	static Mob Mob(Type type)
 	{
 		var mob = (Mob)Host.NewPrefab(type.Name).AddComponent(type);
-		if (typeof(Sheep).IsAssignableFrom(type)) Model<SheepModel>(mob.gameObject, "Model");
+		if (typeof(Sheep).IsAssignableFrom(type))
+		{
+			var sheep = Model<SheepModel>(mob.gameObject, "Model");
+			Set(sheep, "ShavedMesh", new[] { Host.AddChild(sheep.gameObject, "Wool").transform });
+			Set(sheep, "ShavedMaterials", new[] { new Material(Shader.Find("Diffuse")) { name = "SheepShaved" } });
+		}
 		else Model<ImportedModel>(mob.gameObject, "Model");
 		return mob;
 	}

@@ -67,4 +67,31 @@ public class GameSceneTests
 			End();
 		}
 	}
+
+	[Fact]
+	public void ThePlayerDiesSeesTheDieWindowAndRespawnsAlive()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			Host.Frames(250);	// past the immortal start (100 ticks)
+			player.DamageEntity(100);
+			Host.Frames(5);
+			Assert.True(DieWnd.IsShowing);
+			Assert.False(player.Enabled);
+
+			Host.Execute("click " + Host.PathOf(HUD.Instance.DieWnd.RespawnBtn.gameObject));
+			for (int i = 0; i < 300 && !player.Enabled; i++)
+				Host.Frame();
+
+			Assert.False(DieWnd.IsShowing);
+			Assert.True(player.Enabled);
+			Assert.Equal(player.MaxHealth, player.Health);
+		}
+		finally
+		{
+			End();
+		}
+	}
 }

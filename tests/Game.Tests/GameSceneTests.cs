@@ -94,4 +94,31 @@ public class GameSceneTests
 			End();
 		}
 	}
+
+	[Fact]
+	public void SleepingInABedAtNightJumpsTheClockToMorning()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			var map = Map.Instance;
+			var bed = player.Position3i + new Vector3i(2, 0, 0);
+			map.SetBlock(new BlockData(BlockSet.Instance[75], 0, 15, 0), bed);
+			TimeController.Instance.Init(24000 + 14000);	// the second night
+			Assert.True(player.CanSleep());
+
+			// the tap Game.UserInputOnBuild turns into an action on the block
+			Assert.True(map.PerformActionOnBlock(new Ray(Vector3i.Map2UnityPosition(bed) + new Vector3(0f, 0.45f, 0f), Vector3.down)));
+			Host.Frames(150);
+
+			Assert.Equal(bed, player.SpawnBedPosition);
+			Assert.True(TimeController.Instance.Ticks >= 2 * 24000 - 601);	// the morning after
+			Assert.False(TimeController.IsNight());
+		}
+		finally
+		{
+			End();
+		}
+	}
 }

@@ -182,7 +182,9 @@ public static class Program
 	static T Model<T>(GameObject owner, string name) where T : ModelBase
 	{
 		var model = Child<T>(owner, name);
-		model.gameObject.AddComponent<Animation>();
+		var animation = model.gameObject.AddComponent<Animation>();
+		foreach (string clip in new[] { "Walk", "Idle", "Idle1", "Idle2", "Idle3", "Attack", "AttackBegin", "AttackMiddle", "AttackEnd", "EatBegin", "EatEnd", "FlyBegin", "FlyEnd", "Jump" })
+			animation.AddClip(new AnimationClip { name = clip }, clip);	// the clips the mobs play
 		Mesh(Host.AddChild(model.gameObject, "Mesh"));
 		if (model is ImportedModel imported) imported.RenderersContainer = model.transform;
 		return model;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class GameSceneTests
 {
@@ -115,6 +116,36 @@ public class GameSceneTests
 			Assert.Equal(bed, player.SpawnBedPosition);
 			Assert.True(TimeController.Instance.Ticks >= 2 * 24000 - 601);	// the morning after
 			Assert.False(TimeController.IsNight());
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void MobsSpawnAndWanderAndAZombieChasesAndHitsThePlayer()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			var mobs = Object.FindObjectsOfType<Mob>();
+			for (int i = 0; i < 1200 && mobs.Length == 0; i += 20, mobs = Object.FindObjectsOfType<Mob>())
+				Host.Frames(20);
+			Assert.NotEmpty(mobs);	// the world's creatures or the mob generator's
+			var start = Array.ConvertAll(mobs, m => m.Position);
+			Host.Frames(300);
+			Assert.Contains(mobs, m => (m.Position - start[Array.IndexOf(mobs, m)]).sqrMagnitude > 1f);
+
+			TimeController.Instance.Init(24000 + 14000);	// night: no sun burns the zombie
+			var zombie = MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Zombie"), player.Position + new Vector3(0f, 0.5f, 0f));	// where the player stands: free of blocks
+			Assert.NotNull(zombie);
+			for (int i = 0; i < 900 && player.Health == player.MaxHealth; i++)
+				Host.Frame();
+
+			Assert.True(player.Health < player.MaxHealth);
+			Assert.True((zombie.Position - player.Position).magnitude < 3f);
 		}
 		finally
 		{

@@ -110,7 +110,7 @@ public class ProgressBar : MonoBehaviour {
     }
 
     private void CancelLoadingButtonOnClick() {
-        if (AdsManager.IsDisplayingFullscreenAds) { return; }
+        if (AdsManager.IsDisplayingFullscreenAds || !Enabled) { return; }
 
         Audio.PlayButtonClick();
 

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The menu's jobs through Program's own Menu scene, driven by the host's input lines.
+public class MenuSceneTests : IDisposable
+{
+	const string Eula = "UIRoot/Anchor/EulaWndPrefab(Clone)";
+
+	public MenuSceneTests()
+	{
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "menu-test-" + Guid.NewGuid().ToString("N")));
+		OptionsStorage._persistentDataPath = null;
+		Host.Reset();
+		Program.RegisterScenes();
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		Host.Shaping = null;
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+	}
+
+	static void StartMenu(bool acceptEula = true)
+	{
+		Application.LoadLevel("Menu");
+		Host.Frames(5);
+		GameObject eula = Host.Find(Eula);
+		if (acceptEula && eula != null && eula.activeSelf) Host.Execute("click " + Eula + "/AcceptButton");
+	}
+
+	static bool Shown(string path)
+	{
+		GameObject go = Host.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	[Fact]
+	public void EulaShowsUntilAcceptedAndDecliningBringsItBack()
+	{
+		OptionsStorage.EulaAccepted = false;
+		StartMenu(false);
+		Assert.True(Shown(Eula));
+
+		Host.Execute("click " + Eula + "/DeclineButton");
+		Host.Frames(2);
+		Assert.False(Shown(Eula));
+		Assert.Equal("You must accept End User License Agreement in order to play this Game",
+			Host.Find("UIRoot/Anchor/MainMenu/MessageWndPrefab(Clone)/TextLabel").GetComponent<UILabel>().text);
+		Host.Execute("click UIRoot/Anchor/MainMenu/MessageWndPrefab(Clone)/OkButton");
+		Host.Frames(2);
+		Assert.True(Shown(Eula));
+
+		Host.Execute("click " + Eula + "/AcceptButton");
+		Assert.False(Shown(Eula));
+		Assert.True(Shown("UIRoot/Anchor/MainMenu/SinglePlayerButton"));
+		Assert.Equal(1, PlayerPrefs.GetInt("EulaAccepted"));
+
+		StartMenu(false);
+		Assert.False(Shown(Eula));
+	}
+
+	[Fact]
+	public void LanguageSwitchChangesTheButtonTexts()
+	{
+		Language.SwitchLanguage(LanguageCode.EN);
+		StartMenu();
+		UILabel options = Host.Find("UIRoot/Anchor/MainMenu/OptionsButton/Label").GetComponent<UILabel>();
+		Assert.Equal("Options", options.text);
+		try
+		{
+			Host.Execute("type UIRoot/Anchor/MainMenu/_languageList RU");
+			Host.Frame();
+			Assert.Equal("Настройки", options.text);
+			Assert.Equal("Скины", Host.Find("UIRoot/Anchor/MainMenu/SkinButton/Label").GetComponent<UILabel>().text);
+		}
+		finally
+		{
+			Language.SwitchLanguage(LanguageCode.EN);
+		}
+	}
+
+	static T[] Views<T>(string path) where T : Component
+	{
+		return Host.Find("UIRoot/Anchor/SkinListWndPrefab(Clone)/" + path).GetComponentsInChildren<T>();
+	}
+
+	// The skin list opens on the current pack (the default one, whose skins are free); the Marvel pack's are sold.
+	[Fact]
+	public void UnlockedSkinIsSelectedAndLockedOneOpensTheBuyPreview()
+	{
+		// A fresh start: nothing bought (the skins kept in memory forget what earlier tests bought), the first skin worn.
+		OptionsStorage.Purchases = string.Empty;
+		SkinPackSet.GetSkinPackById("marvel").Skins.ForEach(skin => skin.IsUnlocked = false);
+		OptionsStorage.Skin = 0;
+		StartMenu();
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!StoreManager.Instance.IsInitialized && clock.Elapsed.TotalSeconds < 30)
+		{
+			Host.Frame();
+			System.Threading.Thread.Sleep(5);
+		}
+		Host.Execute("click UIRoot/Anchor/MainMenu/SkinButton");
+		Host.Frames(10);
+		SkinItemView unlocked = Views<SkinItemView>("SkinsContainer").First(view => view.Skin.IsUnlocked && !view.IsSelected);
+
+		UICamera.Click(unlocked.gameObject);
+		Assert.True(unlocked.IsSelected);
+		Assert.Equal(unlocked.Skin.Index, OptionsStorage.Skin);
+		Assert.Equal(OptionsStorage.Skin, PlayerPrefs.GetInt("Skin"));
+
+		Host.Execute("click UIRoot/Anchor/SkinListWndPrefab(Clone)/SkinPackDropDownMenu/Button");
+		UICamera.Click(Views<SkinPackItemView>("SkinPackDropDownMenu/Container").First(view => view.SkinPack.Id == "marvel").gameObject);
+		Host.Frames(2);
+		SkinItemView locked = Views<SkinItemView>("SkinsContainer").First(view => !view.Skin.IsUnlocked);
+		UICamera.Click(locked.gameObject);
+
+		Assert.True(Shown("UIRoot/Anchor/SkinPreviewWndPrefab(Clone)"));
+		Assert.False(locked.IsSelected);
+		Assert.Equal(unlocked.Skin.Index, OptionsStorage.Skin);
+		// Closed, so the kept store no longer reports to the window.
+		Host.Execute("click UIRoot/Anchor/SkinPreviewWndPrefab(Clone)/CloseBtn");
+		Host.Execute("click UIRoot/Anchor/SkinListWndPrefab(Clone)/BackButton");
+		Assert.False(SkinListWnd.IsShowing);
+	}
+
+	[Fact]
+	public void EscapeAndYesQuitTheGame()
+	{
+		StartMenu();
+		Host.Execute("key Escape");
+		Host.Frames(2);
+		Host.Execute("click UIRoot/Anchor/DialogWndPrefab(Clone)/OkButton");
+
+		Assert.True((bool) typeof(Application).GetField("_quitRequested", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+	}
+}

@@ -93,9 +93,8 @@ public class MenuSceneTests : IDisposable
 	[Fact]
 	public void UnlockedSkinIsSelectedAndLockedOneOpensTheBuyPreview()
 	{
-		// A fresh start: nothing bought (the skins kept in memory forget what earlier tests bought), the first skin worn.
+		// A fresh start: nothing bought, the first skin worn.
 		OptionsStorage.Purchases = string.Empty;
-		SkinPackSet.GetSkinPackById("marvel").Skins.ForEach(skin => skin.IsUnlocked = false);
 		OptionsStorage.Skin = 0;
 		StartMenu();
 		var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -104,6 +103,8 @@ public class MenuSceneTests : IDisposable
 			Host.Frame();
 			System.Threading.Thread.Sleep(5);
 		}
+		// The skins kept in memory forget what earlier tests bought.
+		SkinPackSet.GetSkinPackById("marvel").Skins.ForEach(skin => skin.IsUnlocked = false);
 		Host.Execute("click UIRoot/Anchor/MainMenu/SkinButton");
 		Host.Frames(10);
 		SkinItemView unlocked = Views<SkinItemView>("SkinsContainer").First(view => view.Skin.IsUnlocked && !view.IsSelected);
@@ -117,6 +118,7 @@ public class MenuSceneTests : IDisposable
 		UICamera.Click(Views<SkinPackItemView>("SkinPackDropDownMenu/Container").First(view => view.SkinPack.Id == "marvel").gameObject);
 		Host.Frames(2);
 		SkinItemView locked = Views<SkinItemView>("SkinsContainer").First(view => !view.Skin.IsUnlocked);
+		Assert.Contains(locked.Skin, SkinPackSet.GetSkinPackById("marvel").Skins);
 		UICamera.Click(locked.gameObject);
 
 		Assert.True(Shown("UIRoot/Anchor/SkinPreviewWndPrefab(Clone)"));

@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class GameSceneTests
+{
+	/// <summary>
+	/// Program's own scenes: the menu, Single player, New game, Survival, Create, until the Game scene's HUD shows.
+	/// </summary>
+	private static string StartSurvivalWorld()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
+		OptionsStorage._persistentDataPath = null;
+		Host.Reset();
+		Program.RegisterScenes();
+		Application.LoadLevel("Menu");
+		Host.Frames(5);
+		if (Host.Find("UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton") != null) Host.Execute("click UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
+		Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
+		Host.Frames(5);
+		Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
+		Host.Frames(5);
+		Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/Input TestWorld");
+		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
+		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
+		for (int i = 0; i < 600 && (HUD.Instance == null || ProgressBar.Instance != null); i++)
+			Host.Frame();
+		Assert.Equal("Game", Application.loadedLevelName);
+		Assert.Equal(GameType.Survival, Globals.GameType);
+		return data;
+	}
+
+	private static void End()
+	{
+		Host.Reset();
+		Host.Shaping = null;
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+	}
+
+	[Fact]
+	public void ToolboxSlotSelectsAndTheInventoryOpensAndCloses()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			foreach (var id in new byte[] { 4, 5, 17, 3 })	// cobblestone, planks, wood, dirt picked up
+				Assert.True(Player.Instance.Inventory.AddItemStackToInventory(new ItemStack(id, 1)));
+			Player.Instance.Inventory.DoNotifyInventoryChanged();	// the toolbox syncs as after a pick-up
+			Host.Frames(2);
+			Host.Execute("click UI/Toolbox/Hotkeys/Items/003");
+			Host.Frames(2);
+			Assert.Equal(3, Player.Instance.Inventory.CurrentItemIndex);
+			Assert.Equal(3, Player.Instance.Inventory.CurrentItem.ItemId);
+			Host.Execute("click UI/Toolbox/Hotkeys/ShowPaletteBtn");
+			Host.Frames(5);
+			Assert.Equal(Toolbox.WindowType.Inventory, ToolboxWnd.ActiveWindow);
+			Assert.True(Host.Find("UI/Toolbox/InventoryWnd(Clone)").activeInHierarchy);
+			Host.Execute("click UI/Toolbox/InventoryWnd(Clone)/CloseButton");
+			Host.Frames(5);
+			Assert.Equal(Toolbox.WindowType.None, ToolboxWnd.ActiveWindow);
+			Assert.False(Host.Find("UI/Toolbox/InventoryWnd(Clone)").activeInHierarchy);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void ThePlayerDiesSeesTheDieWindowAndRespawnsAlive()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			Host.Frames(250);	// past the immortal start (100 ticks)
+			player.DamageEntity(100);
+			Host.Frames(5);
+			Assert.True(DieWnd.IsShowing);
+			Assert.False(player.Enabled);
+
+			Host.Execute("click " + Host.PathOf(HUD.Instance.DieWnd.RespawnBtn.gameObject));
+			for (int i = 0; i < 300 && !player.Enabled; i++)
+				Host.Frame();
+
+			Assert.False(DieWnd.IsShowing);
+			Assert.True(player.Enabled);
+			Assert.Equal(player.MaxHealth, player.Health);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void SleepingInABedAtNightJumpsTheClockToMorning()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			var map = Map.Instance;
+			var bed = player.Position3i + new Vector3i(2, 0, 0);
+			map.SetBlock(new BlockData(BlockSet.Instance[75], 0, 15, 0), bed);
+			TimeController.Instance.Init(24000 + 14000);	// the second night
+			Assert.True(player.CanSleep());
+
+			// the tap Game.UserInputOnBuild turns into an action on the block
+			Assert.True(map.PerformActionOnBlock(new Ray(Vector3i.Map2UnityPosition(bed) + new Vector3(0f, 0.45f, 0f), Vector3.down)));
+			Host.Frames(150);
+
+			Assert.Equal(bed, player.SpawnBedPosition);
+			Assert.True(TimeController.Instance.Ticks >= 2 * 24000 - 601);	// the morning after
+			Assert.False(TimeController.IsNight());
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void MobsSpawnAndWanderAndAZombieChasesAndHitsThePlayer()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			var mobs = Object.FindObjectsOfType<Mob>();
+			for (int i = 0; i < 1200 && mobs.Length == 0; i += 20, mobs = Object.FindObjectsOfType<Mob>())
+				Host.Frames(20);
+			Assert.NotEmpty(mobs);	// the world's creatures or the mob generator's
+			var start = Array.ConvertAll(mobs, m => m.Position);
+			Host.Frames(300);
+			Assert.Contains(mobs, m => (m.Position - start[Array.IndexOf(mobs, m)]).sqrMagnitude > 1f);
+
+			TimeController.Instance.Init(24000 + 14000);	// night: no sun burns the zombie
+			var zombie = MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Zombie"), player.Position + new Vector3(0f, 0.5f, 0f));	// where the player stands: free of blocks
+			Assert.NotNull(zombie);
+			for (int i = 0; i < 900 && player.Health == player.MaxHealth; i++)
+				Host.Frame();
+
+			Assert.True(player.Health < player.MaxHealth);
+			Assert.True((zombie.Position - player.Position).magnitude < 3f);
+		}
+		finally
+		{
+			End();
+		}
+	}
+}

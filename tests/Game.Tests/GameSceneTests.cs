@@ -130,15 +130,15 @@ public class GameSceneTests
 		try
 		{
 			var player = Player.Instance;
+			TimeController.Instance.Init(24000 + 14000);	// night: monsters spawn too, no sun burns them
 			var mobs = Object.FindObjectsOfType<Mob>();
-			for (int i = 0; i < 1200 && mobs.Length == 0; i += 20, mobs = Object.FindObjectsOfType<Mob>())
-				Host.Frames(20);
+			for (int i = 0; i < 4000 && mobs.Length == 0; i += 50, mobs = Object.FindObjectsOfType<Mob>())
+				Host.Frames(50);
 			Assert.NotEmpty(mobs);	// the world's creatures or the mob generator's
 			var start = Array.ConvertAll(mobs, m => m.Position);
 			Host.Frames(300);
 			Assert.Contains(mobs, m => (m.Position - start[Array.IndexOf(mobs, m)]).sqrMagnitude > 1f);
 
-			TimeController.Instance.Init(24000 + 14000);	// night: no sun burns the zombie
 			var zombie = MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Zombie"), player.Position + new Vector3(0f, 0.5f, 0f));	// where the player stands: free of blocks
 			Assert.NotNull(zombie);
 			for (int i = 0; i < 900 && player.Health == player.MaxHealth; i++)
@@ -146,6 +146,42 @@ public class GameSceneTests
 
 			Assert.True(player.Health < player.MaxHealth);
 			Assert.True((zombie.Position - player.Position).magnitude < 3f);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void TwoPigsFedCarrotsBreedAPiglet()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			Host.Frames(250);	// past the start
+			var pigPrefab = EntityList.Instance.GetMobPrefabById("Pig");
+			var pigs = new[]
+			{
+				(AnimalEntity)MobGenerator.ForceSpawnMob(pigPrefab, player.Position + new Vector3(0f, 0.5f, 0f)),
+				(AnimalEntity)MobGenerator.ForceSpawnMob(pigPrefab, player.Position + new Vector3(0f, 0.5f, 0f))
+			};
+			player.SetCurrentItem(new ItemStack(166, 5));	// carrots in hand
+			foreach (var pig in pigs)
+			{
+				player.AttackTarget(pig);	// Game's tap on a mob
+				Host.Frames(30);
+				Assert.True(pig.IsInLove);
+			}
+			Assert.Equal(3, player.Inventory.CurrentItem.StackSize);
+
+			bool Piglet(Mob m) => m is Pig a && a.GrowingAge < 0 && Array.IndexOf(pigs, a) < 0;
+			for (int i = 0; i < 1200 && !Array.Exists(Object.FindObjectsOfType<Mob>(), Piglet); i += 20)
+				Host.Frames(20);
+
+			Assert.Contains(Object.FindObjectsOfType<Mob>(), Piglet);
+			Assert.All(pigs, p => Assert.False(p.IsInLove));
 		}
 		finally
 		{

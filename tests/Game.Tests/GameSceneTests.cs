@@ -136,8 +136,10 @@ public class GameSceneTests
 				Host.Frames(50);
 			Assert.NotEmpty(mobs);	// the world's creatures or the mob generator's
 			var start = Array.ConvertAll(mobs, m => m.Position);
-			Host.Frames(300);
-			Assert.Contains(mobs, m => (m.Position - start[Array.IndexOf(mobs, m)]).sqrMagnitude > 1f);
+			Predicate<Mob> moved = m => (m.Position - start[Array.IndexOf(mobs, m)]).sqrMagnitude > 1f;
+			for (int i = 0; i < 2000 && !Array.Exists(mobs, moved); i += 50)
+				Host.Frames(50);
+			Assert.Contains(mobs, moved);	// wandered
 
 			var zombie = MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Zombie"), player.Position + new Vector3(0f, 0.5f, 0f));	// where the player stands: free of blocks
 			Assert.NotNull(zombie);

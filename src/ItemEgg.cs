@@ -9,7 +9,7 @@ public class ItemEgg : Item
 
     public override void OnItemUse(Map map, ItemStack itemStack, Ray ray)
     {
-        var chunkPosition = Chunk.ToChunkPosition((Vector3i)ray.origin);
+        var chunkPosition = Chunk.ToChunkPosition(Vector3i.Unity2MapPosition(ray.origin));
         var entity = EntityList.Instance.Instantiate("Egg", ray.origin, map.GetChunk(chunkPosition));
         var item = (EggEntity)entity;
         item.Initialize(itemStack.Item, Player.Instance, ray);

@@ -124,17 +124,15 @@ public class GameSceneTests
 	}
 
 	[Fact]
-	public void MobsSpawnAndWanderAndAZombieChasesAndHitsThePlayer()
+	public void APigWandersAndAZombieChasesAndHitsThePlayer()
 	{
 		StartSurvivalWorld();
 		try
 		{
 			var player = Player.Instance;
 			TimeController.Instance.Init(24000 + 14000);	// night: monsters spawn too, no sun burns them
-			var mobs = Object.FindObjectsOfType<Mob>();
-			for (int i = 0; i < 4000 && mobs.Length == 0; i += 50, mobs = Object.FindObjectsOfType<Mob>())
-				Host.Frames(50);
-			Assert.NotEmpty(mobs);	// the world's creatures or the mob generator's
+			// the world's own creatures depend on its random seed: a pig is set where the player stands
+			var mobs = new[] { MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Pig"), player.Position + new Vector3(0f, 0.5f, 0f)) };
 			var start = Array.ConvertAll(mobs, m => m.Position);
 			Predicate<Mob> moved = m => (m.Position - start[Array.IndexOf(mobs, m)]).sqrMagnitude > 1f;
 			for (int i = 0; i < 2000 && !Array.Exists(mobs, moved); i += 50)

@@ -17,16 +17,16 @@ public class GameSceneTests
 		Host.Reset();
 		Program.RegisterScenes();
 		Application.LoadLevel("Menu");
-		Host.Frames(5);
+		WaitFrames();
 		if (Host.Find("UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton") != null) Host.Execute("click UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
 		Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
-		Host.Frames(5);
+		WaitFrames();
 		Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
-		Host.Frames(5);
+		WaitFrames();
 		Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/Input TestWorld");
 		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
 		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
-		for (int i = 0; i < 600 && (HUD.Instance == null || ProgressBar.Instance != null); i++)
+		for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(60) && (Application.loadedLevelName != "Game" || HUD.Instance == null || ProgressBar.Instance != null); )
 			Host.Frame();
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.Equal(GameType.Survival, Globals.GameType);
@@ -55,11 +55,11 @@ public class GameSceneTests
 			Assert.Equal(3, Player.Instance.Inventory.CurrentItemIndex);
 			Assert.Equal(3, Player.Instance.Inventory.CurrentItem.ItemId);
 			Host.Execute("click UI/Toolbox/Hotkeys/ShowPaletteBtn");
-			Host.Frames(5);
+			WaitFrames();
 			Assert.Equal(Toolbox.WindowType.Inventory, ToolboxWnd.ActiveWindow);
 			Assert.True(Host.Find("UI/Toolbox/InventoryWnd(Clone)").activeInHierarchy);
 			Host.Execute("click UI/Toolbox/InventoryWnd(Clone)/CloseButton");
-			Host.Frames(5);
+			WaitFrames();
 			Assert.Equal(Toolbox.WindowType.None, ToolboxWnd.ActiveWindow);
 			Assert.False(Host.Find("UI/Toolbox/InventoryWnd(Clone)").activeInHierarchy);
 		}
@@ -78,7 +78,7 @@ public class GameSceneTests
 			var player = Player.Instance;
 			Host.Frames(250);	// past the immortal start (100 ticks)
 			player.DamageEntity(100);
-			Host.Frames(5);
+			WaitFrames();
 			Assert.True(DieWnd.IsShowing);
 			Assert.False(player.Enabled);
 
@@ -187,5 +187,15 @@ public class GameSceneTests
 		{
 			End();
 		}
+	}
+
+	/// <summary>
+	/// Five frames, then more until a second has passed: some of the menu's steps wait in real time.
+	/// </summary>
+	private static void WaitFrames()
+	{
+		var start = DateTime.Now;
+		for (var i = 0; i < 5 || DateTime.Now - start < TimeSpan.FromSeconds(1); i++)
+			Host.Frame();
 	}
 }

@@ -20,16 +20,16 @@ public class StartTests
 		{
 			Program.RegisterScenes();
 			Application.LoadLevel("Menu");
-			Host.Frames(5);
+			WaitFrames();
 			GameObject eula = Host.Find("UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
 			if (eula != null) Host.Execute("click UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
 			Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
-			Host.Frames(5);
+			WaitFrames();
 			Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
-			Host.Frames(5);
+			WaitFrames();
 			Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/Input TestWorld");
 			Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
-			for (int i = 0; i < 600 && (HUD.Instance == null || ProgressBar.Instance != null); i++)
+			for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(60) && (Application.loadedLevelName != "Game" || HUD.Instance == null || ProgressBar.Instance != null); )
 				Host.Frame();
 
 			Assert.Equal("Game", Application.loadedLevelName);
@@ -44,5 +44,15 @@ public class StartTests
 			Host.Shaping = null;
 			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
 		}
+	}
+
+	/// <summary>
+	/// Five frames, then more until a second has passed: some of the menu's steps wait in real time.
+	/// </summary>
+	private static void WaitFrames()
+	{
+		var start = DateTime.Now;
+		for (var i = 0; i < 5 || DateTime.Now - start < TimeSpan.FromSeconds(1); i++)
+			Host.Frame();
 	}
 }

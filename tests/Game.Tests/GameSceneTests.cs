@@ -83,7 +83,8 @@ public class GameSceneTests
 			Assert.False(player.Enabled);
 
 			Host.Execute("click " + Host.PathOf(HUD.Instance.DieWnd.RespawnBtn.gameObject));
-			for (int i = 0; i < 300 && !player.Enabled; i++)
+			// The respawn rebuilds the world around the spawn on the worker: wait by real time as well.
+			for (var start = DateTime.Now; !player.Enabled && DateTime.Now - start < TimeSpan.FromSeconds(60); )
 				Host.Frame();
 
 			Assert.False(DieWnd.IsShowing);

@@ -52,8 +52,12 @@ public class Chunk
             _blocks = new BlockData[BLOCKS_COUNT];
 
         HeightMap = new byte[SIZE_X][];
+        Biomes = new byte[SIZE_X][];
         for (var x = 0; x < SIZE_X; x++)
+        {
             HeightMap[x] = new byte[SIZE_Z];
+            Biomes[x] = new byte[SIZE_Z];
+        }
 
         for (var i = 0; i < 8; i++)
             Chunklets[i] = isStub

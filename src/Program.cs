@@ -46,6 +46,12 @@ public static class Program
 		var ads = Child<AdsService>(ui, "AdsService");
 		var menu = Child<MainMenu>(Child<UIAnchor>(ui, "Anchor").gameObject, "MainMenu");
 		menu.AdsService = ads;
+		menu.MainButtonsAnchor = Child<UIAnchor>(menu.gameObject, "MainButtonsAnchor");	// the buttons shown and hidden with it
+		menu.MultiPlayerButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "MultiPlayerButton");
+		menu.OptionsButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "OptionsButton");
+		menu.MoreButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "MoreButton");
+		menu.SkinButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "SkinButton");
+		menu.WatchReplaysButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "WatchReplaysButton");
 		menu.CrossAdContainer = Child<CrossAdContainer>(ui, "CrossAdContainer");
 		menu.ProgressBarPrefab = ProgressBarPrefab();
 		var languages = Child<UIPopupList>(menu.gameObject, "_languageList");
@@ -174,7 +180,8 @@ public static class Program
 	static T Entity<T>() where T : Entity
 	{
 		var entity = Prefab<T>(typeof(T).Name);
-		Model<GeneratedModel>(entity.gameObject, "Model");
+		if (entity is DroppableItem) Model<GeneratedModel>(entity.gameObject, "Model");	// the item's mesh is built
+		else Model<ImportedModel>(entity.gameObject, "Model");	// thrown ones: own material, as a mob's
 		return entity;
 	}
 

@@ -38,6 +38,12 @@ public abstract class ThrowableEntity : Entity, IProjectile
 
 	#region Methods
 
+	protected override void AwakeInternal()
+	{
+		base.AwakeInternal();
+		Enabled = true;
+	}
+
 	public void Initialize(Item item, LivingEntity thrower, Ray ray)
 	{
 		Initialize(thrower, ray);

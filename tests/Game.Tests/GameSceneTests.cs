@@ -69,7 +69,7 @@ public class GameSceneTests
 		}
 	}
 
-	[Fact(Skip = "Open fault: in some full runs the respawn never enables the player again (issue 9)")]
+	[Fact]
 	public void ThePlayerDiesSeesTheDieWindowAndRespawnsAlive()
 	{
 		StartSurvivalWorld();
@@ -155,13 +155,16 @@ public class GameSceneTests
 	}
 
 	[Fact]
-	public void TwoPigsFedCarrotsBreedAPiglet()
+	public void AnimalsSpawnAndTwoPigsFedCarrotsBreedAPiglet()
 	{
 		StartSurvivalWorld();
 		try
 		{
 			var player = Player.Instance;
 			Host.Frames(250);	// past the start
+			for (int i = 0; i < 1500 && Object.FindObjectsOfType<AnimalEntity>().Length == 0; i += 50)
+				Host.Frames(50);
+			Assert.NotEmpty(Object.FindObjectsOfType<AnimalEntity>());	// the map's own spawning, on the ticks
 			var pigPrefab = EntityList.Instance.GetMobPrefabById("Pig");
 			var pigs = new[]
 			{
@@ -183,6 +186,36 @@ public class GameSceneTests
 
 			Assert.Contains(Object.FindObjectsOfType<Mob>(), Piglet);
 			Assert.All(pigs, p => Assert.False(p.IsInLove));
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	[Fact]
+	public void AThrownEggFliesAndBreaksWhereItLands()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			player.SetCurrentItem(new ItemStack(164, 2));
+			// Game.UserInputOnBuild's tap at no block in reach: the egg leaves along the ray, up into the open sky
+			Map.Instance.UseItem(new Ray(player.Position + new Vector3(0f, 1.6f, 0f), new Vector3(0.3f, 1f, 0f)), player.Inventory.CurrentItem);
+			var egg = Object.FindObjectOfType<EggEntity>();
+			Assert.NotNull(egg);
+			Assert.Equal(1, player.Inventory.CurrentItem.StackSize);
+			var start = egg.Position;
+			var highest = start.y;
+			for (int i = 0; i < 3000 && egg; i += 10)
+			{
+				highest = Mathf.Max(highest, egg.Position.y);
+				Host.Frames(10);
+			}
+
+			Assert.True(highest > start.y + 5f);	// flew
+			Assert.Null(Object.FindObjectOfType<EggEntity>());	// fell back and broke
 		}
 		finally
 		{

@@ -45,6 +45,7 @@ public class MenuSceneTests : IDisposable
 		OptionsStorage.EulaAccepted = false;
 		StartMenu(false);
 		Assert.True(Shown(Eula));
+		Assert.False(Shown("UIRoot/Anchor/MainMenu/MainButtonsAnchor/MultiPlayerButton"));	// nothing to play behind it
 
 		Host.Execute("click " + Eula + "/DeclineButton");
 		Host.Frames(2);
@@ -69,14 +70,14 @@ public class MenuSceneTests : IDisposable
 	{
 		Language.SwitchLanguage(LanguageCode.EN);
 		StartMenu();
-		UILabel options = Host.Find("UIRoot/Anchor/MainMenu/OptionsButton/Label").GetComponent<UILabel>();
+		UILabel options = Host.Find("UIRoot/Anchor/MainMenu/MainButtonsAnchor/OptionsButton/Label").GetComponent<UILabel>();
 		Assert.Equal("Options", options.text);
 		try
 		{
 			Host.Execute("type UIRoot/Anchor/MainMenu/_languageList RU");
 			Host.Frame();
 			Assert.Equal("Настройки", options.text);
-			Assert.Equal("Скины", Host.Find("UIRoot/Anchor/MainMenu/SkinButton/Label").GetComponent<UILabel>().text);
+			Assert.Equal("Скины", Host.Find("UIRoot/Anchor/MainMenu/MainButtonsAnchor/SkinButton/Label").GetComponent<UILabel>().text);
 		}
 		finally
 		{
@@ -103,7 +104,7 @@ public class MenuSceneTests : IDisposable
 			Host.Frame();
 			System.Threading.Thread.Sleep(5);
 		}
-		Host.Execute("click UIRoot/Anchor/MainMenu/SkinButton");
+		Host.Execute("click UIRoot/Anchor/MainMenu/MainButtonsAnchor/SkinButton");
 		Host.Frames(10);
 		SkinItemView unlocked = Views<SkinItemView>("SkinsContainer").First(view => view.Skin.IsUnlocked && !view.IsSelected);
 

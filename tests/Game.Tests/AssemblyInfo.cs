@@ -9,5 +9,9 @@ using Xunit.Sdk;
 
 public class ResetEngineAfterTestAttribute : BeforeAfterTestAttribute
 {
-	public override void After(MethodInfo methodUnderTest) => UnityEngine.Host.Reset();
+	public override void After(MethodInfo methodUnderTest)
+	{
+		UnityEngine.Host.Reset();
+		UnityEngine.Host.Shaping = null;
+	}
 }

@@ -201,8 +201,8 @@ public class GameSceneTests
 		{
 			var player = Player.Instance;
 			player.SetCurrentItem(new ItemStack(164, 2));
-			// Game.UserInputOnBuild's tap at no block in reach: the egg leaves along the ray, up into the open sky
-			Map.Instance.UseItem(new Ray(player.Position + new Vector3(0f, 1.6f, 0f), new Vector3(0.3f, 1f, 0f)), player.Inventory.CurrentItem);
+			// Game.UserInputOnBuild's tap at no block in reach: the egg leaves along the ray, here from above the trees
+			Map.Instance.UseItem(new Ray(player.Position + new Vector3(0f, 20f, 0f), new Vector3(0.1f, 1f, 0f)), player.Inventory.CurrentItem);
 			var egg = Object.FindObjectOfType<EggEntity>();
 			Assert.NotNull(egg);
 			Assert.Equal(1, player.Inventory.CurrentItem.StackSize);

@@ -90,9 +90,9 @@ public class MenuSceneTests : IDisposable
 		return Host.Find("UIRoot/Anchor/SkinListWndPrefab(Clone)/" + path).GetComponentsInChildren<T>();
 	}
 
-	// The skin list opens on the current pack (the default one, whose skins are free).
+	// The skin list opens on the current pack (the default one, whose skins are free); the Marvel pack's are sold.
 	[Fact]
-	public void UnlockedSkinIsSelectedAndSaved()
+	public void UnlockedSkinIsSelectedAndLockedOneOpensTheBuyPreview()
 	{
 		// A fresh start: nothing bought, the first skin worn.
 		OptionsStorage.Purchases = string.Empty;
@@ -104,6 +104,8 @@ public class MenuSceneTests : IDisposable
 			Host.Frame();
 			System.Threading.Thread.Sleep(5);
 		}
+		// The skins kept in memory forget what earlier tests bought.
+		SkinPackSet.GetSkinPackById("marvel").Skins.ForEach(skin => skin.IsUnlocked = false);
 		Host.Execute("click UIRoot/Anchor/MainMenu/MainButtonsAnchor/SkinButton");
 		Host.Frames(10);
 		SkinItemView unlocked = Views<SkinItemView>("SkinsContainer").First(view => view.Skin.IsUnlocked && !view.IsSelected);
@@ -113,7 +115,18 @@ public class MenuSceneTests : IDisposable
 		Assert.Equal(unlocked.Skin.Index, OptionsStorage.Skin);
 		Assert.Equal(OptionsStorage.Skin, PlayerPrefs.GetInt("Skin"));
 
+		Host.Execute("click UIRoot/Anchor/SkinListWndPrefab(Clone)/SkinPackDropDownMenu/Button");
+		UICamera.Click(Views<SkinPackItemView>("SkinPackDropDownMenu/Container").First(view => view.SkinPack.Id == "marvel").gameObject);
+		Host.Frames(2);
+		SkinItemView locked = Views<SkinItemView>("SkinsContainer").First(view => !view.Skin.IsUnlocked);
+		Assert.Contains(locked.Skin, SkinPackSet.GetSkinPackById("marvel").Skins);
+		UICamera.Click(locked.gameObject);
+
+		Assert.True(Shown("UIRoot/Anchor/SkinPreviewWndPrefab(Clone)"));
+		Assert.False(locked.IsSelected);
+		Assert.Equal(unlocked.Skin.Index, OptionsStorage.Skin);
 		// Closed, so the kept store no longer reports to the window.
+		Host.Execute("click UIRoot/Anchor/SkinPreviewWndPrefab(Clone)/CloseBtn");
 		Host.Execute("click UIRoot/Anchor/SkinListWndPrefab(Clone)/BackButton");
 		Assert.False(SkinListWnd.IsShowing);
 	}

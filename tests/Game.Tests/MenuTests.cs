@@ -9,6 +9,7 @@ public class MenuTests
 	static void LoadMenuObjects()
 	{
 		Host.Reset();
+		Program.RegisterScenes();	// the start's shaping: the assets (the skin packs' materials) a scene file gives
 		Host.RegisterScene("MenuObjects", () =>
 		{
 			new GameObject("Immortal").AddComponent<Immortal>();

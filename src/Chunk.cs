@@ -523,7 +523,8 @@ public class Chunk
 
         Chunklets = null;
 
-        ChunkContent.Dispose(_content);
+        if (_content != null) // a chunk made for an empty map slot holds no pooled content
+            ChunkContent.Dispose(_content);
         _content = null;
     }
 

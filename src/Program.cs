@@ -94,6 +94,7 @@ public static class Program
 		Model<PlayerModel>(player.gameObject, "PlayerModel");
 		var head = new GameObject("MainCamera") { tag = "MainCamera" };
 		head.transform.parent = player.transform;
+		head.transform.localPosition = Vector3.up * player.EyeHeight; // the eyes: the player's transform is at its feet
 		Camera camera = head.AddComponent<Camera>();
 		var optimizer = map.gameObject.AddComponent<MapOptimizer>(); // after the Player: its Awake takes Player.Instance
 		var input = Root<PlayerInput>("PlayerInput");

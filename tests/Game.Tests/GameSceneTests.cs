@@ -162,9 +162,9 @@ public class GameSceneTests
 		{
 			var player = Player.Instance;
 			Host.Frames(250);	// past the start
-			for (int i = 0; i < 1500 && Object.FindObjectsOfType<AnimalEntity>().Length == 0; i += 50)
+			for (int i = 0; i < 1500 && Object.FindObjectsOfType<Mob>().Length == 0; i += 50)
 				Host.Frames(50);
-			Assert.NotEmpty(Object.FindObjectsOfType<AnimalEntity>());	// the map's own spawning, on the ticks
+			Assert.NotEmpty(Object.FindObjectsOfType<Mob>());	// the map's own spawning, on the ticks
 			var pigPrefab = EntityList.Instance.GetMobPrefabById("Pig");
 			var pigs = new[]
 			{

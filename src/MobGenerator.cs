@@ -138,6 +138,9 @@ public class MobGenerator : IDisposable
     private int GetSpawnHeight(Chunk c, Random rnd, int x, int z)
     {
         byte heights = c.HeightMap[x][z];
+        var column = Chunk.ToWorldPosition(c.Position, x, 0, z); // the map takes world columns
+        x = column.x;
+        z = column.z;
         
         if (rnd.Next(0, 3) == 0)
         {

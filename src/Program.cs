@@ -191,7 +191,7 @@ public static class Program
 	{
 		var model = Child<T>(owner, name);
 		var animation = model.gameObject.AddComponent<Animation>();
-		foreach (string clip in new[] { "Walk", "Idle", "Idle1", "Idle2", "Idle3", "Attack", "AttackBegin", "AttackMiddle", "AttackEnd", "EatBegin", "EatEnd", "FlyBegin", "FlyEnd", "Jump" })
+		foreach (string clip in new[] { "Walk", "Idle", "Idle1", "Idle2", "Idle3", "IdleBegin", "IdleDo", "IdleEnd", "Idle3Begin", "Idle3Do", "Idle3End", "Attack", "AttackBegin", "AttackMiddle", "AttackEnd", "EatBegin", "EatDo", "EatEnd", "Fly", "FlyBegin", "FlyEnd", "Jump" })
 			animation.AddClip(new AnimationClip { name = clip }, clip);	// the clips the mobs play
 		Mesh(Host.AddChild(model.gameObject, "Mesh"));
 		if (model is ImportedModel imported) imported.RenderersContainer = model.transform;
@@ -410,6 +410,7 @@ public static class Program
 				break;
 			case MoonController moon:
 				moon.MoonPhases = new[] { new Material(Shader.Find("Diffuse")) };
+				Mesh(moon.Moon = Host.AddChild(moon.gameObject, "Moon"));
 				break;
 			case UIProgressBar bar:
 				bar.backgroundWidget = Child<UISprite>(bar.gameObject, "Background");

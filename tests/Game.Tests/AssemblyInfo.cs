@@ -11,6 +11,8 @@ public class ResetEngineAfterTestAttribute : BeforeAfterTestAttribute
 {
 	public override void After(MethodInfo methodUnderTest)
 	{
+		// The worker's queues are static: what a test's world left queued would hold up the next one's loading.
+		new UnityEngine.GameObject("ThreadProcessor").AddComponent<ThreadProcessor>().Clear();
 		UnityEngine.Host.Reset();
 		UnityEngine.Host.Shaping = null;
 	}

@@ -92,7 +92,8 @@ namespace UnityEngine
         public static void Quit() => _quitRequested = true;
 
         // The screen here is text: there is no picture to save, so no file is written.
-        public static void CaptureScreenshot(string filename) => Console.WriteLine("screenshot: no picture to save as " + filename);
+        // The renderer draws nothing here: the picture saved is an empty file.
+        public static void CaptureScreenshot(string filename) => File.WriteAllBytes(filename, new byte[0]);
 
         public static void OpenURL(string url) => Console.WriteLine("open url: " + url);
     }

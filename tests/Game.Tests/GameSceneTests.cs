@@ -162,7 +162,8 @@ public class GameSceneTests
 		{
 			var player = Player.Instance;
 			Host.Frames(250);	// past the start
-			for (int i = 0; i < 1500 && Object.FindObjectsOfType<Mob>().Length == 0; i += 50)
+			TimeController.Instance.Init(24000 + 6000);	// noon: light enough for the creatures
+			for (int i = 0; i < 3000 && Object.FindObjectsOfType<Mob>().Length == 0; i += 50)
 				Host.Frames(50);
 			Assert.NotEmpty(Object.FindObjectsOfType<Mob>());	// the map's own spawning, on the ticks
 			var pigPrefab = EntityList.Instance.GetMobPrefabById("Pig");

@@ -19,11 +19,9 @@ public class GameSceneTests
 		Application.LoadLevel("Menu");
 		WaitFrames();
 		if (Host.Find("UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton") != null) Host.Execute("click UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
-		Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
-		WaitFrames();
-		Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
-		WaitFrames();
-		Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/Input TestWorld");
+		Host.Execute("click " + WhenShown("UIRoot/Anchor/MainMenu/SinglePlayerButton"));
+		Host.Execute("click " + WhenShown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton"));
+		Host.Execute("type " + WhenShown("UIRoot/Anchor/NewGameWndPrefab(Clone)/Input") + " TestWorld");
 		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
 		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
 		for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(60) && (Application.loadedLevelName != "Game" || HUD.Instance == null || ProgressBar.Instance != null); )
@@ -163,8 +161,9 @@ public class GameSceneTests
 			var player = Player.Instance;
 			Host.Frames(250);	// past the start
 			TimeController.Instance.Init(24000 + 6000);	// noon: light enough for the creatures
-			for (int i = 0; i < 3000 && Object.FindObjectsOfType<Mob>().Length == 0; i += 50)
-				Host.Frames(50);
+			// the map is lit on the worker: wait by real time as well
+			for (var start = DateTime.Now; Object.FindObjectsOfType<Mob>().Length == 0 && DateTime.Now - start < TimeSpan.FromSeconds(60); )
+				Host.Frames(10);
 			Assert.NotEmpty(Object.FindObjectsOfType<Mob>());	// the map's own spawning, on the ticks
 			var pigPrefab = EntityList.Instance.GetMobPrefabById("Pig");
 			var pigs = new[]
@@ -222,6 +221,16 @@ public class GameSceneTests
 		{
 			End();
 		}
+	}
+
+	/// <summary>
+	/// The path, once its object shows: on a busy machine the menu's windows may take longer than a second.
+	/// </summary>
+	internal static string WhenShown(string path)
+	{
+		for (var start = DateTime.Now; Host.Find(path)?.activeInHierarchy != true && DateTime.Now - start < TimeSpan.FromSeconds(30); )
+			Host.Frame();
+		return path;
 	}
 
 	/// <summary>

@@ -23,11 +23,9 @@ public class StartTests
 			WaitFrames();
 			GameObject eula = Host.Find("UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
 			if (eula != null) Host.Execute("click UIRoot/Anchor/EulaWndPrefab(Clone)/AcceptButton");
-			Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
-			WaitFrames();
-			Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
-			WaitFrames();
-			Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/Input TestWorld");
+			Host.Execute("click " + GameSceneTests.WhenShown("UIRoot/Anchor/MainMenu/SinglePlayerButton"));
+			Host.Execute("click " + GameSceneTests.WhenShown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton"));
+			Host.Execute("type " + GameSceneTests.WhenShown("UIRoot/Anchor/NewGameWndPrefab(Clone)/Input") + " TestWorld");
 			Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
 			for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(60) && (Application.loadedLevelName != "Game" || HUD.Instance == null || ProgressBar.Instance != null); )
 				Host.Frame();

@@ -14,6 +14,7 @@ public class GameSceneTests
 		string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
 		OptionsStorage._persistentDataPath = null;
+		OptionsStorage.GamesStarted = 0;	// a fresh start: the kept count would ask "rate us" on every tenth game
 		Host.Reset();
 		Program.RegisterScenes();
 		Application.LoadLevel("Menu");

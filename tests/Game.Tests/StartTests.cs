@@ -15,6 +15,7 @@ public class StartTests
 		string data = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
 		OptionsStorage._persistentDataPath = null;
+		OptionsStorage.GamesStarted = 0;	// a fresh start: the kept count would ask "rate us" on every tenth game
 		Host.Reset();
 		try
 		{

@@ -47,11 +47,8 @@ public static class Program
 		var menu = Child<MainMenu>(Child<UIAnchor>(ui, "Anchor").gameObject, "MainMenu");
 		menu.AdsService = ads;
 		menu.MainButtonsAnchor = Child<UIAnchor>(menu.gameObject, "MainButtonsAnchor");	// the buttons shown and hidden with it
-		menu.MultiPlayerButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "MultiPlayerButton");
-		menu.OptionsButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "OptionsButton");
-		menu.MoreButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "MoreButton");
-		menu.SkinButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "SkinButton");
-		menu.WatchReplaysButton = Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, "WatchReplaysButton");
+		foreach (string button in new[] { "MultiPlayerButton", "OptionsButton", "MoreButton", "SkinButton", "WatchReplaysButton" })
+			Set(menu, button, Child<UIButtonAdv>(menu.MainButtonsAnchor.gameObject, button));
 		menu.CrossAdContainer = Child<CrossAdContainer>(ui, "CrossAdContainer");
 		menu.ProgressBarPrefab = ProgressBarPrefab();
 		var languages = Child<UIPopupList>(menu.gameObject, "_languageList");

@@ -11,6 +11,16 @@ public class GameSceneTests
 	/// </summary>
 	private static string StartSurvivalWorld()
 	{
+		var data = StartWorld(true);
+		Assert.Equal(GameType.Survival, Globals.GameType);
+		return data;
+	}
+
+	/// <summary>
+	/// Job 1 as the user runs it in a fresh data folder: Single player, New game, a name, the game type, Create.
+	/// </summary>
+	internal static string StartWorld(bool survival)
+	{
 		string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
 		OptionsStorage._persistentDataPath = null;
@@ -23,19 +33,17 @@ public class GameSceneTests
 		Host.Execute("click " + WhenShown("UIRoot/Anchor/MainMenu/SinglePlayerButton"));
 		Host.Execute("click " + WhenShown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton"));
 		Host.Execute("type " + WhenShown("UIRoot/Anchor/NewGameWndPrefab(Clone)/Input") + " TestWorld");
-		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
+		if (survival) Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
 		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
 		for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(60) && (Application.loadedLevelName != "Game" || HUD.Instance == null || ProgressBar.Instance != null); )
 			Host.Frame();
 		Assert.Equal("Game", Application.loadedLevelName);
-		Assert.Equal(GameType.Survival, Globals.GameType);
 		return data;
 	}
 
-	private static void End()
+	// The engine is reset after each test (AssemblyInfo); the data folder setting goes with the test.
+	internal static void End()
 	{
-		Host.Reset();
-		Host.Shaping = null;
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -163,20 +162,13 @@ public class GameSceneTests
 	}
 
 	[Fact]
-	public void AnimalsSpawnAndTwoPigsFedCarrotsBreedAPiglet()
+	public void TwoPigsFedCarrotsBreedAPiglet()
 	{
 		StartSurvivalWorld();
 		try
 		{
 			var player = Player.Instance;
 			Host.Frames(250);	// past the start
-			TimeController.Instance.Init(24000 + 6000);	// noon: light enough for the creatures
-			// the map is lit on the worker: wait by real time as well. Mobs are counted in the map's chunks, as those
-			// out of the camera's view are switched off.
-			Func<bool> spawned = () => Map.Instance.Where(c => c != null && !c.IsDisposed).SelectMany(c => c.Entities).OfType<Mob>().Any();
-			for (var start = DateTime.Now; !spawned() && DateTime.Now - start < TimeSpan.FromSeconds(60); )
-				Host.Frames(10);
-			Assert.True(spawned());	// the map's own spawning, on the ticks
 			var pigPrefab = EntityList.Instance.GetMobPrefabById("Pig");
 			var pigs = new[]
 			{

@@ -324,7 +324,6 @@ public static class Program
 				break;
 			case SinglePlayerWnd single:
 				var listItem = Prefab<SavedGameListItem>("SavedGameListItem");
-				listItem.gameObject.AddComponent<UIDragScrollView>();
 				Collider(listItem.gameObject);
 				Set(single, "_listItem", listItem);
 				break;
@@ -405,6 +404,12 @@ public static class Program
 				foreach (FieldInfo f in typeof(MaterialsLibrary).GetFields().Where(f => f.FieldType == typeof(Material[])))
 					f.SetValue(skins, new[] { new Material(Shader.Find("Diffuse")) { name = f.Name } });
 				break;
+			case SunController sun:
+				Mesh(sun.Sun = Host.AddChild(sun.gameObject, "Sun"));
+				break;
+			case ParticleType particle:
+				Child<ParticleSystem>(particle.gameObject, "ParticleSystem");
+				break;
 			case MoonController moon:
 				moon.MoonPhases = new[] { new Material(Shader.Find("Diffuse")) };
 				Mesh(moon.Moon = Host.AddChild(moon.gameObject, "Moon"));
@@ -422,6 +427,8 @@ public static class Program
 		}
 		if (c is UIWidgetContainer || c is Palette || c is FreeCoinsWnd || c is OptionWndItem || c is SkinItemView || c is ListItem)
 			Collider(c.gameObject);
+		if (c is ListItem)
+			c.gameObject.AddComponent<UIDragScrollView>();	// a list's row drags its scroll view
 		if (c is Palette palette)
 		{
 			palette.Items = Child<UIGrid>(palette.gameObject, "Items");

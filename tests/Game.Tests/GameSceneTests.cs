@@ -77,6 +77,50 @@ public class GameSceneTests
 	}
 
 	[Fact]
+	public void PlanksAreCraftedInTheInventoryAndAChestAtAWorkbench()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var inventory = Player.Instance.Inventory;
+			inventory.AddItemStackToInventory(new ItemStack(17, 1));	// a log
+			inventory.AddItemStackToInventory(new ItemStack(5, 4));	// planks
+			Host.Execute("click UI/Toolbox/Hotkeys/ShowPaletteBtn");
+			Host.Execute("click " + WhenShown("UI/Toolbox/InventoryWnd(Clone)/CraftButton"));
+			Craft("WoodenPlanks");
+			Assert.Equal(0, inventory.GetItemCount(17, 0));
+			Assert.Equal(8, inventory.GetItemCount(5, 0));
+
+			// a workbench tapped in the world opens the window with its own recipes
+			var bench = Player.Instance.Position3i + new Vector3i(2, 0, 0);
+			Map.Instance.SetBlock(new BlockData(BlockSet.Instance[58], 0, 15, 0), bench);
+			Assert.True(Map.Instance.PerformActionOnBlock(new Ray(Vector3i.Map2UnityPosition(bench) + new Vector3(0f, 0.45f, 0f), Vector3.down)));
+			Craft("Chest");
+			Assert.Equal(1, inventory.GetItemCount(54, 0));
+			Assert.Equal(0, inventory.GetItemCount(5, 0));
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	/// <summary>
+	/// Picks the recipe's row in the craft window, as the user taps it, then the craft button.
+	/// </summary>
+	private static void Craft(string recipe)
+	{
+		WaitFrames();
+		foreach (Transform row in Host.Find("UI/Toolbox/CraftWnd(Clone)/CraftRecipesList/Table").transform)
+		{
+			if (row.gameObject.activeSelf && row.Find("Label").GetComponent<UILabel>().text == recipe)
+				Host.Execute("click " + Host.PathOf(row.gameObject));
+		}
+		Host.Execute("click UI/Toolbox/CraftWnd(Clone)/CraftButton");
+		WaitFrames();
+	}
+
+	[Fact]
 	public void ThePlayerDiesSeesTheDieWindowAndRespawnsAlive()
 	{
 		StartSurvivalWorld();

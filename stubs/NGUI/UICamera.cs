@@ -127,14 +127,15 @@ public class UICamera : MonoBehaviour
 	/// <summary>What the screen shows: each active label's text and each active sprite's name.</summary>
 	public static void PrintScreen(TextWriter writer)
 	{
-		var lines = new List<string>();
+		// By path; the objects at one path in the scene's order, so that `click PATH N` takes the N-th of them.
+		var lines = new List<(string path, string what)>();
 		foreach (var label in FindObjectsOfType<UILabel>())
 			if (label.enabled && label.alpha > 0f)
-				lines.Add(Host.PathOf(label.gameObject) + " \"" + label.text + "\"");
+				lines.Add((Host.PathOf(label.gameObject), " \"" + label.text + "\""));
 		foreach (var sprite in FindObjectsOfType<UISprite>())
 			if (sprite.enabled && sprite.alpha > 0f)
-				lines.Add(Host.PathOf(sprite.gameObject) + " [" + sprite.spriteName + "]");
-		foreach (var line in lines.OrderBy(l => l, StringComparer.Ordinal))
-			writer.WriteLine(line);
+				lines.Add((Host.PathOf(sprite.gameObject), " [" + sprite.spriteName + "]"));
+		foreach (var line in lines.OrderBy(l => l.path, StringComparer.Ordinal))
+			writer.WriteLine(line.path + line.what);
 	}
 }

@@ -1,7 +1,8 @@
 // The host loop of the engine stand-in (stands in for the engine's player loop, renderer and touch screen):
 // it keeps the scene's objects, ticks frames (a fixed 1/30 s each) calling the scripts' messages, coroutines,
 // invokes and destroys, loads the registered scenes, and reads the user's input as lines:
-// click PATH, type PATH TEXT, press X Y (or press PATH: hold a button), move X Y, release, key NAME, wait N, screen, quit.
+// click PATH [N], type PATH TEXT, press X Y (or press PATH [N]: hold a button), move X Y, release, key NAME,
+// message OBJECT METHOD (what the device's own side sends to a script), wait N, screen, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -82,6 +83,16 @@ namespace UnityEngine
                 Transform t = go.transform.Find(parts[1]);
                 if (t != null) return t.gameObject;
             }
+            return null;
+        }
+
+        // "PATH" or "PATH N": the N-th (from 1) of the shown objects at PATH, in the order `screen` lists them.
+        static GameObject FindNth(string arg)
+        {
+            string[] pn = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (pn.Length != 2 || !int.TryParse(pn[1], out int n)) return Find(arg);
+            foreach (GameObject go in SceneObjects())
+                if (go.activeInHierarchy && PathOf(go) == pn[0].Trim('/') && --n == 0) return go;
             return null;
         }
 
@@ -349,7 +360,7 @@ namespace UnityEngine
             {
                 case "click":
                 {
-                    GameObject go = Find(arg);
+                    GameObject go = FindNth(arg);
                     if (go == null) { Console.WriteLine("click: no object " + arg); return; }
                     if (ClickHandler != null) { ClickHandler(go); return; }
                     go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -376,7 +387,7 @@ namespace UnityEngine
                         || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
                     {
                         // press PATH: a finger held on that object (a button kept down) until `release`.
-                        GameObject held = parts[0] == "press" ? Find(arg) : null;
+                        GameObject held = parts[0] == "press" ? FindNth(arg) : null;
                         if (held == null) { Console.WriteLine(parts[0] + ": X Y or an object's path expected"); return; }
                         _pressedObject = held;
                         held.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -402,6 +413,14 @@ namespace UnityEngine
                     if (Enum.TryParse(arg, true, out KeyCode key)) Input.PressKey(key);
                     else Console.WriteLine("key: unknown key " + arg);
                     return;
+                case "message":
+                {
+                    string[] om = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                    GameObject go = om.Length == 2 ? Find(om[0]) : null;
+                    if (go == null) { Console.WriteLine("message: OBJECT METHOD expected, an object's path and its scripts' method"); return; }
+                    go.SendMessage(om[1].Trim());
+                    return;
+                }
                 case "wait":
                     Frames(int.TryParse(arg, out int n) ? n : 1);
                     return;
@@ -414,7 +433,7 @@ namespace UnityEngine
                     Application.Quit();
                     return;
                 default:
-                    Console.WriteLine("unknown command: " + parts[0] + " (click PATH, type PATH TEXT, press X Y, move X Y, release, key NAME, wait N, screen, quit)");
+                    Console.WriteLine("unknown command: " + parts[0] + " (click PATH [N], type PATH TEXT, press X Y, move X Y, release, key NAME, message OBJECT METHOD, wait N, screen, quit)");
                     return;
             }
         }

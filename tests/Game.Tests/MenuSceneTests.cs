@@ -131,6 +131,20 @@ public class MenuSceneTests : IDisposable
 		Assert.False(SkinListWnd.IsShowing);
 	}
 
+	// The device's low-memory dialog answers "lower the view distance" through the message its side sends.
+	[Fact]
+	public void LowMemoryAnswerOpensTheOptionsAtTheViewDistance()
+	{
+		StartMenu();
+		Host.Execute("message MemoryController OnChangeViewDistanceClicked");
+		Host.Frames(2);
+
+		var options = UnityEngine.Object.FindObjectOfType<OptionsWnd>();
+		Assert.True(OptionsWnd.IsShowing);
+		Assert.NotEqual(options.Autojump.Label.color, options.ViewDistance.Label.color);	// highlighted
+		Assert.False(Shown("UIRoot/Anchor/MainMenu/MainButtonsAnchor/OptionsButton"));
+	}
+
 	[Fact]
 	public void EscapeAndYesQuitTheGame()
 	{

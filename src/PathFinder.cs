@@ -69,8 +69,9 @@ internal partial class PathFinder  {
             this._isPathingInWater = false;
         }
         PathPoint start = this.OpenPoint(Mathf.FloorToInt(entity.BoundingBox.MinX + 0.5f), num, Mathf.FloorToInt(entity.BoundingBox.MinZ + 0.5f));
-        // Subtracting half the width aligns the target with the entity's minimum corner, the
-        // reference the start uses: x 10.5 with width 0.6 gives floor(10.2) = 10.
+        // The target arrives with its half block added; subtracting half the width gives the start's
+        // reference, the minimum corner plus half a block: x 10.5 with width 0.6 gives floor(10.2) = 10,
+        // as an entity of that block (MinX 9.7) starts from.
         PathPoint end = this.OpenPoint(Mathf.FloorToInt(x - entity.Width * 0.5f), Mathf.FloorToInt(y), Mathf.FloorToInt(z - entity.Width * 0.5f));
         PathPoint unused = new PathPoint(Mathf.FloorToInt(entity.Width + 1f), Mathf.FloorToInt(entity.Height + 1f), Mathf.FloorToInt(entity.Width + 1f));
         PathEntity pathEntity = this.AddToPath(entity, start, end, unused, maxDistance);

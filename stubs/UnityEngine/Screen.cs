@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -95,22 +94,8 @@ namespace UnityEngine
 
     public static class Network
     {
-        public static NetworkPlayer player => new NetworkPlayer(LocalAddress());
-
-        // The address this machine would use for outgoing traffic (no packet is sent).
-        static string LocalAddress()
-        {
-            try
-            {
-                using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-                socket.Connect("10.255.255.255", 1);
-                return ((IPEndPoint)socket.LocalEndPoint).Address.ToString();
-            }
-            catch (SocketException)
-            {
-                return "127.0.0.1";
-            }
-        }
+        // The player's address: this machine's loopback (no address outside it is asked).
+        public static NetworkPlayer player => new NetworkPlayer(IPAddress.Loopback.ToString());
     }
 
     public struct NetworkPlayer

@@ -251,13 +251,24 @@ public class MenuTests
 		Assert.False(StoreManager.Instance.IsRemoveAdsAvailable);
 	}
 
+	// The offer's failure as FreeCoinsManager (internal to the game) reports it to the free-coins window.
+	static void Add<T>(List<string> reasons, T reason) => reasons.Add(reason.ToString());
+
 	[Fact]
 	public void FreeCoinsVideoOfferFailsWithoutAnAd()
 	{
 		LoadMenuObjects();
 		Account.Instance.Coins = 0;
+		var manager = typeof(Account).Assembly.GetType("FreeCoinsManager");
+		var gainFailed = manager.GetEvent("CoinsGainFailed");
+		var reasons = new List<string>();
+		var add = typeof(MenuTests).GetMethod("Add", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+			.MakeGenericMethod(manager.GetNestedType("CoinsGainFailedReason"));
+		gainFailed.AddEventHandler(manager.GetProperty("Instance").GetValue(null), System.Delegate.CreateDelegate(gainFailed.EventHandlerType, reasons, add));
+
 		((FreeCoinsItem) StoreManager.Instance.GetItem("sponsored_video")).GetFreeCoins();
 
+		Assert.Equal(new[] { "NoRewardedAds" }, reasons);
 		Assert.Equal(0, Account.Instance.Coins);
 	}
 }

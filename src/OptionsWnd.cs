@@ -179,6 +179,7 @@ public class OptionsWnd : MonoBehaviour
         if (string.IsNullOrEmpty(OptionsStorage.ParentalControlPassword))
         {
             ParentalControlRegisterWnd.Closed += OnRegisterWndClosed;
+            ParentalControlRegisterWnd.Enabled = true; // wakes it first: ShowWnd uses what its Awake finds
             ParentalControlRegisterWnd.ShowWnd();
         }
         else

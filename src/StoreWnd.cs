@@ -149,7 +149,8 @@ public class StoreWnd : MonoBehaviour
 
     private void OnPreviewClosed(BuyItemWnd.Result result)
     {
-        PreviewStoreItem.Enabled = false;
+        if (result == BuyItemWnd.Result.Close)
+            PreviewStoreItem.Enabled = false;
     }
 
     private void OnPurchaseFailed(StoreManager.FailedReason reason, object parameter)

@@ -17,9 +17,9 @@ public class GameSceneTests
 	}
 
 	/// <summary>
-	/// Job 1 as the user runs it in a fresh data folder: Single player, New game, a name, the game type, Create.
+	/// Job 1 as the user runs it in a fresh data folder: Single player, New game, a name, the game type (the map), Create.
 	/// </summary>
-	internal static string StartWorld(bool survival)
+	internal static string StartWorld(bool survival, string map = null)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
@@ -34,6 +34,11 @@ public class GameSceneTests
 		Host.Execute("click " + WhenShown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton"));
 		Host.Execute("type " + WhenShown("UIRoot/Anchor/NewGameWndPrefab(Clone)/Input") + " TestWorld");
 		if (survival) Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
+		if (map != null)	// a creative world's map
+		{
+			Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/CreativeChkBx");
+			Host.Execute("type UIRoot/Anchor/NewGameWndPrefab(Clone)/PopupList " + map);
+		}
 		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
 		for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(60) && (Application.loadedLevelName != "Game" || HUD.Instance == null || ProgressBar.Instance != null); )
 			Host.Frame();

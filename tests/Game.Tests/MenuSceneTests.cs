@@ -85,6 +85,58 @@ public class MenuSceneTests : IDisposable
 		}
 	}
 
+	// The price-list download is a real request: frames go on until it has failed.
+	static void WaitForStore()
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!StoreManager.Instance.IsInitialized && clock.Elapsed.TotalSeconds < 30)
+		{
+			Host.Frame();
+			System.Threading.Thread.Sleep(5);
+		}
+	}
+
+	// The first setup on a fresh data folder: the register window takes the password twice; afterwards it is asked for.
+	[Fact]
+	public void ParentalControlPasswordIsSetOnAFreshStartAndAskedForAfter()
+	{
+		const string options = "UIRoot/Anchor/OptionsWndPrefab(Clone)";
+		StartMenu();
+		Host.Execute("click UIRoot/Anchor/MainMenu/MainButtonsAnchor/OptionsButton");
+		Host.Frames(5);
+		Host.Execute("click " + options + "/ParentalControl");
+		Host.Execute("type " + options + "/ParentalControlRegisterWnd/PasswordInput 1234");
+		Host.Execute("type " + options + "/ParentalControlRegisterWnd/ConfirmPasswordInput 1234");
+		Host.Execute("click " + options + "/ParentalControlRegisterWnd/OkButton");
+		Assert.True(ParentalControlWnd.IsShowing);
+		Assert.Equal("1234", PlayerPrefs.GetString("ParentPasswordPref"));
+
+		Host.Execute("click " + options + "/ParentalControlWnd/BackBtn");
+		Host.Execute("click " + options + "/ParentalControl");
+		Assert.False(ParentalControlWnd.IsShowing);
+		Assert.True(Shown(options + "/ParentalControlInputWnd"));
+	}
+
+	// The failed purchase's dialog stays shown after the click that bought; nothing is paid.
+	[Fact]
+	public void BuyingWithTooFewCoinsShowsTheMoreCoinsMessage()
+	{
+		const string store = "UIRoot/Anchor/ItemsStoreWndPrefab(Clone)";
+		StartMenu();
+		WaitForStore();
+		Account.Instance.Coins = 0;
+		Host.Execute("click UIRoot/Anchor/MainMenu/StoreButton");
+		Host.Frames(5);
+		Host.Execute("click " + store + "/ItemsTable/compass/Button");
+		Host.Frames(2);	// the preview's buttons are joined in its Start
+		Host.Execute("click " + store + "/PreviewStoreItem/BuyBtn");
+		Host.Frames(2);
+
+		Assert.True(Shown(store + "/PreviewStoreItem/BuyMoreCoinsBtn"));
+		Assert.Equal("NotEnoughCoinsTitle", Host.Find(store + "/PreviewStoreItem/Name").GetComponent<UILabel>().text);
+		Assert.Equal(0, Account.Instance.Coins);
+	}
+
 	static T[] Views<T>(string path) where T : Component
 	{
 		return Host.Find("UIRoot/Anchor/SkinListWndPrefab(Clone)/" + path).GetComponentsInChildren<T>();
@@ -98,12 +150,7 @@ public class MenuSceneTests : IDisposable
 		OptionsStorage.Purchases = string.Empty;
 		OptionsStorage.Skin = 0;
 		StartMenu();
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!StoreManager.Instance.IsInitialized && clock.Elapsed.TotalSeconds < 30)
-		{
-			Host.Frame();
-			System.Threading.Thread.Sleep(5);
-		}
+		WaitForStore();
 		// The skins kept in memory forget what earlier tests bought.
 		SkinPackSet.GetSkinPackById("marvel").Skins.ForEach(skin => skin.IsUnlocked = false);
 		Host.Execute("click UIRoot/Anchor/MainMenu/MainButtonsAnchor/SkinButton");

@@ -24,4 +24,21 @@ public class StartTests
 			GameSceneTests.End();
 		}
 	}
+
+	// A predefined map: one of the shipped StreamingAssets/Maps is copied in as the new world, which is entered.
+	[Fact]
+	public void PredefinedMapFromTheMenuIsCopiedAndEntered()
+	{
+		try
+		{
+			string data = GameSceneTests.StartWorld(false, "NewGameWnd_PREDEFINED_MAP");
+			Assert.Equal(MapType.Saved, Globals.MapType);
+			Assert.True(File.Exists(Path.Combine(data, "Saved", "Creative", "TestWorld", "region", "r.0.0.mcr")));
+			Assert.Contains(Object.FindObjectsOfType<ChunkletGO>(), c => !c.IsEmpty);
+		}
+		finally
+		{
+			GameSceneTests.End();
+		}
+	}
 }

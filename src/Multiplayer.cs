@@ -329,6 +329,7 @@ public class Multiplayer : Client
         IsReadOnly = isReadOnly;
         IsOwner = true;
         JoinedRoomName = roomName;
+        _joinedRoomPass = password;
         Send(EventFactory.CreateRoom(PlayerId, roomName, password, isReadOnly));
     }
 

@@ -91,9 +91,12 @@ namespace UnityEngine
 
         public static void Quit() => _quitRequested = true;
 
-        // The screen here is text: there is no picture to save, so no file is written.
-        // The renderer draws nothing here: the picture saved is an empty file.
-        public static void CaptureScreenshot(string filename) => File.WriteAllBytes(filename, new byte[0]);
+        // The renderer draws nothing here: the picture saved is an empty file, its folder made if missing.
+        public static void CaptureScreenshot(string filename)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filename)));
+            File.WriteAllBytes(filename, new byte[0]);
+        }
 
         public static void OpenURL(string url) => Console.WriteLine("open url: " + url);
     }

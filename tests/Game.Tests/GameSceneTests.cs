@@ -33,7 +33,7 @@ public class GameSceneTests
 		Host.Execute("click " + WhenShown("UIRoot/Anchor/MainMenu/SinglePlayerButton"));
 		Host.Execute("click " + WhenShown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton"));
 		Host.Execute("type " + WhenShown("UIRoot/Anchor/NewGameWndPrefab(Clone)/Input") + " TestWorld");
-		if (survival) Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/SurvivalChkBx");
+		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/" + (survival ? "SurvivalChkBx" : "CreativeChkBx"));
 		Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
 		for (var start = DateTime.Now; DateTime.Now - start < TimeSpan.FromSeconds(60) && (Application.loadedLevelName != "Game" || HUD.Instance == null || ProgressBar.Instance != null); )
 			Host.Frame();

@@ -14,17 +14,19 @@ using Xunit;
 // with the client's own EventFactory and EventParser.
 public class MultiplayerTests : IDisposable
 {
-	// Constants reads the map service's address once, so it is set before any test runs.
+	// Constants reads the server's address and ports once, so they are set before any test runs.
 	internal static class Ports
 	{
-		public static int Web;
+		public static int Web, Game;
 
 		[ModuleInitializer]
 		internal static void Init()
 		{
 			Web = FreePort();
+			Game = FreePort();
 			System.Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1");
 			System.Environment.SetEnvironmentVariable("GAME_SERVER_WEB_PORT", Web.ToString());
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_PORT", Game.ToString());
 		}
 
 		static int FreePort()
@@ -44,7 +46,7 @@ public class MultiplayerTests : IDisposable
 	public MultiplayerTests()
 	{
 		Host.Reset();
-		_server.Start(0);
+		_server.Start(Ports.Game);
 		_maps = new GameServer.MapService(_server);
 		_maps.Start(Ports.Web);
 		// The client keeps the worker it found first; each test has its own scene.
@@ -68,12 +70,12 @@ public class MultiplayerTests : IDisposable
 		Host.Reset();
 	}
 
-	static void Until(Func<bool> done, string what)
+	static void Until(Func<bool> done, string what, int seconds = 10)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		while (!done())
 		{
-			Assert.True(clock.ElapsedMilliseconds < 10000, "timed out waiting for " + what);
+			Assert.True(clock.ElapsedMilliseconds < seconds * 1000, "timed out waiting for " + what);
 			Host.Frame();
 			System.Threading.Thread.Sleep(10);
 		}
@@ -342,5 +344,97 @@ public class MultiplayerTests : IDisposable
 
 		Assert.Equal(peer.Id, left);
 		Assert.Empty(_mp.Enemies);
+	}
+
+	// Job 1 and its save, then back in the menu; the data folder.
+	static string SavedWorldInTheMenu()
+	{
+		string data = GameSceneTests.StartWorld(false);
+		Host.Execute("click UI/_menuButton");
+		Host.Execute("click " + GameSceneTests.WhenShown("UI/Camera/Panel/GameMenuWndPrefab(Clone)/QuitBtn"));
+		GameSceneTests.WhenShown("UIRoot/Anchor/MainMenu/MainButtonsAnchor/MultiPlayerButton");
+		return data;
+	}
+
+	// Online, the frames keep pace with real time: the menu's pings wait 5 s of game time for their answer.
+	static string Shown(string path)
+	{
+		Until(() => Host.Find(path)?.activeInHierarchy == true, path, 30);
+		return path;
+	}
+
+	static void OnlineFromTheMenu(string name)
+	{
+		OptionsStorage.PlayerName = name;	// as saved by the name prompt of an earlier start
+		Host.Execute("click UIRoot/Anchor/MainMenu/MainButtonsAnchor/MultiPlayerButton");
+		Shown("UIRoot/Anchor/MultiPlayerWndPrefab(Clone)/OnlineList");
+	}
+
+	// Job 5 through Program's scenes: Alice uploads her world as the password room "Castle" and plays in it; Bob
+	// comes in. Her connection is reset: she logs in again and rejoins the room with its password, seen by Bob.
+	[Fact]
+	public void TheOwnerOfAPasswordRoomRejoinsItAfterADrop()
+	{
+		try
+		{
+			SavedWorldInTheMenu();
+			OnlineFromTheMenu("Alice");
+			Host.Execute("click UIRoot/Anchor/MultiPlayerWndPrefab(Clone)/CreateRoomButton");
+			Host.Execute("type " + Shown("UIRoot/Anchor/CreateRoomWndPrefab(Clone)/Input") + " Castle");
+			Host.Execute("type UIRoot/Anchor/CreateRoomWndPrefab(Clone)/PasswordInput secret");
+			Host.Execute("click UIRoot/Anchor/CreateRoomWndPrefab(Clone)/OkButton");
+			Until(() => _mp.GraphicsInnited && Application.loadedLevelName == "Game", "Alice in her room", 60);
+			using var peer = new Peer(_server.Port, "Bob");
+			peer.Send(EventFactory.JoinRoom(peer.Id, "Castle", "secret"));
+			peer.Expect(GameEvent.S_JOIN_ROOM_RESP);
+			peer.Send(EventFactory.GraphicsInited(peer.Id, Vector3.one, new Vector3(0.5f, 70f, 0.5f), Vector3.up));
+			int owner = ((PlayersInfoEvent)peer.Expect(GameEvent.S_PLAYERS_INFO)).PlayersInfo.Single().Id;
+			Until(() => _mp.Enemies.ContainsKey(peer.Id), "Bob at Alice's");
+
+			// The server's end of Alice's connection is reset, as a dropped network does.
+			var players = (List<GameServer.Player>)typeof(GameServer.Server).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_server);
+			players.Single(p => p.Id == owner).Tcp.Client.Close(0);
+			Assert.Equal(owner, ((PlayerDisconnectedEvent)peer.Expect(GameEvent.S_PLAYER_DISCONNECTED)).getEnemyId());
+			Until(() => _mp.Enemies.ContainsKey(peer.Id) && _mp.PlayerId != owner, "Alice back in the room");
+
+			var back = ((PlayerJoinedRoomEvent)peer.Expect(GameEvent.SB_PLAYER_JOINED_ROOM)).Player;
+			Assert.Equal((_mp.PlayerId, "Alice"), (back.Id, back.Name));
+		}
+		finally
+		{
+			GameSceneTests.End();
+		}
+	}
+
+	// Job 5, Bob's side: a player who never saved a world joins Alice's password room, leaves it, likes it and saves
+	// the downloaded world under a name of his own: Single player lists it.
+	[Fact]
+	public void AJoinerSavesTheDownloadedWorldUnderHisName()
+	{
+		try
+		{
+			var saved = new DirectoryInfo(Path.Combine(SavedWorldInTheMenu(), "Saved"));
+			using var peer = new Peer(_server.Port, "Alice");
+			peer.HostRoom(_server, "Castle", "secret", File.ReadAllBytes(FileHelper.Instance.CompressMap(saved.GetDirectories("TestWorld", SearchOption.AllDirectories).Single()).FullName));
+			saved.Delete(true);
+			OnlineFromTheMenu("Bob");
+			Host.Execute("click " + Shown("UIRoot/Anchor/MultiPlayerWndPrefab(Clone)/OnlineList/Table/00000"));
+			Host.Execute("type " + Shown("UIRoot/Anchor/InputWndPrefab(Clone)/Input") + " secret");
+			Host.Execute("click UIRoot/Anchor/InputWndPrefab(Clone)/OkButton");
+			Until(() => _mp.GraphicsInnited && Application.loadedLevelName == "Game" && ProgressBar.Instance == null, "Bob in the room", 60);
+			Host.Execute("click UI/_menuButton");
+			Host.Execute("click " + Shown("UI/Camera/Panel/GameMenuWndPrefab(Clone)/QuitBtn"));
+			Host.Execute("click " + Shown("UI/Camera/Panel/DialogWndPrefab(Clone)/OkButton"));
+			Host.Execute("type " + Shown("UI/Camera/Panel/InputWndPrefab(Clone)/Input") + " BobCastle");
+			Host.Execute("click UI/Camera/Panel/InputWndPrefab(Clone)/OkButton");
+			Host.Execute("click " + Shown("UIRoot/Anchor/MainMenu/SinglePlayerButton"));
+
+			Assert.Equal("BobCastle", Host.Find(Shown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_savedGamesUITable/00000/Label")).GetComponent<UILabel>().text);
+			Assert.True(File.Exists(Path.Combine(saved.FullName, "Creative", "BobCastle", "level.dat")));
+		}
+		finally
+		{
+			GameSceneTests.End();
+		}
 	}
 }

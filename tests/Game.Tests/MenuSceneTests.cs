@@ -101,6 +101,7 @@ public class MenuSceneTests : IDisposable
 	public void ParentalControlPasswordIsSetOnAFreshStartAndAskedForAfter()
 	{
 		const string options = "UIRoot/Anchor/OptionsWndPrefab(Clone)";
+		OptionsStorage.ParentalControlPassword = string.Empty;	// a fresh install: the process keeps an earlier test's
 		StartMenu();
 		Host.Execute("click UIRoot/Anchor/MainMenu/MainButtonsAnchor/OptionsButton");
 		Host.Frames(5);

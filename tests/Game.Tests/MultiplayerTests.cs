@@ -68,6 +68,7 @@ public class MultiplayerTests : IDisposable
 		_server.Stop();
 		_maps.Stop();
 		Host.Reset();
+		Globals.IsMultiplayerMode = false;	// a test that ends in a room leaves it set; the menu's start clears it
 	}
 
 	static void Until(Func<bool> done, string what, int seconds = 10)

@@ -76,7 +76,6 @@ namespace GameServer
 		/// <summary>The build number the client sends with its version check (MainMenu: CheckVersion("GooglePlay", 28)).</summary>
 		const int CurrentBuild = 28;
 		const int BlocksPerPacket = 400;
-		const int PurchaseNotValid = -1;
 
 		readonly object _gate = new object();
 		readonly List<Player> _players = new List<Player>();
@@ -268,22 +267,6 @@ namespace GameServer
 						break;
 					case 55:
 						UpdateProfile(player, r.Latin1(), r.Int16());
-						break;
-					case 58:
-						player.Send(59);
-						break;
-					case 60:
-						var purchases = new PayloadWriter();
-						purchases.Str(string.Empty);
-						player.Send(61, 0, purchases.ToArray());
-						break;
-					case 62:
-						r.Latin1();
-						r.Latin1();
-						var validation = new PayloadWriter();
-						validation.Int32(PurchaseNotValid);
-						validation.Str(r.Latin1());
-						player.Send(63, 0, validation.ToArray());
 						break;
 					default:
 						Log("event " + frame.Type + " from player " + player.Id + " not handled");

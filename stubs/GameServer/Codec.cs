@@ -78,8 +78,6 @@ namespace GameServer
 			_pos = pos;
 		}
 
-		public int Remaining => _data.Length - _pos;
-
 		public byte Byte() => _data[_pos++];
 
 		public short Int16()

@@ -12,10 +12,7 @@ public class UICamera : MonoBehaviour
 {
 	public class MouseOrTouch
 	{
-		public Vector2 pos;
-		public Vector2 lastPos;
 		public Vector2 delta;
-		public Vector2 totalDelta;
 		public GameObject current;
 		public GameObject pressed;
 	}
@@ -25,7 +22,6 @@ public class UICamera : MonoBehaviour
 	public static GameObject hoveredObject;
 
 	static GameObject mSelected;
-	static MouseOrTouch mFinger;
 
 	/// <summary>The object that has the focus (an input being typed into); setting it sends OnSelect.</summary>
 	public static GameObject selectedObject

@@ -67,11 +67,6 @@ public class UIAtlas : MonoBehaviour
 		get { return material != null ? material.mainTexture : null; }
 	}
 
-	public UISpriteData GetSprite(string name)
-	{
-		return mSprites.Find(sprite => sprite.name == name);
-	}
-
 	public void MarkSpriteListAsChanged()
 	{
 	}

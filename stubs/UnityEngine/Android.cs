@@ -41,8 +41,6 @@ namespace UnityEngine
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => throw NoJava(methodName);
 
-        public void CallStatic(string methodName, params object[] args) => throw NoJava(methodName);
-
         public FieldType Get<FieldType>(string fieldName) =>
             _fields.TryGetValue(fieldName, out var value) ? (FieldType)value : throw NoJava(fieldName);
 

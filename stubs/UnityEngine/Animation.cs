@@ -10,8 +10,6 @@ namespace UnityEngine
         public float length { get; set; }
 
         public WrapMode wrapMode { get; set; }
-
-        public bool legacy { get; set; } = true;
     }
 
     [System.Serializable]
@@ -27,8 +25,6 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
 
-        public float weight { get; set; } = 1f;
-
         public float time { get; set; }
 
         public int layer { get; set; }
@@ -36,8 +32,6 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
 
         public float length => clip != null ? clip.length : 0f;
-
-        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -45,8 +39,6 @@ namespace UnityEngine
         List<AnimationState> _states = new List<AnimationState>(); // copied with the object, each state its own
 
         public AnimationClip clip { get; set; }
-
-        public bool playAutomatically { get; set; } = true;
 
         public WrapMode wrapMode { get; set; }
 
@@ -60,8 +52,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetClipCount() => _states.Count;
-
         public void AddClip(AnimationClip clip, string newName)
         {
             RemoveClip(newName);
@@ -70,8 +60,6 @@ namespace UnityEngine
         }
 
         public void RemoveClip(string clipName) => _states.RemoveAll(s => s.name == clipName);
-
-        public AnimationClip GetClip(string name) => this[name]?.clip;
 
         // Playing: a state runs from its start until its length at its speed has passed (a looping one until stopped).
         bool Running(AnimationState s)
@@ -95,23 +83,11 @@ namespace UnityEngine
             return end;
         }
 
-        public bool isPlaying
-        {
-            get
-            {
-                foreach (AnimationState s in _states)
-                    if (Running(s)) return true;
-                return false;
-            }
-        }
-
         public bool IsPlaying(string name)
         {
             AnimationState s = this[name];
             return s != null && Running(s);
         }
-
-        public bool Play() => clip != null && Play(clip.name);
 
         public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
 
@@ -127,10 +103,6 @@ namespace UnityEngine
         }
 
         public void CrossFade(string animation) => Play(animation);
-
-        public void CrossFade(string animation, float fadeLength) => Play(animation);
-
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
 
         public AnimationState PlayQueued(string animation) => PlayQueued(animation, QueueMode.CompleteOthers);
 
@@ -168,8 +140,6 @@ namespace UnityEngine
             s.time = 0f;
             s._startTime = Time.time;
         }
-
-        public void Sample() { }
 
         public IEnumerator GetEnumerator() => _states.ToArray().GetEnumerator();
     }

@@ -23,16 +23,6 @@ namespace UnityEngine
             Host.QueueLoad(name, false, null);
         }
 
-        public static void LoadLevelAdditive(string name)
-        {
-            if (!Host.HasScene(name))
-            {
-                Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
-                return;
-            }
-            Host.QueueLoad(name, true, null);
-        }
-
         public static AsyncOperation LoadLevelAsync(string name) => LoadAsync(name, false);
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name) => LoadAsync(name, true);
@@ -74,18 +64,6 @@ namespace UnityEngine
                 return dir;
             }
         }
-
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string dir = Path.Combine(Path.GetTempPath(), "game-cache");
-                Directory.CreateDirectory(dir);
-                return dir;
-            }
-        }
-
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
 
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 

@@ -17,11 +17,7 @@ namespace UnityEngine
     {
         public AddComponentMenu(string menuName) { componentMenu = menuName; }
 
-        public AddComponentMenu(string menuName, int order) { componentMenu = menuName; componentOrder = order; }
-
         public string componentMenu { get; }
-
-        public int componentOrder { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -30,10 +26,6 @@ namespace UnityEngine
         public Type m_Type0, m_Type1, m_Type2;
 
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     public class MissingComponentException : SystemException

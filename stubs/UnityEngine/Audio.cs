@@ -5,12 +5,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; set; }
-
-        public int samples { get; set; }
-
-        public int channels { get; set; } = 1;
-
-        public int frequency { get; set; } = 44100;
     }
 
     public class AudioSource : Behaviour
@@ -22,15 +16,9 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public bool mute { get; set; }
-
-        public bool playOnAwake { get; set; } = true;
-
         public float volume { get; set; } = 1f;
 
         public float pitch { get; set; } = 1f;
-
-        public float time => _playing ? Time.time - _startTime : 0f;
 
         public bool isPlaying => _playing && clip != null && (loop || (Time.time - _startTime) * System.Math.Abs(pitch) < clip.length);
 
@@ -40,21 +28,11 @@ namespace UnityEngine
             _startTime = Time.time;
         }
 
-        public void Play(ulong delay) => Play();
-
         public void Stop() => _playing = false;
-
-        public void Pause() => _playing = false;
-
-        public void PlayOneShot(AudioClip clip) { }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public class AudioListener : Behaviour
     {
         public static bool pause { get; set; }
-
-        public static float volume { get; set; } = 1f;
     }
 }

@@ -38,30 +38,6 @@ namespace UnityEngine
             Encapsulate(bounds._center + bounds._extents);
         }
 
-        public void Expand(float amount)
-        {
-            amount *= 0.5f;
-            _extents += new Vector3(amount, amount, amount);
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
         // Slab test; distance is where the ray enters the box (negative when the origin is inside).
         public bool IntersectRay(Ray ray, out float distance)
         {

@@ -12,12 +12,8 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public bool useOcclusionCulling { get; set; } = true;
 
         float? _aspect;
 
@@ -26,8 +22,6 @@ namespace UnityEngine
             get => _aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f);
             set => _aspect = value;
         }
-
-        public void ResetAspect() => _aspect = null;
 
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
 
@@ -49,21 +43,6 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        public static Camera current => main;
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new List<Camera>();
-                foreach (Object o in FindObjectsOfType(typeof(Camera)))
-                    if (((Camera)o).enabled) list.Add((Camera)o);
-                return list.ToArray();
-            }
-        }
-
-        public static int allCamerasCount => allCameras.Length;
 
         #region Projection
 
@@ -112,10 +91,6 @@ namespace UnityEngine
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewport(position));
 
-        public Vector3 ScreenToViewportPoint(Vector3 position) => ScreenToViewport(position);
-
-        public Vector3 ViewportToScreenPoint(Vector3 position) => ViewportToScreen(position);
-
         // The ray starts on the near plane and goes through the point.
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -138,8 +113,6 @@ namespace UnityEngine
                 return flip * Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1f, 1f, 1f)).inverse;
             }
         }
-
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Matrix4x4 projectionMatrix
         {
@@ -168,7 +141,5 @@ namespace UnityEngine
         }
 
         #endregion
-
-        public void Render() { }
     }
 }

@@ -19,25 +19,11 @@ namespace UnityEngine
             set { if (_gameObject != null) _gameObject.name = value; else base.name = value; }
         }
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
         public bool CompareTag(string tag) => _gameObject.tag == tag;
-
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
-        public Component GetComponent(string type) => _gameObject.GetComponent(type);
-
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-
-        public Component[] GetComponents(Type type) => _gameObject.GetComponents(type);
-
-        public Component GetComponentInChildren(Type type) => _gameObject.GetComponentInChildren(type);
 
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
 
@@ -47,27 +33,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => _gameObject.GetComponentsInChildren(type, includeInactive);
-
-        public Component GetComponentInParent(Type type) => _gameObject.GetComponentInParent(type);
-
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _gameObject.GetComponentsInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName) => _gameObject.SendMessage(methodName);
-
-        public void SendMessage(string methodName, object value) => _gameObject.SendMessage(methodName, value);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => _gameObject.SendMessage(methodName, value, options);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => _gameObject.SendMessage(methodName, options);
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => _gameObject.SendMessageUpwards(methodName, value, options);
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => _gameObject.BroadcastMessage(methodName, value, options);
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => _gameObject.BroadcastMessage(methodName, options);
 
         internal override void DestroyNow() => Host.DestroyComponent(this);
     }
@@ -90,7 +56,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => _enabled && _gameObject != null && _gameObject.activeInHierarchy;
     }
 }

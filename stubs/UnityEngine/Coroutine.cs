@@ -25,10 +25,6 @@ namespace UnityEngine
 
         public bool isDone => _isDone;
 
-        public float progress => _isDone ? 1f : 0.9f;
-
-        public int priority { get; set; }
-
         public bool allowSceneActivation { get; set; } = true;
     }
 

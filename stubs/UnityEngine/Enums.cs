@@ -37,8 +37,6 @@ namespace UnityEngine
 
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
 
     public static class SleepTimeout
@@ -65,14 +63,6 @@ namespace UnityEngine
             _names[0] = "Default"; _names[1] = "TransparentFX"; _names[2] = "Ignore Raycast"; _names[4] = "Water"; _names[5] = "UI";
         }
 
-        int _mask;
-
-        public int value { get => _mask; set => _mask = value; }
-
-        public static implicit operator int(LayerMask mask) => mask._mask;
-
-        public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };
-
         // A layer not named in the engine's defaults gets the next free user layer (8 and up) the first time it is asked for.
         public static int NameToLayer(string layerName)
         {
@@ -88,19 +78,6 @@ namespace UnityEngine
                 _names[free] = layerName;
                 return free;
             }
-        }
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? _names[layer] ?? "" : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 }

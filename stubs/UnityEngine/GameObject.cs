@@ -47,16 +47,12 @@ namespace UnityEngine
 
         public bool activeInHierarchy => !_destroyed && !_isAsset && _transform._activeInHierarchy;
 
-        public bool isStatic { get; set; }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;
             _activeSelf = value;
             _transform.ApplyActivity();
         }
-
-        public bool CompareTag(string value) => tag == value;
 
         #region Components
 
@@ -88,18 +84,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-                if (c.GetType().Name == type && !c._destroyed) return c;
-            return null;
-        }
-
-        public Component[] GetComponents(Type type) => Collect(type, false, true).ToArray();
-
         public T[] GetComponents<T>() => Cast<T>(Collect(typeof(T), false, true));
-
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -110,8 +95,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Collect(type, true, includeInactive).ToArray();
 
         public T[] GetComponentsInChildren<T>() => Cast<T>(Collect(typeof(T), true, false));
 
@@ -129,18 +112,6 @@ namespace UnityEngine
         }
 
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var result = new List<Component>();
-            for (Transform t = _transform; t != null; t = t.parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy && !_isAsset) continue;
-                foreach (Component c in t.gameObject._components)
-                    if (c is T && !c._destroyed) result.Add(c);
-            }
-            return Cast<T>(result);
-        }
 
         List<Component> Collect(Type type, bool children, bool includeInactive)
         {
@@ -172,41 +143,12 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (Transform t = _transform; t != null; t = t.parent)
-                received |= t.gameObject.Deliver(methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            if (!Broadcast(methodName, value) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        bool Broadcast(string methodName, object value)
-        {
-            bool received = Deliver(methodName, value);
-            foreach (Transform child in _transform._children.ToArray())
-                received |= child.gameObject.Broadcast(methodName, value);
-            return received;
         }
 
         // Calls the method on every script of this object (a coroutine method starts as a coroutine).
@@ -238,37 +180,10 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] found = FindGameObjectsWithTag(tag);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var result = new List<GameObject>();
-            foreach (GameObject go in Host.SceneObjects())
-                if (go.tag == tag && go.activeInHierarchy) result.Add(go);
-            return result.ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
-            go.AddComponent<MeshRenderer>();
-            go.AddComponent<BoxCollider>();
-            return go;
-        }
-
         #endregion
 
         internal override void DestroyNow() => Host.DestroyGameObject(this);
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 }

@@ -25,18 +25,5 @@ namespace UnityEngine
             float length = n.magnitude;
             return new Plane(n, p.w / length);
         }
-
-        // False when the box lies wholly outside one of the planes.
-        public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
-        {
-            Vector3 c = bounds.center, e = bounds.extents;
-            foreach (Plane plane in planes)
-            {
-                Vector3 n = plane.normal;
-                float radius = e.x * Mathf.Abs(n.x) + e.y * Mathf.Abs(n.y) + e.z * Mathf.Abs(n.z);
-                if (plane.GetDistanceToPoint(c) + radius < 0f) return false;
-            }
-            return true;
-        }
     }
 }

@@ -1,6 +1,6 @@
 // The host loop of the engine stand-in (stands in for the engine's player loop, renderer and touch screen):
 // it keeps the scene's objects, ticks frames (a fixed 1/30 s each) calling the scripts' messages, coroutines,
-// invokes and destroys, loads the registered scenes, and reads the user's input as lines:
+// and destroys, loads the registered scenes, and reads the user's input as lines:
 // click PATH [N], type PATH TEXT, press X Y (or press PATH [N]: hold a button), move X Y, release, key NAME,
 // message OBJECT METHOD (what the device's own side sends to a script), wait N, screen, quit.
 using System;
@@ -20,7 +20,6 @@ namespace UnityEngine
         static readonly List<GameObject> _objects = new List<GameObject>();
         static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         static readonly List<(Object obj, float time)> _destroys = new List<(Object, float)>();
         static readonly List<(string name, bool additive, AsyncOperation op)> _loads = new List<(string, bool, AsyncOperation)>();
         static readonly List<Component> _held = new List<Component>();
@@ -59,17 +58,6 @@ namespace UnityEngine
             foreach (GameObject go in _objects)
                 if (!go._destroyed) list.Add(go);
             return list;
-        }
-
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (GameObject go in _objects)
-            {
-                if (go.transform == t) return i;
-                if (go.transform._parent == null) i++;
-            }
-            return -1;
         }
 
         /// <summary>A scene object by its path "Root/Child/Grandchild", active or not.</summary>
@@ -166,7 +154,6 @@ namespace UnityEngine
                 mb.DoDisable();
                 if (mb._awake) mb.CallMessage("OnDestroy");
                 StopCoroutines(mb, co => true);
-                CancelInvokes(mb, null);
             }
             c._destroyed = true;
             c._gameObject._components.Remove(c);
@@ -192,7 +179,7 @@ namespace UnityEngine
 
         #endregion
 
-        #region Coroutines and invokes
+        #region Coroutines
 
         internal static void AddCoroutine(Coroutine co) => _coroutines.Add(co);
 
@@ -214,41 +201,11 @@ namespace UnityEngine
             _coroutines.RemoveAll(co => co._done || co._owner._destroyed);
         }
 
-        sealed class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Time;
-            public float Rate;
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate) =>
-            _invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + delay, Rate = rate });
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method) =>
-            _invokes.RemoveAll(e => e.Owner == owner && (method == null || e.Method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            _invokes.Exists(e => e.Owner == owner && (method == null || e.Method == method));
-
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry e in _invokes.ToArray())
-            {
-                if (!_invokes.Contains(e) || e.Time > Time.time) continue;
-                if (e.Owner._destroyed) { _invokes.Remove(e); continue; }
-                if (e.Rate >= 0f) e.Time += Math.Max(e.Rate, FrameTime);
-                else _invokes.Remove(e);
-                if (!e.Owner.CallMessage(e.Method))
-                    Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
-            }
-        }
-
         #endregion
 
         #region Frames
 
-        /// <summary>One frame: input, FixedUpdate, Start, Update, coroutines, invokes, LateUpdate, end of frame, destroys, level loads.</summary>
+        /// <summary>One frame: input, FixedUpdate, Start, Update, coroutines, LateUpdate, end of frame, destroys, level loads.</summary>
         public static void Frame()
         {
             _inFrame = true;
@@ -273,7 +230,6 @@ namespace UnityEngine
                 }
                 CallAll("Update");
                 RunCoroutines(Coroutine.Wait.Frame);
-                RunInvokes();
                 CallAll("LateUpdate");
                 RunCoroutines(Coroutine.Wait.EndOfFrame);
 
@@ -537,14 +493,13 @@ namespace UnityEngine
 
         #endregion
 
-        /// <summary>For tests: destroys every object at once and clears coroutines, invokes, time and input (the scene registry stays).</summary>
+        /// <summary>For tests: destroys every object at once and clears coroutines, time and input (the scene registry stays).</summary>
         public static void Reset()
         {
             foreach (GameObject go in SceneObjects())
                 if (go.transform._parent == null) DestroyGameObject(go);
             _objects.Clear();
             _coroutines.Clear();
-            _invokes.Clear();
             _destroys.Clear();
             _loads.Clear();
             _held.Clear();

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's MonoBehaviour (UnityEngine): the scripts' base class. Its messages
 // (Awake, OnEnable, Start, Update...) are found by reflection and called by the host loop (Host.cs);
-// coroutines and Invoke run there too.
+// coroutines run there too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,10 +12,6 @@ namespace UnityEngine
     {
         internal bool _live;     // OnEnable called, OnDisable not yet
         internal bool _started;
-
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) => Debug.Log(message);
 
         #region Messages
 
@@ -105,8 +101,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine, null);
-
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 
         public Coroutine StartCoroutine(string methodName, object value)
@@ -148,27 +142,9 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(this, c => c._root == routine);
 
-        public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(this, c => c == routine);
-
         public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c._methodName == methodName);
 
         public void StopAllCoroutines() => Host.StopCoroutines(this, c => true);
-
-        #endregion
-
-        #region Invoke
-
-        public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.AddInvoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Host.CancelInvokes(this, null);
-
-        public void CancelInvoke(string methodName) => Host.CancelInvokes(this, methodName);
-
-        public bool IsInvoking() => Host.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => Host.IsInvoking(this, methodName);
 
         #endregion
     }

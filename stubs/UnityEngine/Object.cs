@@ -21,8 +21,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public int GetInstanceID() => _instanceId;
-
         public override int GetHashCode() => _instanceId;
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
@@ -46,15 +44,9 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Clone(original, null, null);
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, position, rotation);
-
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, null, null, parent);
-
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, null, null, parent);
 
         static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent = null)
         {

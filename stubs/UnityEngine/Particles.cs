@@ -10,31 +10,11 @@ namespace UnityEngine
 
         public Color startColor { get; set; } = new Color(1f, 1f, 1f, 1f);
 
-        public float startSize { get; set; } = 1f;
-
-        public float startSpeed { get; set; } = 5f;
-
         public float startLifetime { get; set; } = 5f;
-
-        public float emissionRate { get; set; } = 10f;
 
         public bool enableEmission { get; set; } = true;
 
-        public bool loop { get; set; } = true;
-
-        public float duration { get; set; } = 5f;
-
-        public bool playOnAwake { get; set; } = true;
-
-        public int particleCount => _emitted;
-
-        public bool isPlaying => _playing;
-
-        public bool isStopped => !_playing && !IsAlive();
-
         public void Play() { _playing = true; }
-
-        public void Play(bool withChildren) => Play();
 
         public void Stop()
         {
@@ -42,16 +22,10 @@ namespace UnityEngine
             _stopTime = Time.time;
         }
 
-        public void Stop(bool withChildren) => Stop();
-
-        public void Pause() => _playing = false;
-
         public void Clear()
         {
             _emitted = 0;
         }
-
-        public void Clear(bool withChildren) => Clear();
 
         public void Emit(int count)
         {
@@ -61,22 +35,10 @@ namespace UnityEngine
 
         // Alive while playing, or while emitted particles may still be within their lifetime.
         public bool IsAlive() => _playing || (_emitted > 0 && Time.time - _stopTime < startLifetime);
-
-        public bool IsAlive(bool withChildren) => IsAlive();
     }
 
     public class ParticleEmitter : Component
     {
         public bool emit { get; set; } = true;
-
-        public bool enabled { get; set; } = true;
-
-        public float minEmission { get; set; }
-
-        public float maxEmission { get; set; }
-
-        public void ClearParticles() { }
-
-        public void Emit() { }
     }
 }

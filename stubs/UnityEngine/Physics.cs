@@ -8,8 +8,6 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
 
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-
         public virtual Bounds bounds => new Bounds(transform.position, new Vector3(0f, 0f, 0f));
     }
 
@@ -78,8 +76,6 @@ namespace UnityEngine
         internal Collider _collider;
 
         public Collider collider => _collider;
-
-        public Transform transform => _collider != null ? _collider.transform : null;
     }
 #pragma warning restore CS0282
 
@@ -90,12 +86,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-
         // The nearest enabled box collider on an active object of the layers in the mask.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -113,8 +103,6 @@ namespace UnityEngine
             }
             return found;
         }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Raycast(new Ray(origin, direction), out _, maxDistance, DefaultRaycastLayers);
     }
 
     public static partial class GeometryUtility

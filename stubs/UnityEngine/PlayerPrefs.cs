@@ -47,15 +47,11 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
 
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-
         public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
 
         public static string GetString(string key) => GetString(key, "");
 
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-
-        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         public static void DeleteKey(string key) => Values.Remove(key);
 
@@ -73,8 +69,5 @@ namespace UnityEngine
             }
             File.WriteAllText(FilePath, sb.ToString(), Encoding.UTF8);
         }
-
-        // For tests: forget what was read, so the next use reads the file again.
-        internal static void Reload() => _values = null;
     }
 }

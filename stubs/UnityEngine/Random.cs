@@ -56,31 +56,5 @@ namespace UnityEngine
                 return v;
             }
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                Vector2 v;
-                do
-                {
-                    v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                } while (v.sqrMagnitude > 1f);
-                return v;
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                Vector3 v;
-                do
-                {
-                    v = insideUnitSphere;
-                } while (v.sqrMagnitude < 1E-06f);
-                return v.normalized;
-            }
-        }
     }
 }

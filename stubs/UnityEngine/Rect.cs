@@ -19,33 +19,15 @@ namespace UnityEngine
             _height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
         public float x { get { return _x; } set { _x = value; } }
         public float y { get { return _y; } set { _y = value; } }
         public float width { get { return _width; } set { _width = value; } }
         public float height { get { return _height; } set { _height = value; } }
 
-        public Vector2 position { get { return new Vector2(_x, _y); } set { _x = value.x; _y = value.y; } }
-        public Vector2 size { get { return new Vector2(_width, _height); } set { _width = value.x; _height = value.y; } }
-        public Vector2 center { get { return new Vector2(_x + _width / 2f, _y + _height / 2f); } }
-
         public float xMin { get { return _x; } set { float oldXMax = xMax; _x = value; _width = oldXMax - _x; } }
         public float yMin { get { return _y; } set { float oldYMax = yMax; _y = value; _height = oldYMax - _y; } }
         public float xMax { get { return _width + _x; } set { _width = value - _x; } }
         public float yMax { get { return _height + _y; } set { _height = value - _y; } }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
 
         public bool Contains(Vector3 point)
         {
@@ -60,14 +42,6 @@ namespace UnityEngine
             bool yAxis = (_height < 0f && point.y <= yMin && point.y > yMax) || (_height >= 0f && point.y >= yMin && point.y < yMax);
             return xAxis && yAxis;
         }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
-        public static bool operator ==(Rect lhs, Rect rhs) { return lhs.Equals(rhs); }
-        public static bool operator !=(Rect lhs, Rect rhs) { return !lhs.Equals(rhs); }
 
         public bool Equals(Rect other) { return _x.Equals(other._x) && _y.Equals(other._y) && _width.Equals(other._width) && _height.Equals(other._height); }
         public override bool Equals(object other) { return other is Rect r && Equals(r); }

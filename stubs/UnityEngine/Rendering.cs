@@ -22,8 +22,6 @@ namespace UnityEngine
 
         public Vector2[] uv { get => (Vector2[])_uv.Clone(); set => _uv = (Vector2[])(value ?? new Vector2[0]).Clone(); }
 
-        public Vector2[] uv2 { get => (Vector2[])_uv2.Clone(); set => _uv2 = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-
         public Color[] colors { get => (Color[])_colors.Clone(); set => _colors = (Color[])(value ?? new Color[0]).Clone(); }
 
         public Color32[] colors32
@@ -54,24 +52,7 @@ namespace UnityEngine
             }
         }
 
-        public int[] triangles
-        {
-            get
-            {
-                var all = new List<int>();
-                foreach (int[] t in _subMeshes) all.AddRange(t);
-                return all.ToArray();
-            }
-            set
-            {
-                _subMeshes = new List<int[]> { (int[])(value ?? new int[0]).Clone() };
-                RecalculateBounds();
-            }
-        }
-
         public int[] GetTriangles(int submesh) => (int[])_subMeshes[submesh].Clone();
-
-        public int[] GetIndices(int submesh) => GetTriangles(submesh);
 
         public void SetTriangles(int[] triangles, int submesh)
         {
@@ -102,27 +83,6 @@ namespace UnityEngine
             foreach (Vector3 v in _vertices) b.Encapsulate(v);
             bounds = b;
         }
-
-        // Face normals summed per vertex, then normalized.
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[_vertices.Length];
-            foreach (int[] tris in _subMeshes)
-            {
-                for (int i = 0; i + 2 < tris.Length; i += 3)
-                {
-                    Vector3 a = _vertices[tris[i]], b = _vertices[tris[i + 1]], c = _vertices[tris[i + 2]];
-                    Vector3 face = Vector3.Cross(b - a, c - a);
-                    n[tris[i]] += face; n[tris[i + 1]] += face; n[tris[i + 2]] += face;
-                }
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            _normals = n;
-        }
-
-        public void Optimize() { }
-
-        public void MarkDynamic() { }
 
         // Appends the meshes, their vertices through each instance's matrix; one submesh in all or one each.
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
@@ -195,14 +155,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        public bool castShadows { get; set; } = true;
-
-        public bool receiveShadows { get; set; } = true;
-
-        public int sortingOrder { get; set; }
-
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
-
         public Material sharedMaterial
         {
             get => _materials.Length > 0 ? _materials[0] : null;
@@ -230,20 +182,6 @@ namespace UnityEngine
             set
             {
                 sharedMaterial = value;
-                _ownMaterials = true;
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                OwnMaterials();
-                return (Material[])_materials.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
                 _ownMaterials = true;
             }
         }
@@ -332,8 +270,6 @@ namespace UnityEngine
             foreach (var pair in mat._properties) _properties[pair.Key] = pair.Value;
         }
 
-        public bool HasProperty(string propertyName) => _properties.ContainsKey(propertyName);
-
         public Color GetColor(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (Color)v : new Color(1f, 1f, 1f, 1f);
 
         public void SetColor(string propertyName, Color color) => _properties[propertyName] = color;
@@ -345,10 +281,6 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string propertyName) => _properties.TryGetValue(propertyName + "_Offset", out object v) ? (Vector2)v : new Vector2(0f, 0f);
 
         public void SetTextureOffset(string propertyName, Vector2 offset) => _properties[propertyName + "_Offset"] = offset;
-
-        public float GetFloat(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (float)v : 0f;
-
-        public void SetFloat(string propertyName, float value) => _properties[propertyName] = value;
     }
 
     public class Shader : Object
@@ -363,8 +295,6 @@ namespace UnityEngine
                 return shader;
             }
         }
-
-        public bool isSupported => true;
     }
 
     public class Texture : Object
@@ -372,7 +302,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
 
         public virtual int height { get; set; }
-
     }
 
     public class Texture2D : Texture
@@ -393,28 +322,10 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; }
-
-        public Color GetPixel(int x, int y) => _pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
-        }
-
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
-
-        public void SetPixels(Color[] colors) => _pixels = (Color[])colors.Clone();
-
-        public void Apply() { }
-
-        public void Apply(bool updateMipmaps) { }
     }
 
     public class Font : Object
     {
-        public Material material { get; set; }
-
-        public bool dynamic => true;
     }
 
     public class TextAsset : Object
@@ -426,8 +337,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
         public string text => new System.IO.StreamReader(new System.IO.MemoryStream(_bytes), System.Text.Encoding.UTF8, true).ReadToEnd();
-
-        public byte[] bytes => (byte[])_bytes.Clone();
 
         public override string ToString() => text;
     }
@@ -447,15 +356,5 @@ namespace UnityEngine
         }
 
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = asm.GetType(className);
-                if (t != null) return CreateInstance(t);
-            }
-            return null;
-        }
     }
 }

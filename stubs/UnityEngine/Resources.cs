@@ -25,11 +25,7 @@ namespace UnityEngine
             }
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
-
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { _isDone = true };
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static Object Create(string path, Type type)
         {

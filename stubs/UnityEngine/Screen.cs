@@ -25,8 +25,6 @@ namespace UnityEngine
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
         public static Resolution[] resolutions => new[] { currentResolution };
-
-        public static void SetResolution(int width, int height, bool fullscreen) => fullScreen = fullscreen;
     }
 
     public static class Cursor
@@ -41,8 +39,6 @@ namespace UnityEngine
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
 
         public static string deviceModel => "PC";
-
-        public static string deviceName => Environment.MachineName;
 
         public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
 
@@ -105,7 +101,5 @@ namespace UnityEngine
         public NetworkPlayer(string ip) { _ip = ip; }
 
         public string ipAddress => _ip ?? "0.0.0.0";
-
-        public int port => 0;
     }
 }

@@ -27,8 +27,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (newParent == _parent) return;
@@ -70,31 +68,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => _children[index];
 
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-                if (t == other) return true;
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray()) child.SetParent(null);
-        }
-
-        public int GetSiblingIndex() => _parent != null ? _parent._children.IndexOf(this) : Host.RootIndex(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent == null) return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Math.Clamp(index, 0, _parent._children.Count), this);
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         // A child by name, or a path of names "a/b/c" below this transform.
         public Transform Find(string name)
@@ -200,11 +173,6 @@ namespace UnityEngine
             set => rotation = Quaternion.LookRotation(value);
         }
 
-        public Vector3 right
-        {
-            get => rotation * new Vector3(1f, 0f, 0f);
-        }
-
         public Vector3 up
         {
             get => rotation * new Vector3(0f, 1f, 0f);
@@ -219,15 +187,11 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = _localPosition + _localRotation * Scale(_localScale, p);
             return _parent == null ? local : _parent.TransformPoint(local);
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -238,21 +202,13 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
-        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-
         public Vector3 InverseTransformDirection(Vector3 d) => Inverse(rotation) * d;
-
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(new Vector3(0f, 0f, 0f));
-
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(new Vector3(0f, 0f, 0f));
 
         #endregion
 
         #region Moves
 
         public void LookAt(Transform target) => LookAt(target.position, new Vector3(0f, 1f, 0f));
-
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, new Vector3(0f, 1f, 0f));
 
@@ -263,11 +219,7 @@ namespace UnityEngine
             rotation = Quaternion.LookRotation(dir, worldUp);
         }
 
-        public void Rotate(Vector3 eulerAngles) => Rotate(eulerAngles, Space.Self);
-
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-
-        public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
 
         public void Rotate(Vector3 eulerAngles, Space relativeTo)
         {
@@ -276,11 +228,7 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-
-        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
 
         public void Translate(Vector3 translation, Space relativeTo)
         {

@@ -32,7 +32,7 @@ public static class Program
 
 	// Wake order is the order of creation: PlayerInput before MainMenu (MainMenu.Awake makes the ProgressBar,
 	// whose Awake reads PlayerInput.Instance); the kept objects (Immortal, NetworkWorker) are made once.
-	static void BuildMenu()
+	private static void BuildMenu()
 	{
 		Root<PlayerInput>("PlayerInput");
 		if (Immortal.Instance == null) Root<Immortal>("Immortal");
@@ -57,7 +57,7 @@ public static class Program
 	}
 
 	// "Empty" holds the loader of "Game" and what must wake before Game.Awake.
-	static void BuildEmpty()
+	private static void BuildEmpty()
 	{
 		Root<GameSceneLoader>("GameSceneLoader");
 		Root<TimeController>("TimeController");
@@ -73,7 +73,7 @@ public static class Program
 
 	// "Game", loaded over "Empty": the map, the player with the main camera as its head, the input, the world's
 	// resources. Game.Awake instantiates the HUD.
-	static void BuildGame()
+	private static void BuildGame()
 	{
 		var map = Root<Map>("Map");
 		map.ItemSet = map.gameObject.AddComponent<ItemSet>();
@@ -134,7 +134,7 @@ public static class Program
 
 	#region Prefabs
 
-	static ProgressBar ProgressBarPrefab()
+	private static ProgressBar ProgressBarPrefab()
 	{
 		var bar = Prefab<ProgressBar>("ProgressBar");
 		bar.gameObject.AddComponent<Undestroyable>();
@@ -149,7 +149,7 @@ public static class Program
 	}
 
 	// The HUD: a UI root of its own with the UI camera; the first-person hand (ItemGO) inside it.
-	static HUD HudPrefab()
+	private static HUD HudPrefab()
 	{
 		var hud = Prefab<HUD>("UI");
 		hud.gameObject.AddComponent<UIRoot>();
@@ -162,7 +162,7 @@ public static class Program
 		return hud;
 	}
 
-	static Mob Mob(Type type)
+	private static Mob Mob(Type type)
 	{
 		var mob = (Mob)Host.NewPrefab(type.Name).AddComponent(type);
 		if (typeof(Sheep).IsAssignableFrom(type))
@@ -175,7 +175,7 @@ public static class Program
 		return mob;
 	}
 
-	static T Entity<T>() where T : Entity
+	private static T Entity<T>() where T : Entity
 	{
 		var entity = Prefab<T>(typeof(T).Name);
 		if (entity is DroppableItem) Model<GeneratedModel>(entity.gameObject, "Model");	// the item's mesh is built
@@ -184,26 +184,28 @@ public static class Program
 	}
 
 	// A model with its mesh: the first child holds the MeshFilter and the Renderer.
-	static T Model<T>(GameObject owner, string name) where T : ModelBase
+	private static T Model<T>(GameObject owner, string name) where T : ModelBase
 	{
 		var model = Child<T>(owner, name);
 		var animation = model.gameObject.AddComponent<Animation>();
 		foreach (string clip in new[] { "Walk", "Idle", "Idle1", "Idle2", "Idle3", "IdleBegin", "IdleDo", "IdleEnd", "Idle3Begin", "Idle3Do", "Idle3End", "Attack", "AttackBegin", "AttackMiddle", "AttackEnd", "EatBegin", "EatDo", "EatEnd", "Fly", "FlyBegin", "FlyEnd", "Jump" })
 			animation.AddClip(new AnimationClip { name = clip }, clip);	// the clips the mobs play
 		Mesh(Host.AddChild(model.gameObject, "Mesh"));
-		if (model is ImportedModel imported) imported.RenderersContainer = model.transform;
+		var imported = model as ImportedModel;
+		if (imported != null) imported.RenderersContainer = model.transform;
 		return model;
 	}
 
-	static void Atlases()
+	private static void Atlases()
 	{
 		var atlasResources = Root<AtlasResources>("AtlasResources");
 		atlasResources.BlockAtlases = Atlases("Blocks");
 		atlasResources.ItemAtlases = Atlases("Items");
 	}
 
-	static Atlas[] Atlases(string name) =>
-		Enum.GetValues(typeof(Atlas.AtlasTypeEnum)).Cast<Atlas.AtlasTypeEnum>().Select(type =>
+	private static Atlas[] Atlases(string name)
+	{
+		return Enum.GetValues(typeof(Atlas.AtlasTypeEnum)).Cast<Atlas.AtlasTypeEnum>().Select(type =>
 		{
 			var atlas = ScriptableObject.CreateInstance<Atlas>();
 			atlas.name = name + type;
@@ -211,6 +213,7 @@ public static class Program
 			atlas.Material = new Material(Shader.Find("Diffuse")) { name = atlas.name, mainTexture = Resources.Load<Texture2D>(atlas.name) };
 			return atlas;
 		}).ToArray();
+	}
 
 	#endregion
 
@@ -218,219 +221,279 @@ public static class Program
 
 	// What a scene gives an object beyond its serialized references: the children and arrays that the scripts
 	// find by name or index, the colliders that taps reach, the art (clips, materials) as blank assets.
-	static void Shape(Component c)
+	private static void Shape(Component c)
 	{
-		foreach (var (owner, field, prefab) in Referenced)
+		if (c is UIButtonAdv)
 		{
-			if (!owner.IsInstanceOfType(c)) continue;
-			FieldInfo f = owner.GetField(field);
-			if (f.GetValue(c) != null) continue;
-			GameObject go = prefab ? Host.NewPrefab(field) : Host.AddChild(c.gameObject, field);
-			if (!prefab) go.SetActive(false);
-			f.SetValue(c, go.AddComponent(f.FieldType));
+			var button = (UIButtonAdv) c;
+			if (button.GetComponentInChildren<UILabel>(true) == null) Child<UILabel>(button.gameObject, "Label");
+			button.Content = new UIWidget[0];
+			Collider(button.gameObject);
 		}
-		switch (c)
+		else if (c is StatsUIBase)
 		{
-			case UIButtonAdv button:
-				if (button.GetComponentInChildren<UILabel>(true) == null) Child<UILabel>(button.gameObject, "Label");
-				button.Content = new UIWidget[0];
-				Collider(button.gameObject);
-				break;
-			case StatsUIBase stats:
-				for (int i = 0; i < 10; i++) Child<UISprite>(stats.gameObject, i.ToString());
-				break;
-			case CrossAdContainer container:
-				container.Ads = new[] { Child<CrossAd>(container.gameObject, "CrossAd") };
-				break;
-			case CrossAd ad:
-				ad.gameObject.AddComponent<UISprite>();
-				// The actors swing between two angles (the ad plays its tween back and forth until they differ).
-				Child<TweenRotation>(ad.gameObject, "RightActor").to = new Vector3(0f, 0f, 30f);
-				if (ad is PVPCrossAd) Child<TweenRotation>(ad.gameObject, "LeftActor").to = new Vector3(0f, 0f, -30f);
-				Collider(ad.gameObject);
-				break;
-			case SkinPackItemView item:
-				item.Backgrounds = new[] { Child<UISprite>(item.gameObject, "Background0"), Child<UISprite>(item.gameObject, "Background1") };
-				break;
-			case CraftButton craft:
-				craft.Items = Enumerable.Range(0, 4).Select(i => Child<ToolBtn>(craft.gameObject, i.ToString())).ToArray();
-				Collider(craft.gameObject);
-				break;
-			case Toolbox toolbox:
-				toolbox.PrefabWindows = new ToolboxWnd[]
-				{
-					Prefab<InventoryWnd>("InventoryWnd"), Prefab<CraftWnd>("CraftWnd"), Prefab<FurnaceWnd>("FurnaceWnd"),
-					Prefab<ChestWnd>("ChestWnd"), Prefab<ArmorWnd>("ArmorWnd")
-				};
-				break;
-			case Joystick joystick:
-				joystick.gameObject.AddComponent<UIAnchor>();
-				Child<UISprite>(joystick.gameObject, "CrossBackground");
-				Host.AddChild(joystick.gameObject, "Buttons");
-				break;
-			case Hotkeys hotkeys:
-				hotkeys.gameObject.AddComponent<UIAnchor>();
-				break;
-			case ToolBtn toolBtn:
-				Collider(toolBtn.gameObject);
-				break;
-			case Enemy enemy:
-				GameObject body = Mesh(Host.AddChild(enemy.gameObject, "Model"));
-				var clips = body.AddComponent<Animation>();
-				foreach (string clip in new[] { "Idle", "Walk", "Dig" })
-					clips.AddClip(new AnimationClip { name = clip }, clip);
-				break;
-			case SearchWnd search:
-				// Its results come into the window itself: MainMenu hides it on every way out but a search.
-				search.HideOnClose = false;
-				break;
-			case CreateRoomWnd createRoom:
-				Child<UILabel>(Host.AddChild(createRoom.gameObject, "_WindowLabel"), "Label");
-				break;
-			case GameMenuWnd gameMenu:
-				gameMenu.Content = Child<UITablePositioned>(gameMenu.gameObject, "Content");
-				Child<UILabel>(gameMenu.Content.gameObject, "0.Label");
-				break;
-			case ReportAbuseWnd report:
-				foreach (string name in new[] { "0.Lbl", "1.Input", "2.SelectUser" })
-					Child<UILabel>(Host.AddChild(report.gameObject, name), "Label");
-				break;
-			case PlayersListWnd players:
-				Child<UILabel>(Host.AddChild(players.gameObject, "2.SelectUser"), "Label");
-				break;
-			case ArmorIcons armorIcons:
-				GameObject icons = Host.AddChild(armorIcons.gameObject, "Icons");
-				armorIcons.Icons = icons.transform;
-				foreach (string name in new[] { "0.HelmetBtn", "1.ChestPlateBtn", "2.LeggingsBtn", "3.BootsBtn" })
-					Host.AddChild(Child<ToolBtn>(icons, name).gameObject, "BackgroundIcon");
-				break;
-			case PlayerIcon playerIcon:
-				GameObject model = Host.AddChild(playerIcon.gameObject, "Model");
-				model.AddComponent<Animation>().AddClip(new AnimationClip { name = "Walk" }, "Walk");
-				playerIcon.SkinRenderers = new Renderer[] { model.AddComponent<MeshRenderer>() };
-				playerIcon.Boots = playerIcon.ChestPlate = playerIcon.Helmet = playerIcon.Leggins = new ArmorModel[0];
-				break;
-			case OnlineHelpWnd help:
-				var buttons = Enum.GetNames(typeof(OnlineHelpWnd.HelpType)).Select(name =>
-				{
-					var b = Child<UIButtonAdv>(help.gameObject, name);
-					Child<UISprite>(Host.AddChild(b.gameObject, "Background"), "IconBg");
-					return b;
-				}).ToList();
-				Set(help, "_buttons", buttons);
-				break;
-			case SkinListWnd skins:
-				Collider(Child<UISprite>(Host.AddChild(skins.gameObject, "SkinsGroup"), "Background").gameObject);
-				break;
-			case SinglePlayerWnd single:
-				var listItem = Prefab<SavedGameListItem>("SavedGameListItem");
-				Collider(listItem.gameObject);
-				Set(single, "_listItem", listItem);
-				break;
-			case NewGameWnd newGame:
-				newGame.PopupList = Child<UIPopupList>(newGame.gameObject, "PopupList");
-				Host.AddChild(newGame.gameObject, "Drop-down List");
-				break;
-			case UIToggle toggle:
-				Child<UILabel>(toggle.gameObject, "Label");
-				break;
-			case UIInput uiInput:
-				uiInput.label = Child<UILabel>(uiInput.gameObject, "Label");
-				Collider(uiInput.gameObject);
-				break;
-			case BottomItemLoader loader:
-				Child<Loader>(loader.gameObject, "Loader");
-				Child<UILabel>(loader.gameObject, "Label");
-				break;
-			case PositionInfo info:
-				GameObject labels = Host.AddChild(info.gameObject, "Labels");
-				Child<UISprite>(labels, "Background");
-				Set(info, "_directionLabel", Child<UILabel>(labels, "DirectionLabel"));
-				break;
-			case OnScreenMessagesWndBase messages:
-				GameObject scroll = Host.AddChild(messages.gameObject, "ScrollView");
-				scroll.AddComponent<UIPanel>();
-				scroll.AddComponent<UIScrollViewAdv>();
-				Set(messages, "UITable", Child<UITablePositioned>(scroll, "Table"));
-				messages.OnScreenMessage = Prefab<OnScreenMessage>("OnScreenMessage");
-				if (messages is OnScreenMessagesScrollableWnd)
-				{
-					var background = Child<UISprite>(messages.gameObject, "Background");
-					Collider(background.gameObject);
-					Set(messages, "_background", background);
-				}
-				break;
-			case CloudController clouds:
-				clouds.CloudPrefab = Mesh(Host.NewPrefab("Cloud"));
-				break;
-			case StarsController stars:
-				stars.StarPrefab = Host.NewPrefab("Star");
-				Mesh(Host.AddChild(stars.StarPrefab, "Mesh"));
-				Mesh(stars.gameObject);
-				break;
-			case CraftRecipesList recipes:
-				recipes.Table = Child<UITablePositioned>(recipes.gameObject, "Table");
-				recipes.Table.gameObject.AddComponent<UIPanel>();
-				recipes.Table.gameObject.AddComponent<UIScrollView>();
-				break;
-			case OptionsWnd options:
-				// The sliders' items hold a UISlider as their value; the window's own windows wait hidden until opened.
-				foreach (string name in new[] { "Music", "DarkAreaBrightness" })
-				{
-					var item = Child<OptionWndItem>(options.gameObject, name);
-					item.Value = Child<UISlider>(item.gameObject, "Value").gameObject;
-					Set(options, name, item);
-				}
-				foreach (Type window in new[] { typeof(ParentalControlWnd), typeof(ParentalControlRegisterWnd), typeof(ParentalControlInputWnd), typeof(MessageWnd), typeof(OnlineHelpWnd) })
-				{
-					GameObject hidden = Host.AddChild(options.gameObject, window.Name);
-					hidden.SetActive(false);
-					Set(options, window.Name, hidden.AddComponent(window));
-				}
-				break;
-			case OptionWndItem optionItem:
-				if (optionItem.Value == null) optionItem.Value = Child<UILabel>(optionItem.gameObject, "Value").gameObject;
-				break;
-			case ItemGO hand:
-				hand.Model = Mesh(Host.AddChild(hand.gameObject, "Model")).transform;
-				var animation = hand.gameObject.AddComponent<Animation>();
-				foreach (string clip in new[] { "BuildTool", "DigTool", "EatAnimation", "WalkTool" })
-					animation.AddClip(new AnimationClip { name = clip }, clip);
-				break;
-			case CubeCursor cursor:
-				Mesh(cursor.gameObject);
-				break;
-			case MaterialsLibrary skins:
-				foreach (FieldInfo f in typeof(MaterialsLibrary).GetFields().Where(f => f.FieldType == typeof(Material[])))
-					f.SetValue(skins, new[] { new Material(Shader.Find("Diffuse")) { name = f.Name } });
-				break;
-			case SunController sun:
-				Mesh(sun.Sun = Host.AddChild(sun.gameObject, "Sun"));
-				break;
-			case ParticleType particle:
-				Child<ParticleSystem>(particle.gameObject, "ParticleSystem");
-				break;
-			case MoonController moon:
-				moon.MoonPhases = new[] { new Material(Shader.Find("Diffuse")) };
-				Mesh(moon.Moon = Host.AddChild(moon.gameObject, "Moon"));
-				break;
-			case UIProgressBar bar:
-				bar.backgroundWidget = Child<UISprite>(bar.gameObject, "Background");
-				bar.foregroundWidget = Child<UISprite>(bar.gameObject, "Foreground");
-				break;
-			case List list:
-				Child<UIPanel>(list.gameObject, "Panel");
-				break;
-			case UIScrollView scrollView:
-				if (scrollView.GetComponent<UIPanel>() == null) scrollView.gameObject.AddComponent<UIPanel>();
-				break;
+			for (int i = 0; i < 10; i++) Child<UISprite>(c.gameObject, i.ToString());
+		}
+		else if (c is CrossAdContainer)
+		{
+			((CrossAdContainer) c).Ads = new[] { Child<CrossAd>(c.gameObject, "CrossAd") };
+		}
+		else if (c is CrossAd)
+		{
+			c.gameObject.AddComponent<UISprite>();
+			// The actors swing between two angles (the ad plays its tween back and forth until they differ).
+			Child<TweenRotation>(c.gameObject, "RightActor").to = new Vector3(0f, 0f, 30f);
+			if (c is PVPCrossAd) Child<TweenRotation>(c.gameObject, "LeftActor").to = new Vector3(0f, 0f, -30f);
+			Collider(c.gameObject);
+		}
+		else if (c is SkinPackItemView)
+		{
+			((SkinPackItemView) c).Backgrounds = new[] { Child<UISprite>(c.gameObject, "Background0"), Child<UISprite>(c.gameObject, "Background1") };
+		}
+		else if (c is CraftButton)
+		{
+			var craft = (CraftButton) c;
+			craft.Items = Enumerable.Range(0, 4).Select(i => Child<ToolBtn>(craft.gameObject, i.ToString())).ToArray();
+			Collider(craft.gameObject);
+		}
+		else if (c is Toolbox)
+		{
+			((Toolbox) c).PrefabWindows = new ToolboxWnd[]
+			{
+				Prefab<InventoryWnd>("InventoryWnd"), Prefab<CraftWnd>("CraftWnd"), Prefab<FurnaceWnd>("FurnaceWnd"),
+				Prefab<ChestWnd>("ChestWnd"), Prefab<ArmorWnd>("ArmorWnd")
+			};
+		}
+		else if (c is Joystick)
+		{
+			c.gameObject.AddComponent<UIAnchor>();
+			Child<UISprite>(c.gameObject, "CrossBackground");
+			Host.AddChild(c.gameObject, "Buttons");
+		}
+		else if (c is Hotkeys)
+		{
+			c.gameObject.AddComponent<UIAnchor>();
+		}
+		else if (c is ToolBtn)
+		{
+			Collider(c.gameObject);
+		}
+		else if (c is Enemy)
+		{
+			GameObject body = Mesh(Host.AddChild(c.gameObject, "Model"));
+			var clips = body.AddComponent<Animation>();
+			foreach (string clip in new[] { "Idle", "Walk", "Dig" })
+				clips.AddClip(new AnimationClip { name = clip }, clip);
+		}
+		else if (c is SearchWnd)
+		{
+			Reference(c, "ListItem", true);
+			// Its results come into the window itself: MainMenu hides it on every way out but a search.
+			((SearchWnd) c).HideOnClose = false;
+		}
+		else if (c is CreateRoomWnd)
+		{
+			Reference(c, "ListItem", true);
+			Child<UILabel>(Host.AddChild(c.gameObject, "_WindowLabel"), "Label");
+		}
+		else if (c is GameMenuWnd)
+		{
+			var gameMenu = (GameMenuWnd) c;
+			gameMenu.Content = Child<UITablePositioned>(gameMenu.gameObject, "Content");
+			Child<UILabel>(gameMenu.Content.gameObject, "0.Label");
+		}
+		else if (c is ReportAbuseWnd)
+		{
+			foreach (string name in new[] { "0.Lbl", "1.Input", "2.SelectUser" })
+				Child<UILabel>(Host.AddChild(c.gameObject, name), "Label");
+		}
+		else if (c is PlayersListWnd)
+		{
+			Child<UILabel>(Host.AddChild(c.gameObject, "2.SelectUser"), "Label");
+		}
+		else if (c is ArmorIcons)
+		{
+			GameObject icons = Host.AddChild(c.gameObject, "Icons");
+			((ArmorIcons) c).Icons = icons.transform;
+			foreach (string name in new[] { "0.HelmetBtn", "1.ChestPlateBtn", "2.LeggingsBtn", "3.BootsBtn" })
+				Host.AddChild(Child<ToolBtn>(icons, name).gameObject, "BackgroundIcon");
+		}
+		else if (c is PlayerIcon)
+		{
+			var playerIcon = (PlayerIcon) c;
+			GameObject model = Host.AddChild(playerIcon.gameObject, "Model");
+			model.AddComponent<Animation>().AddClip(new AnimationClip { name = "Walk" }, "Walk");
+			playerIcon.SkinRenderers = new Renderer[] { model.AddComponent<MeshRenderer>() };
+			playerIcon.Boots = playerIcon.ChestPlate = playerIcon.Helmet = playerIcon.Leggins = new ArmorModel[0];
+		}
+		else if (c is OnlineHelpWnd)
+		{
+			var buttons = Enum.GetNames(typeof(OnlineHelpWnd.HelpType)).Select(name =>
+			{
+				var b = Child<UIButtonAdv>(c.gameObject, name);
+				Child<UISprite>(Host.AddChild(b.gameObject, "Background"), "IconBg");
+				return b;
+			}).ToList();
+			Set(c, "_buttons", buttons);
+		}
+		else if (c is SkinListWnd)
+		{
+			Reference(c, "SkinItem", true);
+			Collider(Child<UISprite>(Host.AddChild(c.gameObject, "SkinsGroup"), "Background").gameObject);
+		}
+		else if (c is SinglePlayerWnd)
+		{
+			var listItem = Prefab<SavedGameListItem>("SavedGameListItem");
+			Collider(listItem.gameObject);
+			Set(c, "_listItem", listItem);
+		}
+		else if (c is NewGameWnd)
+		{
+			((NewGameWnd) c).PopupList = Child<UIPopupList>(c.gameObject, "PopupList");
+			Host.AddChild(c.gameObject, "Drop-down List");
+		}
+		else if (c is UIToggle)
+		{
+			Child<UILabel>(c.gameObject, "Label");
+		}
+		else if (c is UIInput)
+		{
+			((UIInput) c).label = Child<UILabel>(c.gameObject, "Label");
+			Collider(c.gameObject);
+		}
+		else if (c is BottomItemLoader)
+		{
+			Child<Loader>(c.gameObject, "Loader");
+			Child<UILabel>(c.gameObject, "Label");
+		}
+		else if (c is PositionInfo)
+		{
+			GameObject labels = Host.AddChild(c.gameObject, "Labels");
+			Child<UISprite>(labels, "Background");
+			Set(c, "_directionLabel", Child<UILabel>(labels, "DirectionLabel"));
+		}
+		else if (c is OnScreenMessagesWndBase)
+		{
+			GameObject scroll = Host.AddChild(c.gameObject, "ScrollView");
+			scroll.AddComponent<UIPanel>();
+			scroll.AddComponent<UIScrollViewAdv>();
+			Set(c, "UITable", Child<UITablePositioned>(scroll, "Table"));
+			((OnScreenMessagesWndBase) c).OnScreenMessage = Prefab<OnScreenMessage>("OnScreenMessage");
+			if (c is OnScreenMessagesScrollableWnd)
+			{
+				var background = Child<UISprite>(c.gameObject, "Background");
+				Collider(background.gameObject);
+				Set(c, "_background", background);
+			}
+		}
+		else if (c is CloudController)
+		{
+			((CloudController) c).CloudPrefab = Mesh(Host.NewPrefab("Cloud"));
+		}
+		else if (c is StarsController)
+		{
+			var stars = (StarsController) c;
+			stars.StarPrefab = Host.NewPrefab("Star");
+			Mesh(Host.AddChild(stars.StarPrefab, "Mesh"));
+			Mesh(stars.gameObject);
+		}
+		else if (c is CraftRecipesList)
+		{
+			var recipes = (CraftRecipesList) c;
+			recipes.Table = Child<UITablePositioned>(recipes.gameObject, "Table");
+			recipes.Table.gameObject.AddComponent<UIPanel>();
+			recipes.Table.gameObject.AddComponent<UIScrollView>();
+		}
+		else if (c is OptionsWnd)
+		{
+			// The sliders' items hold a UISlider as their value; the window's own windows wait hidden until opened.
+			foreach (string name in new[] { "Music", "DarkAreaBrightness" })
+			{
+				var item = Child<OptionWndItem>(c.gameObject, name);
+				item.Value = Child<UISlider>(item.gameObject, "Value").gameObject;
+				Set(c, name, item);
+			}
+			foreach (Type window in new[] { typeof(ParentalControlWnd), typeof(ParentalControlRegisterWnd), typeof(ParentalControlInputWnd), typeof(MessageWnd), typeof(OnlineHelpWnd) })
+			{
+				GameObject hidden = Host.AddChild(c.gameObject, window.Name);
+				hidden.SetActive(false);
+				Set(c, window.Name, hidden.AddComponent(window));
+			}
+		}
+		else if (c is OptionWndItem)
+		{
+			var optionItem = (OptionWndItem) c;
+			if (optionItem.Value == null) optionItem.Value = Child<UILabel>(optionItem.gameObject, "Value").gameObject;
+		}
+		else if (c is ItemGO)
+		{
+			((ItemGO) c).Model = Mesh(Host.AddChild(c.gameObject, "Model")).transform;
+			var animation = c.gameObject.AddComponent<Animation>();
+			foreach (string clip in new[] { "BuildTool", "DigTool", "EatAnimation", "WalkTool" })
+				animation.AddClip(new AnimationClip { name = clip }, clip);
+		}
+		else if (c is CubeCursor)
+		{
+			Mesh(c.gameObject);
+		}
+		else if (c is MaterialsLibrary)
+		{
+			foreach (FieldInfo f in typeof(MaterialsLibrary).GetFields().Where(f => f.FieldType == typeof(Material[])))
+				f.SetValue(c, new[] { new Material(Shader.Find("Diffuse")) { name = f.Name } });
+		}
+		else if (c is SunController)
+		{
+			var sun = (SunController) c;
+			Mesh(sun.Sun = Host.AddChild(sun.gameObject, "Sun"));
+		}
+		else if (c is ParticleType)
+		{
+			Child<ParticleSystem>(c.gameObject, "ParticleSystem");
+		}
+		else if (c is MoonController)
+		{
+			var moon = (MoonController) c;
+			moon.MoonPhases = new[] { new Material(Shader.Find("Diffuse")) };
+			Mesh(moon.Moon = Host.AddChild(moon.gameObject, "Moon"));
+		}
+		else if (c is UIProgressBar)
+		{
+			var bar = (UIProgressBar) c;
+			bar.backgroundWidget = Child<UISprite>(bar.gameObject, "Background");
+			bar.foregroundWidget = Child<UISprite>(bar.gameObject, "Foreground");
+		}
+		else if (c is List)
+		{
+			Child<UIPanel>(c.gameObject, "Panel");
+		}
+		else if (c is UIScrollView)
+		{
+			if (c.GetComponent<UIPanel>() == null) c.gameObject.AddComponent<UIPanel>();
+		}
+		else if (c is SkinPackDropDownMenu)
+		{
+			Reference(c, "SkinPackItemView", true);
+		}
+		else if (c is FreeCoinsWnd)
+		{
+			Reference(c, "FreeCoinsItemView", true);
+		}
+		else if (c is MultiPlayerWnd)
+		{
+			Reference(c, "ListItem", true);
+		}
+		else if (c is StoreWnd)
+		{
+			Reference(c, "PreviewStoreItem", false);
+			Reference(c, "SkinListWnd", false);
 		}
 		if (c is UIWidgetContainer || c is Palette || c is FreeCoinsWnd || c is OptionWndItem || c is SkinItemView || c is ListItem)
 			Collider(c.gameObject);
 		if (c is ListItem)
 			c.gameObject.AddComponent<UIDragScrollView>();	// a list's row drags its scroll view
-		if (c is Palette palette)
+		if (c is Palette)
 		{
+			var palette = (Palette) c;
 			palette.Items = Child<UIGrid>(palette.gameObject, "Items");
 			palette.Items.gameObject.AddComponent<UIPanel>();
 			palette.Items.gameObject.AddComponent<UIScrollView>();
@@ -440,17 +503,19 @@ public static class Program
 		Art(c);
 	}
 
-	// References whose names do not tell what they are: list items that are prefabs, windows waiting hidden.
-	static readonly (Type owner, string field, bool prefab)[] Referenced =
+	// A reference whose name does not tell what it is (a list item that is a prefab, a window waiting hidden), as
+	// the scene gives it.
+	private static void Reference(Component c, string field, bool prefab)
 	{
-		(typeof(SkinListWnd), "SkinItem", true), (typeof(SkinPackDropDownMenu), "SkinPackItemView", true),
-		(typeof(FreeCoinsWnd), "FreeCoinsItemView", true), (typeof(MultiPlayerWnd), "ListItem", true),
-		(typeof(SearchWnd), "ListItem", true), (typeof(CreateRoomWnd), "ListItem", true),
-		(typeof(StoreWnd), "PreviewStoreItem", false), (typeof(StoreWnd), "SkinListWnd", false)
-	};
+		FieldInfo f = c.GetType().GetField(field);
+		if (f.GetValue(c) != null) return;
+		GameObject go = prefab ? Host.NewPrefab(field) : Host.AddChild(c.gameObject, field);
+		if (!prefab) go.SetActive(false);
+		f.SetValue(c, go.AddComponent(f.FieldType));
+	}
 
 	// The art a scene refers to (sounds, materials, textures, fonts, atlases): a blank asset of that type.
-	static void Art(Component c)
+	private static void Art(Component c)
 	{
 		if (c.GetType().Assembly != typeof(Program).Assembly) return;
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -466,13 +531,22 @@ public static class Program
 
 	#region Helpers
 
-	static T Root<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
+	private static T Root<T>(string name) where T : Component
+	{
+		return new GameObject(name).AddComponent<T>();
+	}
 
-	static T Prefab<T>(string name) where T : Component => Host.NewPrefab(name).AddComponent<T>();
+	private static T Prefab<T>(string name) where T : Component
+	{
+		return Host.NewPrefab(name).AddComponent<T>();
+	}
 
-	static T Child<T>(GameObject parent, string name) where T : Component => Host.AddChild(parent, name).AddComponent<T>();
+	private static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		return Host.AddChild(parent, name).AddComponent<T>();
+	}
 
-	static T Renderer<T>(string name) where T : Component
+	private static T Renderer<T>(string name) where T : Component
 	{
 		var component = Root<T>(name);
 		component.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
@@ -480,20 +554,20 @@ public static class Program
 		return component;
 	}
 
-	static GameObject Mesh(GameObject go)
+	private static GameObject Mesh(GameObject go)
 	{
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 		return go;
 	}
 
-	static void Collider(GameObject go)
+	private static void Collider(GameObject go)
 	{
 		if (go.GetComponent<Collider>() == null) go.AddComponent<BoxCollider>();
 	}
 
 	// The NGUI root with its camera, as the menu scene has it.
-	static GameObject UiRoot(string name)
+	private static GameObject UiRoot(string name)
 	{
 		var root = Root<UIRoot>(name);
 		root.gameObject.AddComponent<UIPanel>();
@@ -501,7 +575,7 @@ public static class Program
 		return root.gameObject;
 	}
 
-	static void Sound()
+	private static void Sound()
 	{
 		var audio = Root<Audio>("Audio");
 		audio.gameObject.AddComponent<AudioSource>();
@@ -511,8 +585,10 @@ public static class Program
 	}
 
 	// A [SerializeField] private reference, as the scene file sets it.
-	static void Set(Component c, string field, object value) =>
+	private static void Set(Component c, string field, object value)
+	{
 		c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(c, value);
+	}
 
 	#endregion
 }

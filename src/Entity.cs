@@ -582,8 +582,8 @@ public abstract class Entity : MonoBehaviour, IEquatable<Entity>, IThreadSafeEnt
         Chunk = chunk;
         chunk.AddEntity(this);
 
-        Position = worldPos;
         NextPosition = worldPos;
+        Position = worldPos;
         _threadSafePosition = Position;
         _threadSafeRotation = Model.transform.rotation;
     }

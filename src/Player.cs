@@ -113,8 +113,8 @@ public class Player : PlayerEntity
 
     public override void SetPosition(Chunk chunk, Vector3 worldPos)
     {
+        NextPosition = worldPos;
         Position = worldPos;
-        NextPosition = Position;
         BoundingBox.SetBounds(
         worldPos.x - HalfWidth, worldPos.y, worldPos.z - HalfWidth,
         worldPos.x + HalfWidth, worldPos.y + Height, worldPos.z + HalfWidth);

@@ -135,7 +135,12 @@ namespace UnityEngine
         static void CopyFields(object source, object target, Dictionary<object, object> map)
         {
             foreach (FieldInfo f in SerializedFields(source.GetType()))
-                f.SetValue(target, CopyValue(f.GetValue(source), map));
+            {
+                object value = f.GetValue(source), copy = CopyValue(value, map);
+                // An object of a class the engine does not serialize is not copied: the clone keeps the one it made itself.
+                if (copy != null && copy == value && !copy.GetType().IsValueType && !(copy is Object || copy is string || copy is Delegate)) continue;
+                f.SetValue(target, copy);
+            }
         }
 
         static object CopyValue(object value, Dictionary<object, object> map)

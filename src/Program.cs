@@ -498,7 +498,9 @@ public static class Program
 	{
 		var audio = Root<Audio>("Audio");
 		audio.gameObject.AddComponent<AudioSource>();
-		audio.gameObject.AddComponent<AudioContainer>();
+		var clips = audio.gameObject.AddComponent<AudioContainer>();
+		foreach (FieldInfo f in typeof(AudioContainer).GetFields().Where(f => f.FieldType == typeof(AudioClip[])))
+			f.SetValue(clips, new[] { Resources.Load<AudioClip>(f.Name) });	// each list of sounds: a blank clip
 		audio.SoundSourcePrefab = Prefab<SoundSource>("SoundSource");
 		audio.SoundSourcePrefab.gameObject.AddComponent<AudioSource>();
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Assets.Scripts.Tools.FileProcessing;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -225,6 +226,67 @@ public class GameSceneTests
 		{
 			End();
 		}
+	}
+
+	/// <summary>
+	/// The world streamed around the player (MapOptimizer): three chunks on, the window follows, and a chunk left behind is saved
+	/// with its creature and comes back with it.
+	/// </summary>
+	[Fact]
+	public void MovingOnBuildsTheChunksAheadAndSavesTheFarOnesWithTheirCreaturesOnTheGround()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			var map = Map.Instance;
+			WaitForWorker();
+			// the whole window around the start is the world's own ground: none dropped or left blank by the start
+			for (int x = map.MinChunk.X; x <= map.MaxChunk.X; x++)
+				for (int z = map.MinChunk.Z; z <= map.MaxChunk.Z; z++)
+					Assert.Equal(BlockSet.BEDROCK_ID, map.GetChunk(new Vector2i(x, z)).GetBlock(0, 0, 0).Id);
+
+			var home = Chunk.ToChunkPosition(player.Position3i);
+			var pasture = home + new Vector2i(0, -4);	// the player walks away from it: it leaves the window
+			var grass = Ground(Chunk.ToWorldPosition(pasture, 8, 0, 8));
+			var beside = Ground(grass + new Vector3i(2, 0, 0));
+			var far = Ground(player.Position3i + new Vector3i(0, 0, 48));
+			MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Sheep"), Vector3i.Map2UnityPosition(grass));
+			player.SetPosition(far);
+			WaitForWorker();
+			var ahead = Chunk.ToChunkPosition(far);
+
+			Assert.Equal(ahead - new Vector2i(5, 5), map.MinChunk);	// the window follows the player
+			Assert.Equal(BlockSet.BEDROCK_ID, map.GetChunk(ahead + new Vector2i(0, 3)).GetBlock(0, 0, 0).Id);	// built new
+			Assert.False(map.IsChunkPresent(pasture));
+			Assert.True(FileProcessor.Instance.SavedChunks.Contains(pasture));	// saved with its sheep
+
+			player.SetPosition(beside);	// back: the pasture comes from its region file, its sheep where it stood
+			for (var start = DateTime.Now; !map.GetChunk(pasture).Entities.Exists(e => e is Sheep) && DateTime.Now - start < TimeSpan.FromSeconds(60); )
+				Host.Frame();
+			Assert.Contains(map.GetChunk(pasture).Entities, e => e is Sheep && Mathf.Abs(e.Position.y - grass.y) < 2f);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	// The first free cell above the ground of a column in the loaded window.
+	private static Vector3i Ground(Vector3i column)
+	{
+		var local = Chunk.ToLocalPosition(column);
+		return new Vector3i(column.x, Map.Instance.GetChunk(Chunk.ToChunkPosition(column)).HeightMap[local.x][local.z], column.z);
+	}
+
+	/// <summary>
+	/// Frames until the world's worker has done its tasks and a second has passed: on a busy machine it lags behind.
+	/// </summary>
+	private static void WaitForWorker()
+	{
+		var start = DateTime.Now;
+		for (var i = 0; i < 5 || (ThreadProcessor.Instance.QueuedTasksCount > 0 || DateTime.Now - start < TimeSpan.FromSeconds(1)) && DateTime.Now - start < TimeSpan.FromSeconds(60); i++)
+			Host.Frame();
 	}
 
 	/// <summary>

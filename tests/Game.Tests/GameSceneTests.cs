@@ -26,6 +26,7 @@ public class GameSceneTests
 		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
 		OptionsStorage._persistentDataPath = null;
 		OptionsStorage.GamesStarted = 0;	// a fresh start: the kept count would ask "rate us" on every tenth game
+		OptionsStorage.ChunkletLookRadius = 4;	// and the default view distance, which a menu test may have changed
 		Host.Reset();
 		Program.RegisterScenes();
 		Application.LoadLevel("Menu");
@@ -298,8 +299,8 @@ public class GameSceneTests
 			var far = Ground(player.Position3i + new Vector3i(0, 0, 48));
 			MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Sheep"), Vector3i.Map2UnityPosition(grass));
 			player.SetPosition(far);
-			WaitForWorker();
 			var ahead = Chunk.ToChunkPosition(far);
+			WaitForWorker();
 
 			Assert.Equal(ahead - new Vector2i(5, 5), map.MinChunk);	// the window follows the player
 			Assert.Equal(BlockSet.BEDROCK_ID, map.GetChunk(ahead + new Vector2i(0, 3)).GetBlock(0, 0, 0).Id);	// built new

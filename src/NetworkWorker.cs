@@ -186,6 +186,9 @@ public class NetworkWorker : MonoBehaviour {
             if (tcpClient != null && tcpClient.Client != null)
                 tcpClient.EndConnect(asyncResult);
         }
+        catch (Exception e) {
+            Debug.LogException(e);
+        }
         finally {
             TimeoutObject.Set();
         }

@@ -371,6 +371,34 @@ public class MultiplayerTests : IDisposable
 		Shown("UIRoot/Anchor/MultiPlayerWndPrefab(Clone)/OnlineList");
 	}
 
+	// Going online with no server listening: the menu shows the connection error and the game goes on, a second tap
+	// the same (the failed connect's callback had ended the process).
+	[Fact]
+	public void GoingOnlineWithNoServerShowsTheConnectionError()
+	{
+		_server.Stop();
+		try
+		{
+			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "offline-test-" + Guid.NewGuid().ToString("N")));
+			OptionsStorage._persistentDataPath = null;
+			Host.Reset();
+			Program.RegisterScenes();
+			OptionsStorage.EulaAccepted = true;
+			OptionsStorage.PlayerName = "Alice";
+			Application.LoadLevel("Menu");
+			for (int tap = 0; tap < 2; tap++)
+			{
+				Host.Execute("click " + Shown("UIRoot/Anchor/MainMenu/MainButtonsAnchor/MultiPlayerButton"));
+				Assert.Equal("ErrorConnection", Host.Find(Shown("UIRoot/Anchor/MainMenu/MessageWndPrefab(Clone)/TextLabel")).GetComponent<UILabel>().text);
+				Host.Execute("click UIRoot/Anchor/MainMenu/MessageWndPrefab(Clone)/OkButton");
+			}
+		}
+		finally
+		{
+			GameSceneTests.End();
+		}
+	}
+
 	// Job 5 through Program's scenes: Alice uploads her world as the password room "Castle" and plays in it; Bob
 	// comes in. Her connection is reset: she logs in again and rejoins the room with its password, seen by Bob.
 	[Fact]

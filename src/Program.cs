@@ -349,8 +349,14 @@ public static class Program
 		}
 		else if (c is NewGameWnd)
 		{
-			((NewGameWnd) c).PopupList = Child<UIPopupList>(c.gameObject, "PopupList");
+			var newGame = (NewGameWnd) c;
+			newGame.PopupList = Child<UIPopupList>(c.gameObject, "PopupList");
 			Host.AddChild(c.gameObject, "Drop-down List");
+			// The game type is one choice of two, Survival at first.
+			newGame.CreativeChkBx = Child<UIToggle>(c.gameObject, "CreativeChkBx");
+			newGame.SurvivalChkBx = Child<UIToggle>(c.gameObject, "SurvivalChkBx");
+			newGame.CreativeChkBx.group = newGame.SurvivalChkBx.group = 1;
+			newGame.SurvivalChkBx.startsActive = true;
 		}
 		else if (c is UIToggle)
 		{

@@ -179,6 +179,24 @@ public class MenuSceneTests : IDisposable
 		Assert.False(SkinListWnd.IsShowing);
 	}
 
+	// The game type is one choice: a change of mind from Creative to Survival makes a survival world.
+	[Fact]
+	public void TheLastTickedGameTypeIsTheWorldsType()
+	{
+		const string newGame = "UIRoot/Anchor/NewGameWndPrefab(Clone)";
+		StartMenu();
+		Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
+		Host.Frames(5);
+		Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
+		Host.Frames(5);
+		Host.Execute("type " + newGame + "/Input MyWorld");
+		Host.Execute("click " + newGame + "/CreativeChkBx");
+		Host.Execute("click " + newGame + "/SurvivalChkBx");
+		Host.Execute("click " + newGame + "/OkButton");
+
+		Assert.Equal(GameType.Survival, Globals.GameType);
+	}
+
 	// The device's low-memory dialog answers "lower the view distance" through the message its side sends.
 	[Fact]
 	public void LowMemoryAnswerOpensTheOptionsAtTheViewDistance()

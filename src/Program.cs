@@ -456,6 +456,11 @@ public static class Program
 		{
 			Child<ParticleSystem>(c.gameObject, "ParticleSystem");
 		}
+		else if (c is SoulFx)
+		{
+			Mesh(Host.AddChild(c.gameObject, "SoulShape"));
+			Child<ParticleEmitter>(c.gameObject, "Particles");
+		}
 		else if (c is MoonController)
 		{
 			var moon = (MoonController) c;

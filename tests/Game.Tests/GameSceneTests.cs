@@ -244,6 +244,39 @@ public class GameSceneTests
 		}
 	}
 
+	// A creature killed next to the player leaves its soul: it rises and fades, and the corpse fades out.
+	[Fact]
+	public void ASheepKilledNearThePlayerShowsItsSoulRisingAndItsCorpseFading()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var player = Player.Instance;
+			Host.Frames(250);	// past the start
+			var sheep = MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Sheep"), player.Position + new Vector3(0f, 0.5f, 0f));
+			for (int i = 0; i < 20 && sheep.Health > 0; i++)
+			{
+				player.AttackTarget(sheep);	// an empty hand
+				Host.Frames(30);
+			}
+			SoulFx soul = null;
+			for (int i = 0; i < 60 && soul == null; i++, Host.Frame())
+				soul = Object.FindObjectOfType<SoulFx>();
+			Assert.NotNull(soul);
+			float start = soul.Soul.position.y;
+			Host.Frames(120);
+
+			Assert.True(soul.Soul.childCount > 0);
+			Assert.True(soul.Soul.position.y > start + 0.5f);
+			Assert.True(soul.SoulMaterial.color.a < 0.5f);
+			Assert.True(sheep.Model.Skin.color.a < 1f);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
 	[Fact]
 	public void AThrownEggFliesAndBreaksWhereItLands()
 	{

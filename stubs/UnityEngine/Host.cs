@@ -350,8 +350,13 @@ namespace UnityEngine
                         return;
                     }
                     var pos = new Vector2(x, y);
-                    if (parts[0] == "press") { Input.Press(pos); FingerDown?.Invoke(pos); }
-                    else { Input.Move(pos); FingerMoved?.Invoke(pos); }
+                    // A gesture handler's exception is logged and the game goes on, as the engine does for a script's.
+                    try
+                    {
+                        if (parts[0] == "press") { Input.Press(pos); FingerDown?.Invoke(pos); }
+                        else { Input.Move(pos); FingerMoved?.Invoke(pos); }
+                    }
+                    catch (Exception e) { Debug.LogException(e); }
                     return;
                 }
                 case "release":
@@ -363,7 +368,8 @@ namespace UnityEngine
                         return;
                     }
                     Input.Release();
-                    FingerUp?.Invoke();
+                    try { FingerUp?.Invoke(); }
+                    catch (Exception e) { Debug.LogException(e); }
                     return;
                 case "key":
                     if (Enum.TryParse(arg, true, out KeyCode key)) Input.PressKey(key);

@@ -95,7 +95,6 @@ public static class AdsManager
         }
 
         Immortal.Instance.StartCoroutine(StartSessionCoroutine());
-        Immortal.Instance.StartCoroutine(TrackConversion());
     }
 
     private static IEnumerator StartSessionCoroutine()
@@ -106,6 +105,7 @@ public static class AdsManager
         }
 
         _isConfigurationDownloading = true;
+        Immortal.Instance.StartCoroutine(TrackConversion());
         yield return Immortal.Instance.StartCoroutine(DownloadAdsConfiguration());
 
         if (!IsConfigAvailable)
@@ -197,14 +197,14 @@ public static class AdsManager
         var response = OpenURL(url);
         if (response == null)
         {
-            IsConfigAvailable = false;
+            Logger.LogError(Logger.LogComponents.Network, "Error: request not created");
             yield break;
         }
         var timeout = 5000;
 
         while (!response.isDone)
         {
-            timeout -= 200;
+            timeout -= (int)(Time.unscaledDeltaTime * 1000);
             if (timeout <= 0)
             {
                 yield break;
@@ -257,7 +257,7 @@ public static class AdsManager
 
                 if (!ifnd)
                 {
-                    return null;
+                    continue;
                 }
 
                 Debug.Log("AdsProviders[adsConfig.AdNetworkName].IsBannerAdsReady " + AdsProviders[adsConfig.AdNetworkName].IsBannerAdsReady);
@@ -526,7 +526,7 @@ public static class AdsManager
             return;
         }
 
-        if (DisplayWeightedRandomFullscreenAd()) {
+        if (AdConfigs[AdsTypes.Fullscreen].Any(a => a.Locations.Any(l => l.LocationType == location && l.Enabled) || a.Locations.Count == 0) && DisplayWeightedRandomFullscreenAd()) {
             return;
         }
 
@@ -729,7 +729,7 @@ public static class AdsManager
         
         while (!result.isDone)
         {
-            timeout -= 200;
+            timeout -= (int)(Time.unscaledDeltaTime * 1000);
             if (timeout <= 0)
             {
                 Logger.Log(Logger.LogComponents.Advertisement, "Timeout !!! Downloading Ads configuration");
@@ -768,6 +768,10 @@ public static class AdsManager
     private static void ParseAdsConfiguration(string pageText)
     {
         var tempAdConfigs = new Dictionary<AdsTypes, List<AdConfig>>();
+        foreach (var key in AdTotalWeights.Keys.ToList())
+        {
+            AdTotalWeights[key] = 0;
+        }
         Logger.Log(Logger.LogComponents.Advertisement, "ParseAdsConfiguration - Start");
 
         try

@@ -40,6 +40,7 @@ public class AdsService : MonoBehaviour
     AdsManager.BannerAdDisplayed -= AdsManagerOnBannerAdDisplayed;
     AdsManager.BannerAdHide -= AdsManagerOnBannerAdHide;
     AdsManager.ShowBannerCover -= OnShowBannerCover;   
+    if (_configLoaded != null) _storeManager.ConfigLoaded -= _configLoaded;
   }
 
   private void OnShowBannerCover(AdProvider adProvider, AdPivot adPivot, int height)
@@ -67,6 +68,7 @@ public class AdsService : MonoBehaviour
     }
     else
     {
+      if (_configLoaded != null) _storeManager.ConfigLoaded -= _configLoaded;
       _configLoaded = () => OnStoreConfigLoaded(_adPivot, buttonPos);
       _storeManager.ConfigLoaded += _configLoaded;
     }

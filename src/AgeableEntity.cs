@@ -87,6 +87,12 @@ public abstract class AgeableEntity : Mob
     public override void EatGrassBonus()
     {
         base.EatGrassBonus();
+
+        if (!IsChild)
+        {
+            return;
+        }
+
         var t = GrowingAge + 1200;
 
         if (t > 0)

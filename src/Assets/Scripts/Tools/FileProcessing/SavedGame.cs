@@ -29,7 +29,7 @@ namespace Assets.Scripts.Tools.FileProcessing
 
         public override int GetHashCode()
         {
-            return Path != null ? Path.GetHashCode() : 0;
+            return Path != null ? Path.ToString().GetHashCode() : 0;
         }
 
         public void Init()

@@ -66,6 +66,10 @@ namespace Assets.Scripts.Tools
 
                 if (stop < start)
                 {
+                    if (time <= stop)
+                    {
+                        time += 24000u;
+                    }
                     stop += 24000u;
                 }
             }

@@ -76,6 +76,13 @@ public class AtlasResources : MonoBehaviour
         {
             atlas = BlockAtlases[0];
         }
+        if (OpaqueAtlas != null)
+        {
+            Destroy(OpaqueAtlas.GetMaterial());
+            Destroy(TransparentAtlas.GetMaterial());
+            Destroy(WatertAtlas.GetMaterial());
+            Destroy(LavaAtlas.GetMaterial());
+        }
         OpaqueAtlas = atlas.Clone();
         OpaqueAtlas.GetMaterial().shader = _opaqueShader;
 

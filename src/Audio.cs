@@ -41,6 +41,8 @@ public class Audio : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (_instance != this)
+            return;
         SoundSources.Clear();
         _instance = null;
     }
@@ -64,8 +66,8 @@ public class Audio : MonoBehaviour
             {
                 this.DelayedStart(() =>
                 {
-                    SoundSources.Remove(source);
-                    _audioPool.Put(source);
+                    if (source.Source.clip == clip && SoundSources.Remove(source))
+                        _audioPool.Put(source);
                 }, clip.length);
             }
         }
@@ -223,7 +225,7 @@ public class Audio : MonoBehaviour
 
     private static void PlayMaterialSound(byte material)
     {
-        PlayMaterialRandomSound(material);
+        PlayMaterialRandomSound(material, OptionsStorage.SoundVolume);
     }
 
     private static void PlayMaterialRandomSound(byte material, float volume = NORMAL_VOLUME, float speed = NORMAL_SPEED)

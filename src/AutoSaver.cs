@@ -49,21 +49,28 @@ public class AutoSaver : MonoBehaviour
     private void AutoSave()
     {
         Saving = true;
-        Logger.Log(Logger.LogComponents.Chunk, "AUTOSAVING!");
+        try
+        {
+            Logger.Log(Logger.LogComponents.Chunk, "AUTOSAVING!");
 
-        _timer.StartTimer();
+            _timer.StartTimer();
 
-        // Empty map slots come back as null and are skipped, and stub chunks are never written
-        // even if flagged as changed.
-        var lchunksToSave = Map.Instance
-                    .Where(c => { return c != null && (c.WasChanged && (!(c is StubChunk))); }).ToList();
-        FileProcessor.Instance.Save(lchunksToSave);
+            // Empty map slots come back as null and are skipped, and stub chunks are never written
+            // even if flagged as changed.
+            var lchunksToSave = Map.Instance
+                        .Where(c => { return c != null && (c.WasChanged && (!(c is StubChunk))); }).ToList();
+            FileProcessor.Instance.Save(lchunksToSave);
 
-        _timer.StopTimer();
-        var line = string.Format("Autosaved {0:0} ms", _timer.ElapsedTime);
+            _timer.StopTimer();
+            var line = string.Format("Autosaved {0:0} ms", _timer.ElapsedTime);
 
-        Saving = false;
+            Saving = false;
 
-        Logger.Log(Logger.LogComponents.Chunk, line);
+            Logger.Log(Logger.LogComponents.Chunk, line);
+        }
+        finally
+        {
+            Saving = false;
+        }
     }
 }

@@ -18,6 +18,7 @@ public class BlockCrushParticles : MonoBehaviour
 	private Map _map;
 	private Ray? _lastHitRay;
 	private Material _material;
+	private Material _hitMaterial;
 
 	private Material ParticlesMaterial
 	{
@@ -59,6 +60,10 @@ public class BlockCrushParticles : MonoBehaviour
 		}
 
 		ItemGO.HitTargetBlock -= ItemOnHitTargetBlock;
+		if (_hitMaterial != null)
+		{
+			Destroy(_hitMaterial);
+		}
 		Instance = null;
 	}
 
@@ -100,12 +105,18 @@ public class BlockCrushParticles : MonoBehaviour
 
 				var particlesLight = LightComputer.LightCoef[Mathf.Max(Mathf.Max(1, targetBlock.SkyLight + SunLightController.CurrentLightLevelOffset), (int)targetBlock.BlockLight)];
 
+				if (_hitMaterial != null)
+				{
+					Destroy(_hitMaterial);
+				}
+
 				var material = new Material(AtlasResources.Instance.OpaqueAtlas.GetMaterial())
 				{
 					mainTextureOffset = GetCrashParticleFace(targetBlockData.Block, targetBlockData.Data),
 					mainTextureScale = new Vector2(SmallParticle, SmallParticle)
 				};
 
+				_hitMaterial = material;
 				BlockHit.GetComponent<Renderer>().material = material;
 				BlockHit.transform.LookAt(Camera.main.transform);
 				BlockHit.transform.position = Vector3i.Map2UnityPosition(rayCollision.Value);

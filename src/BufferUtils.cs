@@ -48,15 +48,15 @@ public class BufferUtils
 			return null;
 
 		var buf = new char[lenght];
-		sourceBuffer.Read(buf, (int)sourceBuffer.BaseStream.Position, (int)lenght);
-		return new string(buf);
+		var read = sourceBuffer.Read(buf, 0, (int)lenght);
+		return new string(buf, 0, read);
 	}
 
 	public static void writeByteArray(BEBinaryWriter targetBuffer, byte[] byteArray)
 	{
 		if (null == byteArray)
 		{
-			targetBuffer.Write((short)0);
+			targetBuffer.Write((int)0);
 		}
 		else
 		{

@@ -55,7 +55,7 @@ public class ChestWnd : ToolboxWnd
             InventoryPalette.CellSize = ChestPalette.CellSize = cellSize;
         }
 
-        int itemsCount = Mathf.FloorToInt(availableSpace.x / cellSize);
+        int itemsCount = Mathf.FloorToInt(availableSpace.x / Mathf.Max(InventoryPalette.CellSize, ChestPalette.CellSize));
 
         int remainder = itemsCount % 2;
 

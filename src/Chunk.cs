@@ -675,7 +675,7 @@ public class Chunk
         else if (chunkMaxIndex < 0)
             chunkMaxIndex = 0;
 
-        for (var j = chunkMinIndex; j <= chunkMaxIndex; ++j)
+        for (var j = 0; j < Entities.Count; ++j)
         {
             Entity entity = Entities[j];
 

@@ -223,8 +223,11 @@ public abstract class Chunklet
 	public void BuildSync(CardinalDirections side= CardinalDirections.None)
 	{
 		if (_isDisposed) throw new InvalidOperationException("ChunkletGO " + Position + " was disposed");
-		IsBuilding = true;
-		if(side == CardinalDirections.None) ChunkletBuilder.Build(this, OnChunkletBuilded);
+		if(side == CardinalDirections.None)
+		{
+			IsBuilding = true;
+			ChunkletBuilder.Build(this, OnChunkletBuilded);
+		}
 	}
 
 	public void Dispose()

@@ -73,7 +73,7 @@ public class ClientGameEvent : GameEvent
         Error = (sbyte)channel.ReadByte();
 
         PlayerId = channel.ReadInt32();
-        IOUtils.getStr(channel);
+        message = IOUtils.getStr(channel);
         ByteArrayLength = channel.ReadInt32();
     }
 

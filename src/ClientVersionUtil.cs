@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 /// <summary>
 /// the version of the client
@@ -16,8 +17,8 @@ public class ClientVersionUtil
 
         try
         {
-            float cv = float.Parse(normalizeVersion(clientVersion));
-            float com = float.Parse(compareVersion);
+            float cv = float.Parse(normalizeVersion(clientVersion), CultureInfo.InvariantCulture);
+            float com = float.Parse(compareVersion, CultureInfo.InvariantCulture);
 
 
             return cv > com;

@@ -112,7 +112,7 @@ public class CloudController : UnityEngine.MonoBehaviour
             var rend = cloud.GetComponent<Renderer>();
             // A copied material lets each cloud carry its own tint without changing the prefab's
             // material.
-            var mat = new Material(cloud.GetComponent<Renderer>().material);
+            var mat = new Material(rend.sharedMaterial);
 
             mat.color = cloudColor;
 
@@ -145,7 +145,7 @@ public class CloudController : UnityEngine.MonoBehaviour
     private Color GetCloudColor(float size)
     {
         return IsVisible
-            ? Color.Lerp(Color, Color - new Color(Mathf.Lerp(0f, 0.15f, Color.grayscale), Mathf.Lerp(0f, 0.15f, Color.grayscale), Mathf.Lerp(0f, 0.15f, Color.grayscale)), size)
+            ? Color.Lerp(Color, Color - new Color(Mathf.Lerp(0f, 0.15f, Color.grayscale), Mathf.Lerp(0f, 0.15f, Color.grayscale), Mathf.Lerp(0f, 0.15f, Color.grayscale), 0f), size)
             : Color;
     }
 
@@ -164,6 +164,7 @@ public class CloudController : UnityEngine.MonoBehaviour
                 _clouds.RemoveAt(i);
 
                 Destroy(cloud.GetComponent<MeshFilter>().sharedMesh);
+                Destroy(cloud.GetComponent<Renderer>().sharedMaterial);
                 Destroy(cloud);
                 // The replacement starts at the -SkySize edge with a random z.
                 BuildCloud(new Vector2(-SkySize, NGUITools.RandomRange(-SkySize, SkySize)));

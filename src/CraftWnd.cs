@@ -52,7 +52,12 @@ public class CraftWnd : ToolboxWnd
             base.Enabled = value;
             if (value)
             {
-                _selectedCraftGroup = CraftGroup.Block;
+                if (_selectedCraftGroup != CraftGroup.Block)
+                {
+                    _selectedCraftGroup = CraftGroup.Block;
+                    SetSelectedCraftTypeButton(CraftGroup.Block);
+                    StartCoroutine(InitRecipesListCoroutine(CraftGroup.Block));
+                }
                 CraftButton.Init(_selectedRecipe, GetAtlasFunc, InventoryPlayer);
             }
         }
@@ -228,6 +233,8 @@ public class CraftWnd : ToolboxWnd
     private void CraftButtonOnClicked()
     {
         Audio.PlayButtonClick();
+        if (_selectedRecipe == null)
+            return;
         if (_selectedRecipe.CanBeCrafted(InventoryPlayer))
         {
             OnCraftButtonClicked(_selectedRecipe);

@@ -85,6 +85,8 @@ public class CreateRoomWnd : InputWnd
 			Destroy(chield.gameObject);
 		}
 
+		SelectedItem = null;
+
 		if (_savedGames == null || _savedGames.Count == 0)
 			return;
 

@@ -60,6 +60,10 @@ public class CubeCursor : MonoBehaviour
             StartCoroutine(AnimateName, breakTime / 10);
         }
         else
+        {
+            StopAllCoroutines();
+            _x = 0;
             _meshRenderer.material = CubeCursorMaterial;
+        }
     }
 }

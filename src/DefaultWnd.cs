@@ -154,6 +154,7 @@ public class DefaultWnd : MonoBehaviour
 
 	public virtual void Show()
 	{
+		PlayerInput.Instance.EscapePressed -= PlayerInputOnEscapePressed;
 		PlayerInput.Instance.EscapePressed += PlayerInputOnEscapePressed;
 
         if (ChangeSize)

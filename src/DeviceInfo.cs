@@ -16,6 +16,8 @@ public static class DeviceInfo {
   public static bool IsDesktop {
     get {
       return (Application.platform == RuntimePlatform.WindowsPlayer ||
+              Application.platform == RuntimePlatform.WindowsEditor ||
+              Application.platform == RuntimePlatform.LinuxPlayer ||
               Application.platform == RuntimePlatform.OSXEditor ||
               Application.platform == RuntimePlatform.OSXPlayer ||
               Application.platform == RuntimePlatform.OSXDashboardPlayer);
@@ -36,7 +38,11 @@ public static class DeviceInfo {
   public static bool IsTablet {
     get {
       if(_isTablet == null) {
-        _isTablet = IsAndroidTablet();
+        try {
+          _isTablet = IsAndroidTablet();
+        } catch(Exception) {
+          _isTablet = false;
+        }
       }
 
       return _isTablet.Value;

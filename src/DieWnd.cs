@@ -51,6 +51,11 @@ public class DieWnd : MonoBehaviour
         CompassGroup.SetActive(false);
     }
 
+    private void OnDestroy()
+    {
+        Account.Instance.CompassUnlocked -= OnCompassUnlocked;
+    }
+
     private void RespawnBtnOnClick()
     {
         OnClosed(Result.Respawn);

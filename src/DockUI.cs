@@ -111,7 +111,7 @@ public class DockUI : MonoBehaviour
         yield return new WaitForEndOfFrame();
         if (!forceLocate && Located)
         {
-            yield return false;
+            yield break;
         }
 
        DockUI parentDockUI = ParentSpriteUI.GetComponent<DockUI>();
@@ -186,7 +186,6 @@ public class DockUI : MonoBehaviour
             case Dock.Horizontal:
 				                x = ((parentSign - parentPivotSign)*parentSizeX / 2f + ParentSpriteUI.transform.localPosition.x +
 				                     sizeX/2f*(pivotSign - sign) + offsetX +sign);
-				                x *= 0.5f; 
                 break;
             case Dock.Vertical:
                 y = ((parentSign - parentPivotSign) * parentSizeY + ParentSpriteUI.transform.localPosition.y + sizeY / 2f * (pivotSign - sign) + offsetY + sign);

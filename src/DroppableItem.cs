@@ -96,9 +96,9 @@ public class DroppableItem : Entity
 
 		IsBeingDisposed = false;
 
-		Motion.x = Random.Range(0.0f, 1.0f) * 0.1f - 0.1f;
+		Motion.x = Random.Range(-1.0f, 1.0f) * 0.1f;
 		Motion.y = 0.1f;
-		Motion.z = Random.Range(0.0f, 1.0f) * 0.1f - 0.1f;
+		Motion.z = Random.Range(-1.0f, 1.0f) * 0.1f;
 		AtlasResources.Instance.UpdateAtlas += OnAtlasUpdated;
 	}
 
@@ -118,7 +118,7 @@ public class DroppableItem : Entity
 
 	private void CombineItems(DroppableItem dropItem)
 	{
-		if (dropItem.Equals(this))
+		if (dropItem.Equals(this) || IsBeingDisposed)
 		{
 			return;
 		}

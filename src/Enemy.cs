@@ -85,6 +85,7 @@ public class Enemy : MonoBehaviour, IPoolable
     {
         var skin = SkinHelper.GetSkinPack(Info.SkinId);
         var skinIndex = SkinHelper.GetSkinIndx(Info.SkinId);
+        DestroyMaterials();
         var renderers = _cachedTransform.GetComponentsInChildren<Renderer>();
         for (int i = 0, count = renderers.Length; i < count; i++)
         {
@@ -126,7 +127,7 @@ public class Enemy : MonoBehaviour, IPoolable
                 
                 if (diff < 0.05)
                 {
-                    _moveTime = _lastMoveTime + diff;
+                    _moveTime += diff;
                 }
                 else
                 {
@@ -150,7 +151,7 @@ public class Enemy : MonoBehaviour, IPoolable
                 HOTween.Kill(_cachedTransform);
                 HOTween.To(_cachedTransform, speed, new TweenParms()
                                                        .SpeedBased().NewProp("position", new PlugVector3(Info.Camera.at))
-                                                       .OnComplete(() => _anim.Play(Idle)));
+                                                       .OnComplete(() => { if (_anim != null) _anim.Play(Idle); }));
                 
                 CameraAtChanged();
             }
@@ -181,6 +182,9 @@ public class Enemy : MonoBehaviour, IPoolable
 
     private void WalkAnimation()
     {
+        if (_anim == null)
+            return;
+
         if (!_anim.IsPlaying(Walk))
             _anim.Play(Walk);
     }

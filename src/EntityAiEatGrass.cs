@@ -15,6 +15,7 @@ public class EntityAiEatGrass : EntityAIBase
 {
     private readonly LivingEntity _entity;
     private bool _eatAnimationPlaying;
+    private Coroutine _eatCoroutine;
 
     public EntityAiEatGrass(LivingEntity livingEntity)
     {
@@ -46,13 +47,15 @@ public class EntityAiEatGrass : EntityAIBase
         _entity.PathNavigate.ClearPathEntity();
         // StartCoroutine runs up to the first yield at once, so the flag is already true when the
         // scheduler next calls ContinueExecuting.
-        if (!_eatAnimationPlaying) _entity.StartCoroutine(PlayEatAnimations());
+        if (!_eatAnimationPlaying) _eatCoroutine = _entity.StartCoroutine(PlayEatAnimations());
     }
 
     public override void ResetTask()
     {
         Logger.Log(Logger.LogComponents.AI, "stop ai grass task : " + _entity.name);
         _eatAnimationPlaying = false;
+        if (_eatCoroutine != null) _entity.StopCoroutine(_eatCoroutine);
+        _eatCoroutine = null;
         _entity.Model.Stop();
     }
 
@@ -77,8 +80,8 @@ public class EntityAiEatGrass : EntityAIBase
                 }
             }
             yield return new WaitForSeconds(_entity.Model.Play(eatAnim));
-            // ResetTask clears the flag, so this check fails and the loop stops after the current
-            // animation.
+            // When the flag is cleared or a path is set, this check fails and the loop stops after
+            // the current animation.
             if (!ContinueExecuting())
             {
                 break;

@@ -144,6 +144,8 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c._methodName == methodName);
 
+        public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(this, c => c == routine);
+
         public void StopAllCoroutines() => Host.StopCoroutines(this, c => true);
 
         #endregion

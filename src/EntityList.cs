@@ -79,7 +79,7 @@ public class EntityList : MonoBehaviour
         AllEntities.Add(EggEntity);
         AllEntities.Add(PumpkinHeadHead);
         AllEntities.Add(MobSpawnerEntity);
-        _entities = AllEntities.ToDictionary(x => x.Id);
+        _entities = AllEntities.Where(x => x != null).ToDictionary(x => x.Id);
     }
 
     public Mob GetMobPrefabById(string id)

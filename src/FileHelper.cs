@@ -87,7 +87,7 @@ public class FileHelper : MonoBehaviour
         var tempCopyPath = tempCopyDir.FullName.Replace(@"\", "/");
         var tarFile = new FileInfo(tempCopyPath + ".tar");
 
-        using (var tarFileStream = tarFile.OpenWrite())
+        using (var tarFileStream = tarFile.Create())
         using (var tarArchive = TarArchive.CreateOutputTarArchive(tarFileStream))
         {
             var rootPath = tempCopyPath;
@@ -106,7 +106,7 @@ public class FileHelper : MonoBehaviour
 
         var gzipFile = new FileInfo(tarFile.FullName + ".gz");
 
-        using (var gzipStream = new GZipOutputStream(gzipFile.OpenWrite()))
+        using (var gzipStream = new GZipOutputStream(gzipFile.Create()))
         {
             using (FileStream tarFileStream = tarFile.OpenRead())
             {
@@ -212,13 +212,15 @@ public class FileHelper : MonoBehaviour
                 Debug.LogException(ex);
             }
         }
-        this._webClient = new WebClient();
+        var webClient = new WebClient();
+        this._webClient = webClient;
         this._webClient.DownloadProgressChanged += this.WebClientOnDownloadProgressChanged;
         this._webClient.DownloadFileCompleted += (sender, args) =>
                                                      {
-                                                         this._webClient.Dispose();
-                                                         this._webClient = null;
-                                                         if (!args.Cancelled)
+                                                         webClient.Dispose();
+                                                         if (this._webClient == webClient)
+                                                             this._webClient = null;
+                                                         if (!args.Cancelled && args.Error == null)
                                                              WebClientOnDownloadDataCompleted(downloadFileInfo);
                                                      };
 
@@ -364,49 +366,67 @@ public class FileHelper : MonoBehaviour
         wr.KeepAlive = true;
         wr.Credentials = System.Net.CredentialCache.DefaultCredentials;
 
-        Stream rs = wr.GetRequestStream();
-
-        foreach (string key in nvc.Keys)
+        Stream rs = null;
+        FileStream fileStream = null;
+        var isSent = false;
+        try
         {
-            rs.Write(boundarybytes, 0, boundarybytes.Length);
-            string formitem = string.Format("Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}", key, nvc[key]);
-            byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(formitem);
-            rs.Write(formitembytes, 0, formitembytes.Length);
-        }
-        ProgressBar.Instance.SetProgress(10);
-        yield return new WaitForEndOfFrame();
+            rs = wr.GetRequestStream();
 
-        rs.Write(boundarybytes, 0, boundarybytes.Length);
-        ProgressBar.Instance.SetProgress(12);
-        yield return new WaitForEndOfFrame();
-
-        string header = string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n",
-                                      paramName,
-                                      file,
-                                      contentType);
-        byte[] headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
-        rs.Write(headerbytes, 0, headerbytes.Length);
-        ProgressBar.Instance.SetProgress(15);
-        yield return new WaitForEndOfFrame();
-
-        FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
-        byte[] buffer = new byte[4096];
-        int bytesRead = 0;
-        var startProgress = ProgressBar.Instance.Progress + 1;
-
-        int counter = 1;
-        var totalSteps = Mathf.CeilToInt((Single) fileStream.Length / (Single) buffer.Length);
-        while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
-        {
-            rs.Write(buffer, 0, bytesRead);
-            ProgressBar.Instance.SetProgress(startProgress + ((20 - startProgress) * counter++) / totalSteps);
+            foreach (string key in nvc.Keys)
+            {
+                rs.Write(boundarybytes, 0, boundarybytes.Length);
+                string formitem = string.Format("Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}", key, nvc[key]);
+                byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(formitem);
+                rs.Write(formitembytes, 0, formitembytes.Length);
+            }
+            ProgressBar.Instance.SetProgress(10);
             yield return new WaitForEndOfFrame();
-        }
-        fileStream.Close();
 
-        byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
-        rs.Write(trailer, 0, trailer.Length);
-        rs.Close();
+            rs.Write(boundarybytes, 0, boundarybytes.Length);
+            ProgressBar.Instance.SetProgress(12);
+            yield return new WaitForEndOfFrame();
+
+            string header = string.Format("Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n",
+                                          paramName,
+                                          file,
+                                          contentType);
+            byte[] headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
+            rs.Write(headerbytes, 0, headerbytes.Length);
+            ProgressBar.Instance.SetProgress(15);
+            yield return new WaitForEndOfFrame();
+
+            fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
+            byte[] buffer = new byte[4096];
+            int bytesRead = 0;
+            var startProgress = ProgressBar.Instance.Progress + 1;
+
+            int counter = 1;
+            var totalSteps = Mathf.CeilToInt((Single) fileStream.Length / (Single) buffer.Length);
+            while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
+            {
+                rs.Write(buffer, 0, bytesRead);
+                ProgressBar.Instance.SetProgress(startProgress + ((20 - startProgress) * counter++) / totalSteps);
+                yield return new WaitForEndOfFrame();
+            }
+            fileStream.Close();
+
+            byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
+            rs.Write(trailer, 0, trailer.Length);
+            rs.Close();
+            isSent = true;
+        }
+        finally
+        {
+            if (!isSent)
+            {
+                if (fileStream != null)
+                    fileStream.Close();
+                if (rs != null)
+                    rs.Close();
+                OnFileUploadFail();
+            }
+        }
         ProgressBar.Instance.SetProgress(20);
         yield return new WaitForEndOfFrame();
 
@@ -427,11 +447,14 @@ public class FileHelper : MonoBehaviour
         {
             Logger.LogException(ex);
 
+            OnFileUploadFail();
+        }
+        finally
+        {
             if (wresp != null)
             {
                 wresp.Close();
             }
-            OnFileUploadFail();
         }
     }
 
@@ -555,7 +578,7 @@ public class FileHelper : MonoBehaviour
         this._webClient = new WebClient();
         this._webClient.DownloadFileCompleted += (sender, args) =>
                                                      {
-                                                         if (!args.Cancelled)
+                                                         if (!args.Cancelled && args.Error == null)
                                                              WebClientOnDownloadDataCompleted(tempFile);
                                                          this._webClient.Dispose();
                                                          this._webClient = null;

@@ -61,7 +61,7 @@ public class FirtreeDecorator : IDecorator
                 for (int j = blockZ - offsetX; j <= blockZ + offsetX; j++)
                 {
                     int index = j + (offsetY << 4) + (i << 11);
-                    if (index >= blocks.Length || index < 0)
+                    if (index >= blocks.Length || index < 0 || i < 0 || i >= 16 || j < 0 || j >= 16)
                     {
                         continue;
                     }

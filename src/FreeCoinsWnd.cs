@@ -128,12 +128,14 @@ public class FreeCoinsWnd : MonoBehaviour
             if (value)
             {
                 PlayerInput.Instance.EscapePressed += OnClosed;
-                _adsService.CoverChanged += OnBannerCoverChanged;
+                if (_adsService)
+                    _adsService.CoverChanged += OnBannerCoverChanged;
             }
             else
             {
                 PlayerInput.Instance.EscapePressed -= OnClosed;
-                _adsService.CoverChanged -= OnBannerCoverChanged;
+                if (_adsService)
+                    _adsService.CoverChanged -= OnBannerCoverChanged;
             }
         }
     }
@@ -373,6 +375,7 @@ public class FreeCoinsWnd : MonoBehaviour
         }
 
         MessageWnd.Show(title, message);
+        MessageWnd.Closed -= OnDialogClosed;
         MessageWnd.Closed += OnDialogClosed;
     }
 

@@ -78,7 +78,8 @@ public class InputWnd : DialogWnd
         Show(wndName, message, leftBtn, rightBtn);
         SetFocusOnInput(focus);
 
-        AdsService.CoverChanged += OnBannerCoverShowenChanged;
+        if (AdsService)
+            AdsService.CoverChanged += OnBannerCoverShowenChanged;
         OnBannerCoverShowenChanged(AdsManager.IsBanneCoverShoven, AdPivot.TopCentered, 0);
     }
 
@@ -159,7 +160,8 @@ public class InputWnd : DialogWnd
 
     public override void Hide()
     {
-        AdsService.CoverChanged -= OnBannerCoverShowenChanged;
+        if (AdsService)
+            AdsService.CoverChanged -= OnBannerCoverShowenChanged;
         
         _uiPanel.depth = _initialPanelDepth;
 

@@ -342,6 +342,7 @@ public class FurnaceWnd : ToolboxWnd
 					InventoryPlayer.AddItemStackToInventory(_furnaceTileEntity.Source);
 					_furnaceTileEntity.Source = null;
 					Source.Clear();
+					DoNotifyChunkChanged();
 					if (_furnaceTileEntity.Result == null)
 					{
 						Result.Clear();
@@ -358,6 +359,7 @@ public class FurnaceWnd : ToolboxWnd
 					InventoryPlayer.AddItemStackToInventory(_furnaceTileEntity.Fuel);
 					_furnaceTileEntity.Fuel = null;
 					Fuel.Clear();
+					DoNotifyChunkChanged();
 				}
 				RemoveAllSelections();
 				Fuel.Selected = true;

@@ -959,7 +959,7 @@ public class Game : MonoBehaviour
     private void NotAllowedWorldNameMessageWndOnClosed(DefaultWnd.Result result)
     {
         _hud.MessageWnd.Closed -= NotAllowedWorldNameMessageWndOnClosed;
-        _hud.InputWnd.Show(LangResources.Messages.SaveWorldTitle, LangResources.Errors.ErrorConnectionLost, Multiplayer.Instance.JoinedRoomName, true, Language.Get("Common_YES"), Language.Get("Common_NO"), 16, UIInput.KeyboardType.Default, false, false, false, false, true);
+        _hud.InputWnd.Show(LangResources.Messages.SaveWorldTitle, LangResources.Messages.SaveWorldProposal, Multiplayer.Instance.JoinedRoomName, true, Language.Get("Common_YES"), Language.Get("Common_NO"), 16, UIInput.KeyboardType.Default, false, false, false, false, true);
         _hud.InputWnd.Closed += SaveWorldWndOnClosed;
     }
 

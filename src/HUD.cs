@@ -829,6 +829,8 @@ public class HUD : MonoBehaviour
 	{
 		AdsService.RemoveAdsBtnClick -= OnRemoveAdsBtnClick;
 		AdsService.CoverChanged -= OnBannerCoverChanged;
+		Account.Instance.CompassUnlocked -= OnCompassUnlocked;
+		Account.Instance.AdsRemoved -= OnAdsRemoved;
 		Instance = null;
 	}
 

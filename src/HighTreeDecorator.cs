@@ -44,7 +44,7 @@ public class HighTreeDecorator : IDecorator
 
     private void CreateDecorationAt(int blockX, int blockY, int blockZ, System.Random random)
     {
-        int trunkLengthAbove = random.Next(16, 22);
+        int trunkLengthAbove = Math.Min(random.Next(16, 22), 127 - blockY);
 
         Vector3i pos = Chunk.ToLocalPosition(blockX, 0, blockZ);
         int height = _heights[pos.x][pos.z];

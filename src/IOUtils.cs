@@ -32,9 +32,8 @@ public class IOUtils
         {
             return null;
         }
-        var bytes = new byte[length];
-        buff.Read(bytes, 0, length);
-        return Encoding.UTF8.GetString(bytes, 0, length);
+        var bytes = readBytes(buff, length);
+        return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 
     }
 

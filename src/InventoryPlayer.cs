@@ -167,9 +167,10 @@ public abstract class InventoryPlayer : IInventory
 
             if (itemStack.StackSize <= count)
             {
+                var removed = itemStack.Copy();
                 itemStack.SetStackSize(0);
                 inventory[index] = null;
-                return itemStack;
+                return removed;
             }
             else
             {
@@ -193,6 +194,7 @@ public abstract class InventoryPlayer : IInventory
         if (itemStack == null)
             return false;
 
+        var initialSize = itemStack.StackSize;
         int size;
         do
         {
@@ -200,7 +202,7 @@ public abstract class InventoryPlayer : IInventory
             itemStack.SetStackSize(StorePartialItemStack(itemStack));
         } while (itemStack.StackSize > 0 && itemStack.StackSize < size);
 
-        if (itemStack.StackSize == size) return true;
+        if (itemStack.StackSize == size) return itemStack.StackSize == 0 || itemStack.StackSize < initialSize;
 
         return itemStack.StackSize < size;
     }
@@ -225,6 +227,11 @@ public abstract class InventoryPlayer : IInventory
             if (amount >= MainInventory[stackIndex].StackSize)
             {
                 amount -= MainInventory[stackIndex].StackSize;
+                for (var i = 0; i < HotBar.Length; i++)
+                {
+                    if (HotBar[i] == MainInventory[stackIndex])
+                        HotBar[i] = null;
+                }
                 MainInventory[stackIndex] = null;
 
                 itemStack.SetStackSize(amount);
@@ -731,7 +738,7 @@ public abstract class InventoryPlayer : IInventory
         if (index > 3 || index < 0)
             return null;
 
-        return (ItemArmor) ArmorInventory[index].Item;
+        return ArmorInventory[index] == null ? null : (ItemArmor) ArmorInventory[index].Item;
     }
 
 }

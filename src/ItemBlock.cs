@@ -21,7 +21,6 @@ public class ItemBlock : Item
         Vector3i vector5 = nullable2.Value;
         var block = BlockSet.Instance[GetBlockId(itemStack.Item)];
         var block2 = map.GetBlock(vector5);
-        var blockData = map.GetBlockData(vector4);
         if (block2 == null)
         {
             return;
@@ -32,7 +31,8 @@ public class ItemBlock : Item
             vector5 += Vector3i.Down;
             blockSide = CardinalDirections.Top;
         }
-        if (itemStack.StackSize <= 0 && (vector4.y >= 127))
+        var blockData = map.GetBlockData(vector4);
+        if (itemStack.StackSize <= 0 || (vector4.y >= 127))
         {
             return;
         }

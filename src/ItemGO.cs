@@ -67,6 +67,7 @@ public class ItemGO : MonoBehaviour {
 
         var meshData = HandBuilder.BuildHand();
         _emptyHandMesh = meshData.ToMesh(_emptyHandMesh);
+        MeshData.Dispose(meshData);
 
         if (GetComponent<Animation>() != null)
             GetComponent<Animation>()[BuildAnimationStr].layer = 1;
@@ -162,6 +163,7 @@ public class ItemGO : MonoBehaviour {
     public void StopAllAnimations()
     {
         StopBuildAnimation();
+        StopDigAnimation();
         StopEatAnimation();
         WalkAnimation(false);
     }

@@ -22,7 +22,6 @@ class ItemSeedFood : ItemFood, IPlantable
         Vector3i vector5 = nullable2.Value;
         var block = BlockSet.Instance[GetBlockId(itemStack.Item)];
         var block2 = map.GetBlock(vector5);
-        var blockData = map.GetBlockData(vector4);
 
         if (block2 == null)
         {
@@ -34,7 +33,8 @@ class ItemSeedFood : ItemFood, IPlantable
             vector5 += Vector3i.Down;
             blockSide = CardinalDirections.Top;
         }
-        if (itemStack.StackSize <= 0 && (vector4.y >= 127))
+        var blockData = map.GetBlockData(vector4);
+        if (itemStack.StackSize <= 0 || (vector4.y >= 127))
         {
             return;
         }

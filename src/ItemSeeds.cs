@@ -20,6 +20,6 @@ public class ItemSeeds : ItemBlock, IPlantable
 
     public int GetPlantId(Map map, int x, int y, int z)
     {
-        return Id;
+        return _blockId;
     }
 }

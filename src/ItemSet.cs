@@ -59,7 +59,10 @@ public class ItemSet : MonoBehaviour, IEnumerable<Item>
     private void OnDestroy()
     {
         _items = null;
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     private void Init()

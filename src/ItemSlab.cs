@@ -65,8 +65,9 @@ public class ItemSlab : ItemBlock
 		if (newBlockData.Id != 255)
 		{
 			newBlockData.SetData(slabType);
+			BlockData oldBlockData = map.GetBlockData(setPosition.x, setPosition.y, setPosition.z);
 			map.SetBlockAndRecompute(newBlockData, setPosition, true);
-			map.OnSetBlock(setPosition, newBlockData.Id, (blockData.Block == null) ? (byte)0 : blockData.Id, newBlockData.Data, blockData.Data);
+			map.OnSetBlock(setPosition, newBlockData.Id, (oldBlockData.Block == null) ? (byte)0 : oldBlockData.Id, newBlockData.Data, oldBlockData.Data);
 			itemStack.DecreaseItemCount(1);
 		    Player.Instance.Inventory.CheckInventoryItems();
 			map.NotifyBlockChange(setPosition);

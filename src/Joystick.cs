@@ -238,6 +238,7 @@ public class Joystick : MonoBehaviour
         if (!isShoven)
         {
             transform.localScale = _defaultScale;
+            SetJoystickColliderRadius();
             return;
         }
 

@@ -100,7 +100,7 @@ public class JsonUtils
 		var right = str.LastIndexOf("\"");
 		if (left != -1 && right != -1)
 			str = str.Substring(left + 1, right - left - 1);
-		else if ((str[str.Length - 1] == ","[0]))
+		else if (str.Length > 0 && (str[str.Length - 1] == ","[0]))
 			str = str.Substring(0, str.Length - 1);
 
 		return str;
@@ -123,6 +123,8 @@ public class JsonUtils
 					// Each ']' takes the text since the latest '[', so "[a:b][c:d]" gives a=b and
 					// c=d; Dictionary.Add throws if a key appears twice.
 					int length = i - startParam - 1;
+					if (length < 0)
+						break;
 					string param = additionalParams.Substring(startParam + 1, length);
 					string[] paramPair = param.Split(":".ToCharArray(), 2, StringSplitOptions.RemoveEmptyEntries);
 					if (paramPair.Length >= 2)

@@ -48,6 +48,7 @@ public class List : MonoBehaviour
         BottomItemLoader.Enabled = false;
 
         var alreadyPersistingItems = Table.transform.GetComponentsInChildren<RoomListItem>().Select(i => i.GetValue<RoomPack>().Id).ToList();
+        var receivedCount = roomPack.Count;
         roomPack.RemoveAll(rp => alreadyPersistingItems.Contains(rp.Id));
 
         var num = alreadyPersistingItems.Count;
@@ -66,7 +67,7 @@ public class List : MonoBehaviour
 
         Table.Reposition();
 
-        if (roomPack.Count == 50)
+        if (receivedCount == 50)
             Panel.BottomReached += PanelOnBottomReached;
     }
 

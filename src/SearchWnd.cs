@@ -61,6 +61,7 @@ public class SearchWnd : InputWnd
         roomPack.Sort(new RoomPack.RoomComparatorByName(_lastSearchText));
         BottomItemLoader.Enabled = false;
         var alreadyPersistingItems = ResultTable.transform.GetComponentsInChildren<RoomListItem>().Select(i => i.GetValue<RoomPack>().Id).ToList();
+        var receivedCount = roomPack.Count;
         roomPack.RemoveAll(rp => alreadyPersistingItems.Contains(rp.Id));
 
         if (roomPack.Count == 0)
@@ -91,7 +92,7 @@ public class SearchWnd : InputWnd
                 item.transform.localScale = Vector3.one;
                 item.OnClick += ListItemOnClick;
             }
-            if (roomPack.Count == 50) ResultPanel.BottomReached += ResultPanelOnBottomReached;
+            if (receivedCount == 50) ResultPanel.BottomReached += ResultPanelOnBottomReached;
         }
         ResultTable.Reposition();
         ResultPanel.StopScroll();

@@ -39,8 +39,8 @@ public class LoginResponseEvent : ClientGameEvent
             var seconds = dis.ReadInt64() / 1000;
             Logger.Log(Logger.LogComponents.TcpConnectionListener, "Login Resp Has Error ");
             long minutes;
-            var hours = seconds / 60;
-            minutes = seconds % 60;
+            var hours = seconds / 3600;
+            minutes = (seconds % 3600) / 60;
 
             var reason = dis.ReadByte();
             short reasonMessageLength = dis.ReadInt16();

@@ -679,6 +679,12 @@ public class MainMenu : MonoBehaviour
 		{
 			_progressBar.CancelButtonClicked -= ProgressBarOnCancelButtonClicked;
 		}
+		if (FileHelper.Instance != null)
+		{
+			FileHelper.Instance.DownloadFileCompleted -= FileHelperOnDownloadDataCompleted;
+			FileHelper.Instance.DownloadProgressChanged -= FileHelperOnDownloadProgressChanged;
+			FileHelper.Instance.DecompressProgressEvent -= FileHelperDecompressProgressEvent;
+		}
 	}
 
 	private void NewGameWndOnClosed(DefaultWnd.Result result, string worldName)
@@ -752,6 +758,7 @@ public class MainMenu : MonoBehaviour
 	private void OverwriteRoomDialogWndClosed(DefaultWnd.Result result)
 	{
 		Audio.PlayButtonClick();
+		DialogWnd.Closed -= OverwriteRoomDialogWndClosed;
 		switch (result)
 		{
 			case DefaultWnd.Result.LeftButton:
@@ -1186,6 +1193,7 @@ public class MainMenu : MonoBehaviour
 		SetLoaderState(false, false);
 
 		bool accessDenied = false;
+		SavedGame = null;
 		FileHelper.Instance.DownLoadMapFile(_roomPack.Id, ref accessDenied);
 		if (accessDenied)
 		{
@@ -1253,8 +1261,11 @@ public class MainMenu : MonoBehaviour
 
 	private void FileHelperOnDownloadDataCompleted(FileInfo gzipFile)
 	{
+		FileHelper.Instance.DownloadFileCompleted -= FileHelperOnDownloadDataCompleted;
+		FileHelper.Instance.DownloadProgressChanged -= FileHelperOnDownloadProgressChanged;
 		FileHelper.Instance.DecompressProgressEvent += FileHelperDecompressProgressEvent;
 		SavedGame = new SavedGame(FileHelper.Instance.DecompressMap(gzipFile), Globals.WorldName);
+		FileHelper.Instance.DecompressProgressEvent -= FileHelperDecompressProgressEvent;
 	}
 
 	private void FileHelperOnDownloadProgressChanged(int value)
@@ -1264,7 +1275,7 @@ public class MainMenu : MonoBehaviour
 
 	private void FileHelperDecompressProgressEvent()
 	{
-		if (_loadingProgress >= 20)
+		if (_loadingProgress >= 30)
 		{
 			return;
 		}

@@ -957,8 +957,8 @@ public class Map : MonoBehaviour, IEnumerable<Chunk>
 
     public List<Entity> SelectEntitiesWithinAABB(System.Type type, AABB aabb)
     {
-        int chunkMinX = Mathf.FloorToInt((aabb.MinX - MaxEntityRadius) / 16.0f);
-        int chunkMaxX = Mathf.FloorToInt((aabb.MaxX + MaxEntityRadius) / 16.0f);
+        int chunkMinX = Mathf.FloorToInt((-aabb.MaxX - MaxEntityRadius) / 16.0f);
+        int chunkMaxX = Mathf.FloorToInt((-aabb.MinX + MaxEntityRadius) / 16.0f);
         int chunkMinZ = Mathf.FloorToInt((aabb.MinZ - MaxEntityRadius) / 16.0f);
         int chunkMaxZ = Mathf.FloorToInt((aabb.MaxZ + MaxEntityRadius) / 16.0f);
         List<Entity> outList = new List<Entity>();

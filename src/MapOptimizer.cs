@@ -687,7 +687,7 @@ public class MapOptimizer : MonoBehaviour
 
                                     var visibleOrder = VisualiseChunklets(playerTransform);
                                     HideChunklets(playerTransform);
-                                    if (!Globals.IsMultiplayerMode)
+                                    if (!Globals.IsMultiplayerMode && visibleOrder != null)
                                     {
                                         CalculateLight(playerTransform, visibleOrder);
                                     }

@@ -158,6 +158,9 @@ public class MicrosoftAdvertisingAdapter : AbstractAdsProvider
     StaticInterop.UnInitializationMicrosoftAdvertisingFromWindowsStore();
     StaticInterop.AdControlBannerError   -= AdControlBannerError;
     StaticInterop.InterstitialAdReady    -= InterstitialAdReady;
+    StaticInterop.InterstitialAdError    -= InterstitialAdError;
+    StaticInterop.InterstitialAdCancelled -= InterstitialAdCancelled;
+    StaticInterop.InterstitialAdCompleted -= InterstitialAdCompleted;
   }
 
   public override void StartSession(bool isTestMode)

@@ -189,8 +189,11 @@ public class MmediaAdapter : AbstractAdsProvider
         }
 
         _receivedAd = false;
-        _reloadBannerAdsCoroutine = ReloadBannerAdsCoroutine();
-        Immortal.Instance.StartCoroutine(_reloadBannerAdsCoroutine);
+        if (!_isReloading)
+        {
+            _reloadBannerAdsCoroutine = ReloadBannerAdsCoroutine();
+            Immortal.Instance.StartCoroutine(_reloadBannerAdsCoroutine);
+        }
         MmediaAdAgent.OnReceiveAd -= MmediaAdAgentOnReceiveAdAfterReload;
         OnFailedToLoadBanner();
     }

@@ -389,7 +389,7 @@ public class SavannaTreeDecorator : IDecorator
         byte[][] heights, byte[][] biomes,
         Random random, int blockX, int blockY, int blockZ)
     {
-        BlockData block = blocks[blockX + ((blockY - 1) << 4) + (blockZ << 11)];
+        BlockData block = blocks[blockZ + ((blockY - 1) << 4) + (blockX << 11)];
         var currentBiome = BiomeGenBase.BiomeList[biomes[blockX][blockZ]];
 
         if (block.Id != currentBiome.TopBlock.Id)

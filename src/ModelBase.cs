@@ -73,6 +73,10 @@ public abstract class ModelBase: MonoBehaviour
 
         for (int i = 0; i < names.Count(); i++)
         {
+            if (_animation[names[i]] == null)
+            {
+                continue;
+            }
             _animation.PlayQueued(names[i]);
             duration += _animation[names[i]].length;
         }

@@ -123,7 +123,7 @@ public class MoonController : MonoBehaviour
 
 			var timeDatePeriod = MoonDisappearsTimePeriod;
 			float ratio = timeDatePeriod.InverseLerp(time);
-			Vector3 scale = Vector3.Lerp(_defaultScale * 2f, _defaultScale, ratio);
+			Vector3 scale = Vector3.Lerp(_defaultScale, _defaultScale * 2f, ratio);
 			float opacity = 1f - ratio;
 			_moonTransform.localScale = scale;
 			Color color = moonMaterial.color;

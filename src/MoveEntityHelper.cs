@@ -120,6 +120,7 @@ public class MoveEntityHelper
                 _entity.PathNavigate.ClearPathEntity();
 
                 _entity.StartCoroutine(PlayIdleAnimation());
+                IsUpdate = false;
             }
         }
     }

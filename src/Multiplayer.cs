@@ -171,6 +171,7 @@ public class Multiplayer : Client
         Enemies.Clear();
         base.Disconnect();
         GraphicsInnited = false;
+        _reconnecting = false;
         RoomJoined -= OnReconnectionRoomJoined;
         LoginOk -= OnReconnectionLoginOk;
     }
@@ -180,6 +181,7 @@ public class Multiplayer : Client
         Enemies.Clear();
         base.HardDisconnect();
         GraphicsInnited = false;
+        _reconnecting = false;
         RoomJoined -= OnReconnectionRoomJoined;
         LoginOk -= OnReconnectionLoginOk;
     }
@@ -654,6 +656,7 @@ public class Multiplayer : Client
 
     private void OnConnectionLost()
     {
+        _reconnecting = false;
         LoginOk -= OnReconnectionLoginOk;
         RoomJoined -= OnReconnectionRoomJoined;
 
@@ -811,6 +814,8 @@ public class Multiplayer : Client
                 }
                 else
                 {
+                    _reconnecting = false;
+                    LoginOk -= OnReconnectionLoginOk;
                     DoLoginFail(error, ((LoginResponseEvent)@event).Message);
                 }
 

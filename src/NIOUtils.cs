@@ -36,8 +36,9 @@ public class NIOUtils
         }
         else
         {
-            buff.Write((short)str.Length);
-            buff.Write(str);
+            var strBytes = Encoding.UTF8.GetBytes(str);
+            buff.Write((short)strBytes.Length);
+            buff.Write(strBytes);
         }
     }
 
@@ -49,9 +50,8 @@ public class NIOUtils
         {
             return null;
         }
-        var bytes = new byte[length];
-        buff.Read(bytes, 0, length);
-        return Encoding.UTF8.GetString(bytes, 0, length);
+        var bytes = buff.ReadBytes(length);
+        return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 
     }
 

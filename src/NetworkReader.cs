@@ -63,6 +63,10 @@ public class NetworkReader
 						break;
 					}
 				}
+				if ( numBytesGet == 0 )
+				{
+					throw new IOException( "Connection closed by remote host" );
+				}
 				_readBuffer.Position = readIndex;
 
 			}
@@ -118,10 +122,15 @@ public class NetworkReader
 							{
 								message = EventParser.Parse( _reader );
 							}
-							catch
+							catch (Exception e)
 							{
 								Logger.Log( ( BufferEnd - _readBuffer.Position ).ToString(), " >= ", eventLength.ToString() );
-								throw;
+								Logger.LogError( e.ToString() );
+								if ( _stream.CanRead )
+								{
+									ThreadProcessor.AddTask( () => _controller.OnConnectionLost(true), ThreadProcessor.Priority.MainThread );
+								}
+								return;
 							}
 							
 							if ( message != null )

@@ -48,7 +48,8 @@ public abstract class Client
 
 		while (clientGameEvents.Count > 0)
 		{
-			var ev = clientGameEvents.Dequeue();
+			ClientGameEvent ev;
+			lock (clientGameEvents) ev = clientGameEvents.Dequeue();
 			OnReceived(ev);
 		}
 	}

@@ -232,7 +232,11 @@ public class NetworkWorker : MonoBehaviour {
 
     public void HardDisconnect(bool canReconnect = false) {
         StopAllCoroutines();
-        if(!canReconnect && _incoming != null) _incoming.Clear();
+        if(!canReconnect && _incoming != null) {
+            lock (_incoming) {
+                _incoming.Clear();
+            }
+        }
         StopIO();
         GC.Collect();
         _canReconnect = canReconnect;
@@ -279,6 +283,7 @@ public class NetworkWorker : MonoBehaviour {
         }
         if (!IsConnected && !_reconnecting) {
             OnConnectionLost();
+            return;
         }
         _lastSendTime = Time.time;
         if (UsefullGameEvents.Contains(@event)) _lastUsefulEvSendTime = Time.time;
@@ -295,24 +300,27 @@ public class NetworkWorker : MonoBehaviour {
 
     private IEnumerator ReconnectCoroutine() {
         _reconnecting = true;
+        var failed = false;
         yield return new WaitForSeconds(3f);
         try {
             if (!IsConnected) {
                 var res = _multiplayer.Connect(Constants.GameServer ?? ReconnectHost, _port, _recvTimeout);
+                failed = !res;
 
                 if (res) {
                     OnReconnected();
                 }
             }
         }
-        catch (TcpSocketException e) {
+        catch (Exception e) {
             Logger.Log(e.Message);
-            OnConnectionLost(true);
+            failed = true;
         }
         finally {
             _reconnecting = false;
             Logger.Log(_reconnecting.ToString());
         }
+        if (failed) OnConnectionLost(true);
     }
 
     private void OnReconnected() {

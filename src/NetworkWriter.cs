@@ -34,24 +34,28 @@ public class NetworkWriter {
 
     private void Write(object item) {
         while (_shouldRun) {
-            while (_queue.Count > 0) {
-                var action = _queue.Peek();
-                _writer.BaseStream.Position = 0;
-                _writer.Write(ActionPackageHeader);
-                var pos1 = _writer.BaseStream.Position;
-                _writer.Write(0);
-                var actionLength = action.Write(_writer);
-                var pos2 = _writer.BaseStream.Position;
-                _writer.BaseStream.Position = pos1;
-                _writer.Write(actionLength);
-                _writer.BaseStream.Position = 0;
+            while (true) {
+                long pos2;
+                lock (_queue) {
+                    if (!_shouldRun || _queue.Count == 0) break;
+                    var action = _queue.Peek();
+                    _writer.BaseStream.Position = 0;
+                    _writer.Write(ActionPackageHeader);
+                    var pos1 = _writer.BaseStream.Position;
+                    _writer.Write(0);
+                    var actionLength = action.Write(_writer);
+                    pos2 = _writer.BaseStream.Position;
+                    _writer.BaseStream.Position = pos1;
+                    _writer.Write(actionLength);
+                    _writer.BaseStream.Position = 0;
+                }
 
                 long written = 0;
                 if (pos2 > 512) Logger.Log(Logger.LogComponents.Network, "PACKET IS TOO BIG!!!");
-                int s = DateTime.Now.Millisecond;
+                DateTime s = DateTime.Now;
                 while (written != pos2 && _controller.IsConnected) {
                     try {
-                        if (DateTime.Now.Millisecond - s > _timeout)
+                        if ((DateTime.Now - s).TotalMilliseconds > _timeout)
                         {
                             _stream.Close();
                             throw new TimeoutException();
@@ -68,9 +72,9 @@ public class NetworkWriter {
                     }
                 }
                 lock (_queue) {
-                    _queue.Dequeue();
+                    if (_queue.Count > 0) _queue.Dequeue();
+                    if (_queue.Count == 0) Sending = false;
                 }
-                if (_queue.Count == 0) Sending = false;
             }
             _waitSync.WaitOne();
         }
@@ -79,9 +83,13 @@ public class NetworkWriter {
     public void Stop()
     {
         _shouldRun = false;
-        if(_writer != null) _writer.Close();
+        lock (_queue) {
+            if(_writer != null) _writer.Close();
+        }
         if(_stream != null) _stream.Close();
-        _queue.Clear();
+        lock (_queue) {
+            _queue.Clear();
+        }
         _waitSync.Set();
     }
 

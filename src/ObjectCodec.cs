@@ -292,7 +292,7 @@ public class ObjectCodec {
         var unpackBuffer = PrepareUnpackBuffer(data);
         var playerAction = new PlayerAction();
         playerAction.playerId = unpackBuffer.ReadInt32();
-        playerAction.action = unpackBuffer.Read();
+        playerAction.action = unpackBuffer.ReadByte();
         return playerAction;
     }
 

@@ -40,6 +40,7 @@ public class OnScreenMessagesScrollableWnd : OnScreenMessagesWndBase
 
         _uiScrollView.BottomReached += OnBottomReached;
         _uiScrollView.MovedBottom += OnMovedBottom;
+        _uiScrollView.MovedTop += OnMovedTop;
 
         _boxCollider = _background.GetComponent<Collider>() as BoxCollider;
     }

@@ -67,7 +67,7 @@ public class OnScreenMessagesWnd : OnScreenMessagesWndBase
             var msg = onScreenMessage;
             msg.Enabled = value;
             if (value)
-                this.DelayedStart(() =>
+                msg.DelayedStart(() =>
                 {
                     CacheChatMessage(msg);
                 }, _showTimeInSecs);

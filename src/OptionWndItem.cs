@@ -13,7 +13,7 @@ public class OptionWndItem : MonoBehaviour
 
     public UILabel Label;
 
-    private bool _enabled;
+    private bool _enabled = true;
 
     private BoxCollider _collider;
 
@@ -63,7 +63,7 @@ public class OptionWndItem : MonoBehaviour
         {
             Color color = _hightlightedColor;
             if (!value)
-                color = _enabledColor;
+                color = _enabled ? _enabledColor : _disabledColor;
 
             Icon.color = color;
             Label.color = color;

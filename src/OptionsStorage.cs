@@ -77,6 +77,7 @@ public static class OptionsStorage {
     _isLeftHandedMode = PlayerPrefs.GetInt("LeftHandedMode") == 1;
     _isSplitControlMode = PlayerPrefs.GetInt("SplitControlsMode") == 1;
     _rated = PlayerPrefs.GetInt("Rated") == 1;
+    _creativeGamesMoved = PlayerPrefs.GetInt("CreativeGamesMoved") == 1;
     _isApplicationIsStarted = PlayerPrefs.GetInt("ApplicationIsStarted", 0) == 1;
     _rateUsPeriod = PlayerPrefs.GetInt("RateUsPeriod", 10);
     _crossAdsPeriod = PlayerPrefs.GetInt("CrossAdsPeriod");
@@ -363,7 +364,7 @@ public static class OptionsStorage {
     get { return _creativeGamesMoved; }
     set {
       _creativeGamesMoved = value;
-      PlayerPrefs.SetInt("Rated", _creativeGamesMoved ? 1 : 0);
+      PlayerPrefs.SetInt("CreativeGamesMoved", _creativeGamesMoved ? 1 : 0);
     }
   }
 

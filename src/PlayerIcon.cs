@@ -170,7 +170,7 @@ public class PlayerIcon : MonoBehaviour
 
     private void WalkAnimation()
     {
-        _anim[Walk].speed =  0.35f / Time.timeScale;
+        _anim[Walk].speed = Time.timeScale > 0f ? 0.35f / Time.timeScale : 0.35f;
         if (!_anim.IsPlaying(Walk))
         {
             _anim.Play(Walk);

@@ -37,7 +37,7 @@ public class PlayerInput : UnityEngine.MonoBehaviour
     /// A drag step longer than 3% of screen height counts as movement and cancels digging, e.g.
     /// 32.4 px on a 1080-px-high screen.
     /// </summary>
-    private float _digBlockLimit = Screen.height*0.03f;
+    private float _digBlockLimit;
 
     private float _hotbarsTop;
     private float _lastDigTime;
@@ -120,6 +120,7 @@ public class PlayerInput : UnityEngine.MonoBehaviour
         Enabled = true;
         _map = (Map) FindObjectOfType(typeof (Map));
         _screenCenter = new Vector2(Screen.width*0.5f, Screen.height*0.5f);
+        _digBlockLimit = Screen.height*0.03f;
     }
 
     private void OnDestroy()
@@ -358,7 +359,7 @@ public class PlayerInput : UnityEngine.MonoBehaviour
                 DoDigStart(fingerPos);
             }
 
-            int digTimes = (int)((elapsedTime - _lastDigTime - DigTimeDelay) / _breakTime);
+            int digTimes = _breakTime > 0 ? (int)((elapsedTime - _lastDigTime - DigTimeDelay) / _breakTime) : elapsedTime - _lastDigTime > DigTimeDelay ? 1 : 0;
 
             if (digTimes > 0)
             {

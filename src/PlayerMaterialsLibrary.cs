@@ -35,6 +35,9 @@ class PlayerMaterialsLibrary : MonoBehaviour
 
     private void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 }

@@ -28,7 +28,8 @@ namespace Assets.Scripts.Mobs
 
         void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
         }
     }
 }

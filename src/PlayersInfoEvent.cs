@@ -17,6 +17,7 @@ public class PlayersInfoEvent : ClientGameEvent
 
     public PlayersInfoEvent(List<PlayerInfo> playerInfos)
     {
+        EventType = 45;
         PlayersInfo = playerInfos;
     }
 

@@ -13,7 +13,7 @@ public class PumpkinHead : EntityMob, IRangedAttackMob
     protected override void AwakeInternal()
     {
         base.AwakeInternal();
-        Head = NeckPlace;
+        Head = ((PumpkinHeadStub)Instantiate(HeadPrefab)).transform;
 
         MoveSpeed = 0.5f * 0.5f;
         _idleAnimations = new List<IAnimation>

@@ -114,7 +114,7 @@ public class SinglePlayerWnd : MonoBehaviour
             var il = NGUITools.AddChild(_savedGamesUITable.gameObject, _listItem.gameObject).GetComponent<SavedGameListItem>();
             il.name = (index++).ToString("00000");
             il.Init(savedGame, _mapScreenshotCache);
-            _listItem.DragScrollView.scrollView = _savedGamesScrollView;
+            il.DragScrollView.scrollView = _savedGamesScrollView;
             il.OnClick += ListItemOnOnClick;
             il.OnDeleteClick += OnListItemOnDeleteClick;
             il.OnUploadOnlineButtonClick += OnUploadOnlineButtonClick;

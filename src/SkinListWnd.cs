@@ -169,7 +169,8 @@ public class SkinListWnd : MonoBehaviour
 				_storeManager.PurchaseFailed += OnPurchaseFailed;
 				_storeManager.UpdateAvailable += OnUpdateAvailable;
 				SkinPackDropDownMenu.HideDropDown();
-			    _adsService.CoverChanged += OnBannerCoverChanged;
+			    if (_adsService)
+			        _adsService.CoverChanged += OnBannerCoverChanged;
 			    OnBannerCoverChanged(AdsManager.IsBanneCoverShoven, AdPivot.TopCentered, 0);
 			}
 			else
@@ -186,7 +187,8 @@ public class SkinListWnd : MonoBehaviour
 				_storeManager.PurchaseFailed -= OnPurchaseFailed;
 				_storeManager.MarketUpdated -= OnMarketUpdated;
 				_storeManager.UpdateAvailable -= OnUpdateAvailable;
-			    _adsService.CoverChanged -= OnBannerCoverChanged;
+			    if (_adsService)
+			        _adsService.CoverChanged -= OnBannerCoverChanged;
 			}
             
 
@@ -210,6 +212,7 @@ public class SkinListWnd : MonoBehaviour
 	}
 
 	private bool _inGame;
+	private string _pendingSkinPackId = string.Empty;
 	private StoreItem _lastClickedStoreItem;
 	private SkinPack _selectedSkinPack;
 	private Vector3 _selectedItemPosition = Vector3.zero;
@@ -258,6 +261,7 @@ public class SkinListWnd : MonoBehaviour
         }
 		else
 		{
+			_pendingSkinPackId = skinPackId;
 			_storeManager.MarketUpdated += OnMarketUpdated;
 			SetLoaderState(true);
 			RestorePurchases();
@@ -295,7 +299,7 @@ public class SkinListWnd : MonoBehaviour
 	{
 		_storeManager.MarketUpdated -= OnMarketUpdated;
 		SetLoaderState(false);
-		ShowSelectedItem(string.Empty);
+		ShowSelectedItem(_pendingSkinPackId ?? string.Empty);
 	}
 
 	private void OnBackButtonOnClicked()

@@ -153,7 +153,11 @@ public class SkinPackDropDownMenu : UnityEngine.MonoBehaviour
             }
         }
 
-        if (skinItem == null) return;
+        if (skinItem == null)
+        {
+            DropDownList.SetActive(IsShoving);
+            return;
+        }
 
         skinItem.IsSelected = true;
 
@@ -177,6 +181,8 @@ public class SkinPackDropDownMenu : UnityEngine.MonoBehaviour
                 return;
             }
         }
+
+        DropDownList.SetActive(IsShoving);
     }
 
     private void OnButtonClicked()

@@ -49,6 +49,11 @@ public class SkinPreviewWnd : UnityEngine.MonoBehaviour
         CloseBtn.Label.text = Language.Get("Common.Close");
     }
 
+    void OnDestroy()
+    {
+        Destroy();
+    }
+
     void Destroy()
     {
         BuyBtn.Clicked -= OnBuyBtnClicked;

@@ -32,6 +32,7 @@ public class SoulFx : MonoBehaviour
 		yield return new WaitForSeconds(1f);
 
 		SoulMaterial = new Material(SoulMaterial);
+		soulMaterialInstance = SoulMaterial;
 		foreach (var bodyPart in mesh)
 		{
 			var soulPart = new GameObject();
@@ -59,6 +60,12 @@ public class SoulFx : MonoBehaviour
 		yield return new WaitForSeconds(2f);
 	}
 
+	private void OnDestroy()
+	{
+		if (soulMaterialInstance != null)
+			Object.Destroy(soulMaterialInstance);
+	}
+
 
 		#region Fields
 
@@ -69,6 +76,8 @@ public class SoulFx : MonoBehaviour
 	public Transform Soul;
 
 	public ParticleSystem SoulParticles;
+
+	private Material soulMaterialInstance;
 
 		#endregion
 }

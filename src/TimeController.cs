@@ -80,7 +80,7 @@ public class TimeController : MonoBehaviour
 			ElapsedPartialTicks = 1;
 		}
 
-		if (_currentTime >= TickDuration)
+		while (_currentTime >= TickDuration)
 		{
 			Ticks++;
 			DoTick();

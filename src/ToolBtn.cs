@@ -177,6 +177,7 @@ public class ToolBtn : MonoBehaviour
 			ProgressSprite.gameObject.SetActive(false);
 		}
 		Count = 0;
+		if (ItemStack != null) ItemStack.ItemDamaged -= RefreshDurability;
 		ItemStack = null;
 		Icon.enabled = false;
 		IconLeft.enabled = false;
@@ -193,6 +194,7 @@ public class ToolBtn : MonoBehaviour
 
 	public void Init(ItemStack itemStack, UIAtlas atlas, byte count = 0, float alpha = 1f)
 	{
+		if (ItemStack != null) ItemStack.ItemDamaged -= RefreshDurability;
 		count = count <= 99 ? count : (byte)99;
 		switch (itemStack.Item.BlockType)
 		{

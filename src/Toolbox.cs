@@ -563,11 +563,17 @@ public class Toolbox : MonoBehaviour
 
     private void OnAtlasUpdate()
     {
+        var oldBlockMaterial = _blockAtlas.spriteMaterial;
         _blockAtlas.spriteMaterial = new Material(AtlasResources.Instance.OpaqueAtlas.GetMaterial());
         _blockAtlas.spriteMaterial.shader = ButtonsShader;
+        if (oldBlockMaterial != null)
+            Destroy(oldBlockMaterial);
 
+        var oldItemMaterial = _itemAtlas.spriteMaterial;
         _itemAtlas.spriteMaterial = new Material(AtlasResources.Instance.ItemAtlas.GetMaterial());
         _itemAtlas.spriteMaterial.shader = ButtonsShader;
+        if (oldItemMaterial != null)
+            Destroy(oldItemMaterial);
 
         var inventory = Player.Instance.Inventory;
         var hotbar = inventory.HotBar;

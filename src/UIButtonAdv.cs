@@ -90,6 +90,18 @@ public class UIButtonAdv : UIButton
                 case UIWidget.Pivot.BottomRight:
                     pivotPoint = new Vector2(-0.5f, 0.5f);
                     break;
+                case UIWidget.Pivot.Left:
+                    pivotPoint = new Vector2(0.5f, 0f);
+                    break;
+                case UIWidget.Pivot.Right:
+                    pivotPoint = new Vector2(-0.5f, 0f);
+                    break;
+                case UIWidget.Pivot.Bottom:
+                    pivotPoint = new Vector2(0f, 0.5f);
+                    break;
+                case UIWidget.Pivot.BottomLeft:
+                    pivotPoint = new Vector2(0.5f, 0.5f);
+                    break;
                 case UIWidget.Pivot.Center:
                     pivotPoint = Vector2.zero;
                     break;

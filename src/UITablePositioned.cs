@@ -96,7 +96,7 @@ public class UITablePositioned : UIWidgetContainer
             else
             {
                 localPosition.y = y + bounds4.extents.y - bounds4.center.y;
-                localPosition.y += (bounds4.max.y - bounds4.min.y - bounds6.max.y + bounds6.min.y) * 0.5f - padding.y;
+                localPosition.y -= (bounds4.max.y - bounds4.min.y - bounds6.max.y + bounds6.min.y) * 0.5f - padding.y;
             }
             x += bounds5.max.x - bounds5.min.x + padding.x*2;
             child.localPosition = localPosition;

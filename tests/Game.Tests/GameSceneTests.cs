@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Assets.Scripts.Tools.FileProcessing;
 using UnityEngine;
 using Xunit;
@@ -352,6 +353,56 @@ public class GameSceneTests
 	}
 
 	// The first free cell above the ground of a column in the loaded window.
+	// Fuel taken back from a furnace leaves its chunk to be saved, as putting it in does: else a reload gives it back twice.
+	[Fact]
+	public void FuelTakenBackFromAFurnaceMarksItsChunkForSaving()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var pos = Player.Instance.Position3i + new Vector3i(2, 0, 0);
+			Map.Instance.SetBlock(new BlockData(BlockSet.Instance[61], 0, 15, 0), pos);
+			var chunk = Map.Instance.GetChunk(Chunk.ToChunkPosition(pos));
+			var furnace = (FurnaceTileEntity)BlockSet.Instance[61].CreateTileEntity(Map.Instance);
+			chunk.AddTileEntity(furnace, pos);
+			furnace.Fuel = new ItemStack(126, 3);	// coal
+			Assert.True(Map.Instance.PerformActionOnBlock(new Ray(Vector3i.Map2UnityPosition(pos) + new Vector3(0f, 0.45f, 0f), Vector3.down)));
+			WaitFrames();
+			chunk.WasChanged = false;	// as after an autosave
+			var fuel = "click " + Host.PathOf(HUD.Instance.Toolbox.Furnace.Fuel.gameObject);
+			Host.Execute(fuel);	// selects the slot
+			Host.Execute(fuel);	// takes the fuel back
+			Host.Execute("click UI/Toolbox/FurnaceWnd(Clone)/CloseButton");	// the open window would stay open for the next world
+
+			Assert.Null(furnace.Fuel);
+			Assert.Equal(3, Player.Instance.Inventory.GetItemCount(126, 0));
+			Assert.True(chunk.WasChanged);
+		}
+		finally
+		{
+			End();
+		}
+	}
+
+	// Drops of one kind lying together merge, each item counted once.
+	[Fact]
+	public void DropsLyingTogetherMergeWithoutGainingItems()
+	{
+		StartSurvivalWorld();
+		try
+		{
+			var at = Player.Instance.transform.position + new Vector3(3f, 1f, 0f);
+			var drops = new[] { 1, 2, 3 }.Select(i => Map.Instance.SurvivalController.AddDroppableItem(new ItemStack(4, 1), at)).ToList();
+			Host.Frames(60);
+
+			Assert.Equal(3, drops.Where(d => !d.IsBeingDisposed).Sum(d => (int)d.ItemStack.StackSize));
+		}
+		finally
+		{
+			End();
+		}
+	}
+
 	private static Vector3i Ground(Vector3i column)
 	{
 		var local = Chunk.ToLocalPosition(column);

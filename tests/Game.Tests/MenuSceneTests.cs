@@ -221,4 +221,34 @@ public class MenuSceneTests : IDisposable
 
 		Assert.True((bool) typeof(Application).GetField("_quitRequested", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
 	}
+
+	// "No" to overwriting an existing world leaves it; a later dialog on the same window must not delete it.
+	[Fact]
+	public void DeclinedOverwriteKeepsTheWorldWhenALaterDialogIsAnswered()
+	{
+		const string newGame = "UIRoot/Anchor/NewGameWndPrefab(Clone)";
+		OptionsStorage.GamesStarted = 0;	// no "rate us" dialog in between
+		StartMenu();
+		var world = Path.Combine(OptionsStorage.PersistentDataPath, "Saved", "Creative", "MyWorld");
+		Directory.CreateDirectory(Path.Combine(world, "region"));
+		File.Copy(Path.Combine(Application.streamingAssetsPath, "Maps", "1", "level.dat"), Path.Combine(world, "level.dat"));
+		File.Copy(Path.Combine(Application.streamingAssetsPath, "Maps", "1", "region", "r.0.0.mcr"), Path.Combine(world, "region", "r.0.0.mcr"));
+		Host.Execute("click UIRoot/Anchor/MainMenu/SinglePlayerButton");
+		Host.Frames(5);
+		Host.Execute("click UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton");
+		Host.Frames(5);
+		Host.Execute("type " + newGame + "/Input MyWorld");
+		Host.Execute("click " + newGame + "/CreativeChkBx");
+		Host.Execute("click " + newGame + "/OkButton");
+		Host.Frames(2);
+		Host.Execute("click UIRoot/Anchor/DialogWndPrefab(Clone)/CancelButton");
+		Host.Frames(2);
+		Host.Execute("key Escape");	// closes the saved-games list
+		Host.Frames(2);
+		Host.Execute("key Escape");	// the quit dialog, on the same window
+		Host.Frames(2);
+		Host.Execute("click UIRoot/Anchor/DialogWndPrefab(Clone)/OkButton");
+
+		Assert.True(File.Exists(Path.Combine(world, "level.dat")));
+	}
 }

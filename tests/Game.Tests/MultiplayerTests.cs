@@ -347,6 +347,26 @@ public class MultiplayerTests : IDisposable
 		Assert.Empty(_mp.Enemies);
 	}
 
+	// The players list that comes while the menu holds the events back (the world's download) reaches the room when they flow again.
+	[Fact]
+	public void PlayersListHeldBackDuringTheLoadReachesTheRoom()
+	{
+		using var peer = new Peer(_server.Port, "Bob");
+		GoOnline("Alice");
+		peer.HostRoom(_server, "Castle", "", PackedWorld());
+		bool joined = false;
+		_mp.RoomJoined += () => joined = true;
+		_mp.JoinRoom("Castle", null);
+		Until(() => joined, "the join");
+		_mp.ProcessEvents = false;
+		var worker = (NetworkWorker)typeof(Client).GetField("_worker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_mp);
+		_mp.GraphicsInitialized(Vector3.one, new Vector3(0.5f, 70f, 0.5f), Vector3.up);
+		Until(() => worker.PlayerInfos != null, "the held-back players list");
+		_mp.ProcessEvents = true;
+
+		Assert.Equal("Bob", _mp.Enemies[peer.Id].Name);
+	}
+
 	// Job 1 and its save, then back in the menu; the data folder.
 	static string SavedWorldInTheMenu()
 	{
@@ -460,6 +480,60 @@ public class MultiplayerTests : IDisposable
 
 			Assert.Equal("BobCastle", Host.Find(Shown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_savedGamesUITable/00000/Label")).GetComponent<UILabel>().text);
 			Assert.True(File.Exists(Path.Combine(saved.FullName, "Creative", "BobCastle", "level.dat")));
+		}
+		finally
+		{
+			GameSceneTests.End();
+		}
+	}
+
+	// A declined overwrite leaves the menu holding that local world; a room joined afterwards is still its download.
+	[Fact]
+	public void AJoinerAfterADeclinedOverwritePlaysTheDownloadedWorld()
+	{
+		try
+		{
+			var saved = new DirectoryInfo(Path.Combine(SavedWorldInTheMenu(), "Saved"));
+			using var peer = new Peer(_server.Port, "Alice");
+			peer.HostRoom(_server, "Castle", "secret", File.ReadAllBytes(FileHelper.Instance.CompressMap(saved.GetDirectories("TestWorld", SearchOption.AllDirectories).Single()).FullName));
+			Host.Execute("click " + Shown("UIRoot/Anchor/MainMenu/SinglePlayerButton"));
+			Host.Execute("click " + Shown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_newGameButton"));
+			Host.Execute("type " + Shown("UIRoot/Anchor/NewGameWndPrefab(Clone)/Input") + " TestWorld");
+			Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/CreativeChkBx");
+			Host.Execute("click UIRoot/Anchor/NewGameWndPrefab(Clone)/OkButton");
+			Host.Execute("click " + Shown("UIRoot/Anchor/DialogWndPrefab(Clone)/CancelButton"));
+			Host.Execute("click " + Shown("UIRoot/Anchor/SinglePlayerWndPrefab(Clone)/_backButton"));
+			Shown("UIRoot/Anchor/MainMenu/MainButtonsAnchor/MultiPlayerButton");
+			OnlineFromTheMenu("Bob");
+			Host.Execute("click " + Shown("UIRoot/Anchor/MultiPlayerWndPrefab(Clone)/OnlineList/Table/00000"));
+			Host.Execute("type " + Shown("UIRoot/Anchor/InputWndPrefab(Clone)/Input") + " secret");
+			Host.Execute("click UIRoot/Anchor/InputWndPrefab(Clone)/OkButton");
+			Until(() => _mp.GraphicsInnited && Application.loadedLevelName == "Game" && ProgressBar.Instance == null, "Bob in the room", 60);
+
+			Assert.Contains("Downloaded", Globals.SavedGame.Path.FullName);
+		}
+		finally
+		{
+			GameSceneTests.End();
+		}
+	}
+
+	// The server stops while Alice plays in her room: the game tries to reconnect, gives up and shows the save prompt.
+	[Fact]
+	public void TheGameShowsTheSavePromptWhenTheServerStops()
+	{
+		try
+		{
+			SavedWorldInTheMenu();
+			OnlineFromTheMenu("Alice");
+			Host.Execute("click UIRoot/Anchor/MultiPlayerWndPrefab(Clone)/CreateRoomButton");
+			Host.Execute("type " + Shown("UIRoot/Anchor/CreateRoomWndPrefab(Clone)/Input") + " Castle");
+			Host.Execute("click UIRoot/Anchor/CreateRoomWndPrefab(Clone)/OkButton");
+			Until(() => _mp.GraphicsInnited && Application.loadedLevelName == "Game", "Alice in her room", 60);
+
+			_server.Stop();
+
+			Assert.Equal("ErrorConnectionLost", Host.Find(Shown("UI/Camera/Panel/InputWndPrefab(Clone)/Message")).GetComponent<UILabel>().text);
 		}
 		finally
 		{

@@ -24,10 +24,10 @@ public class EntityAiLeapAtTarget : EntityAIBase
         {
             return false;
         }
-        var num = _leaper.GetDistanceSqrToEntity(_leapTarget);
+        var distanceSqr = _leaper.GetDistanceSqrToEntity(_leapTarget);
         // Both bounds are squared distances; Random.Range(0, 5) returns 0 to 4, so there is one
         // chance in five per check.
-        return num >= 4.0d && num <= 16.0d && _leaper.IsGrounded && Random.Range(0, 5) == 0;
+        return distanceSqr >= 4.0d && distanceSqr <= 16.0d && _leaper.IsGrounded && Random.Range(0, 5) == 0;
     }
 
     public override bool ContinueExecuting()
@@ -37,16 +37,16 @@ public class EntityAiLeapAtTarget : EntityAIBase
 
     public override void StartExecuting()
     {
-        var vector = _leapTarget.Position;
-        var num = vector.x - _leaper.Position.x;
-        vector = _leapTarget.Position;
-        var num2 = vector.z - _leaper.Position.z;
-        var num3 = Mathf.Sqrt(num * num + num2 * num2);
+        var targetPos = _leapTarget.Position;
+        var dx = targetPos.x - _leaper.Position.x;
+        targetPos = _leapTarget.Position;
+        var dz = targetPos.z - _leaper.Position.z;
+        var horizontalDistance = Mathf.Sqrt(dx * dx + dz * dz);
         // Adds 0.4 times the unit horizontal direction plus a fifth of the current motion; for a
         // target 3 east and 4 north, the direction is 0.6, 0.8, so x gains 0.24 plus 0.2 of its
         // old value.
-        _leaper.Motion.x += num / num3 * 0.5f * 0.8f + _leaper.Motion.x * 0.2f;
-        _leaper.Motion.z += num2 / num3 * 0.5f * 0.8f + _leaper.Motion.z * 0.2f;
+        _leaper.Motion.x += dx / horizontalDistance * 0.5f * 0.8f + _leaper.Motion.x * 0.2f;
+        _leaper.Motion.z += dz / horizontalDistance * 0.5f * 0.8f + _leaper.Motion.z * 0.2f;
         _leaper.Motion.y = _leapMotionY;
     }
 }

@@ -31,18 +31,18 @@ public class EntityAiMate : EntityAIBase
         // Keeps only results that are AnimalEntity and pass CanMateWith; the nearest by squared
         // distance wins, and the result is null when there is none.
         var entitiesWithinAABB = MapInstance.GetEntitiesWithinAABB(typeof(AnimalEntity), _animal.BoundingBox.Expand(8, 8, 8));
-        var num = float.MaxValue;
-        AnimalEntity animalEntity1 = null;
+        var nearestDistanceSqr = float.MaxValue;
+        AnimalEntity nearestMate = null;
         for (var index = 0; index < entitiesWithinAABB.Count; ++index)
         {
-            var animalEntity2 = entitiesWithinAABB[index] as AnimalEntity;
-            if (animalEntity2 != null && _animal.CanMateWith(animalEntity2) && _animal.GetDistanceSqrToEntity(animalEntity2) < num)
+            var candidate = entitiesWithinAABB[index] as AnimalEntity;
+            if (candidate != null && _animal.CanMateWith(candidate) && _animal.GetDistanceSqrToEntity(candidate) < nearestDistanceSqr)
             {
-                animalEntity1 = animalEntity2;
-                num = _animal.GetDistanceSqrToEntity(animalEntity2);
+                nearestMate = candidate;
+                nearestDistanceSqr = _animal.GetDistanceSqrToEntity(candidate);
             }
         }
-        return animalEntity1;
+        return nearestMate;
     }
 
     public override bool ContinueExecuting()
@@ -73,15 +73,15 @@ public class EntityAiMate : EntityAIBase
 
     private void SpawnBaby()
     {
-        var ageableEntity = _animal.CreateChild(_targetMate);
+        var child = _animal.CreateChild(_targetMate);
         // When CreateChild returns null, both parents stay in love and keep their ages.
-        if (ageableEntity != null)
+        if (child != null)
         {
             _animal.GrowingAge = 6000;
             _targetMate.GrowingAge = 6000;
             _animal.ResetInLove();
             _targetMate.ResetInLove();
-            ageableEntity.GrowingAge = -24000;
+            child.GrowingAge = -24000;
             _animal.SetBreedingParticlesEnabled(false);
             _targetMate.SetBreedingParticlesEnabled(false);
         }

@@ -30,9 +30,9 @@ public class EntityAiEatGrass : EntityAIBase
         // One chance in 50 per check for a child and one in 500 for an adult.
         if (Random.Range(0, _entity.IsChild ? 50 : 500) != 0)
             return false;
-        var blockData = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position));
-        var blockData2 = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position) + Vector3i.Down);
-        return blockData.Id == 121 || blockData2.Id == 2;
+        var blockAtFeet = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position));
+        var blockBelow = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position) + Vector3i.Down);
+        return blockAtFeet.Id == 121 || blockBelow.Id == 2;
     }
 
     public override bool ContinueExecuting()
@@ -67,8 +67,8 @@ public class EntityAiEatGrass : EntityAIBase
         {
             if (eatAnim.Equals("EatEnd"))
             {
-                var blockData = MapInstance.GetBlockData(_entity.Position3i);
-                if (blockData.Id == 121)
+                var blockAtFeet = MapInstance.GetBlockData(_entity.Position3i);
+                if (blockAtFeet.Id == 121)
                 {
                     MapInstance.RemoveBlock(_entity.Position3i);
                     _entity.EatGrassBonus();

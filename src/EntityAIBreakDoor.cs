@@ -21,10 +21,10 @@ public class EntityAiBreakDoor : EntityAiDoorInteract
 
     public override bool ContinueExecuting()        
     { 
-        var num = LivingEntity.GetDistanceSqr(-EntityPosX,EntityPosY,EntityPosZ);
+        var distanceSqr = LivingEntity.GetDistanceSqr(-EntityPosX,EntityPosY,EntityPosZ);
         // Squared distance, so below 4.0 means within 2 units; the task also ends once the door
         // opens or more than 240 ticks have passed.
-        return _breakingTime <= 240 && !TargetDoor.IsDoorOpen(MapInstance, EntityPosX, EntityPosY, EntityPosZ) && num < 4.0D;
+        return _breakingTime <= 240 && !TargetDoor.IsDoorOpen(MapInstance, EntityPosX, EntityPosY, EntityPosZ) && distanceSqr < 4.0D;
     }
 
     public override void StartExecuting()

@@ -67,19 +67,19 @@ public class EntityAITasks
 
     public void OnUpdateTasks()
     {
-        var list = new List<EntityAITaskEntry>();
+        var entriesToStart = new List<EntityAITaskEntry>();
         // The counter starts at 0, so calls 0, 3, 6 and so on do the full pass.
         if ((_tickCount++ % UpdateTickPeriod) == 0)
         {
             for (var ii = 0; ii < TaskEntries.Count; ii++)
             {
                 var entityAiTaskEntry = TaskEntries[ii];
-                var flag = _executingTaskEntries.Contains(entityAiTaskEntry);
+                var isExecuting = _executingTaskEntries.Contains(entityAiTaskEntry);
                 if (entityAiTaskEntry == null)
                 {
                     continue;
                 }
-                if (flag)
+                if (isExecuting)
                 {
                     if (CanUse(entityAiTaskEntry) && CanContinue(entityAiTaskEntry))
                     {
@@ -92,7 +92,7 @@ public class EntityAITasks
                 }
                 if (CanUse(entityAiTaskEntry) && entityAiTaskEntry.Action.ShouldExecute())
                 {
-                    list.Add(entityAiTaskEntry);
+                    entriesToStart.Add(entityAiTaskEntry);
                     // Added at once, so entries later in the list see it as running when CanUse
                     // checks them in this pass.
                     _executingTaskEntries.Add(entityAiTaskEntry);
@@ -103,10 +103,10 @@ public class EntityAITasks
         {
             for (var ii = 0; ii < _executingTaskEntries.Count; ii++)
             {
-                var entityAiTaskEntry2 = _executingTaskEntries[ii];
-                if (entityAiTaskEntry2 != null && !entityAiTaskEntry2.Action.ContinueExecuting())
+                var entityAiTaskEntry = _executingTaskEntries[ii];
+                if (entityAiTaskEntry != null && !entityAiTaskEntry.Action.ContinueExecuting())
                 {
-                    entityAiTaskEntry2.Action.ResetTask();
+                    entityAiTaskEntry.Action.ResetTask();
                     _executingTaskEntries.RemoveAt(ii);
                     // Steps back after RemoveAt so the entry that moved into this index is not
                     // skipped.
@@ -115,21 +115,21 @@ public class EntityAITasks
             }
         }
 
-        for (var ii = 0; ii < list.Count; ii++)
+        for (var ii = 0; ii < entriesToStart.Count; ii++)
         {
-            var entityAiTaskEntry3 = list[ii];
-            if (entityAiTaskEntry3 != null)
+            var entityAiTaskEntry = entriesToStart[ii];
+            if (entityAiTaskEntry != null)
             {
-                entityAiTaskEntry3.Action.StartExecuting();
+                entityAiTaskEntry.Action.StartExecuting();
             }
         }
         // Tasks started in this call also get their first UpdateTask now.
         for (var ii = 0; ii < _executingTaskEntries.Count; ii++)
         {
-            var entityAiTaskEntry4 = _executingTaskEntries[ii];
-            if (entityAiTaskEntry4 != null)
+            var entityAiTaskEntry = _executingTaskEntries[ii];
+            if (entityAiTaskEntry != null)
             {
-                entityAiTaskEntry4.Action.UpdateTask();
+                entityAiTaskEntry.Action.UpdateTask();
             }
         }
     }

@@ -64,10 +64,10 @@ public class Zombie : EntityMob
 	public override List<ItemStack> GetLoot()
 	{
 		var list = new List<ItemStack>();
-		var num = (byte)NGUITools.RandomRange(0, 2);
-		if (num != 0)
+		var count = (byte)NGUITools.RandomRange(0, 2);
+		if (count != 0)
 		{
-			list.Add(new ItemStack(ItemSet.Instance[70], num));
+			list.Add(new ItemStack(ItemSet.Instance[70], count));
 		}
 		if (CanDropRareItems && Random.Range(0, 200) < 5)
 		{

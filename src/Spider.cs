@@ -54,10 +54,10 @@ public class Spider : PassiveMob
 	public override List<ItemStack> GetLoot()
 	{
 		var list = new List<ItemStack>();
-		var num = (byte)NGUITools.RandomRange(0, 2);
-		if (num != 0)
+		var count = (byte)NGUITools.RandomRange(0, 2);
+		if (count != 0)
 		{
-			list.Add(new ItemStack(ItemSet.Instance[172], num));
+			list.Add(new ItemStack(ItemSet.Instance[172], count));
 		}
 		if (CanDropRareItems && Random.Range(0, 3) == 0)
 		{

@@ -54,32 +54,32 @@ internal partial class PathFinder  {
         this._pointMap.Clear();
         bool pathingInWater = this._isPathingInWater;
         // Rounds the feet height to the nearest block: MinY 3.6 gives floor(4.1) = 4.
-        int num = Mathf.FloorToInt(entity.BoundingBox.MinY + 0.5f);
+        int startY = Mathf.FloorToInt(entity.BoundingBox.MinY + 0.5f);
         // An entity that can drown and is in water starts from the first block above the run of
         // ids 8 and 9 in its column, and the search runs with water pathing off until the flag is
         // restored after AddToPath.
         if (this._canEntityDrown && entity.IsInWater) {
-            num = (int)entity.BoundingBox.MinY;
-            int id = this._map.GetBlock(Mathf.FloorToInt(entity.Position.x), num, Mathf.FloorToInt(entity.Position.z)).Id;
+            startY = (int)entity.BoundingBox.MinY;
+            int id = this._map.GetBlock(Mathf.FloorToInt(entity.Position.x), startY, Mathf.FloorToInt(entity.Position.z)).Id;
             while (id == 8 || id == 9) {
-                num++;
-                id = this._map.GetBlock(Mathf.FloorToInt(entity.Position.x), num, Mathf.FloorToInt(entity.Position.z)).Id;
+                startY++;
+                id = this._map.GetBlock(Mathf.FloorToInt(entity.Position.x), startY, Mathf.FloorToInt(entity.Position.z)).Id;
             }
             pathingInWater = this._isPathingInWater;
             this._isPathingInWater = false;
         }
-        PathPoint start = this.OpenPoint(Mathf.FloorToInt(entity.BoundingBox.MinX + 0.5f), num, Mathf.FloorToInt(entity.BoundingBox.MinZ + 0.5f));
+        PathPoint start = this.OpenPoint(Mathf.FloorToInt(entity.BoundingBox.MinX + 0.5f), startY, Mathf.FloorToInt(entity.BoundingBox.MinZ + 0.5f));
         // The target arrives with its half block added; subtracting half the width gives the start's
         // reference, the minimum corner plus half a block: x 10.5 with width 0.6 gives floor(10.2) = 10,
         // as an entity of that block (MinX 9.7) starts from.
         PathPoint end = this.OpenPoint(Mathf.FloorToInt(x - entity.Width * 0.5f), Mathf.FloorToInt(y), Mathf.FloorToInt(z - entity.Width * 0.5f));
-        PathPoint unused = new PathPoint(Mathf.FloorToInt(entity.Width + 1f), Mathf.FloorToInt(entity.Height + 1f), Mathf.FloorToInt(entity.Width + 1f));
-        PathEntity pathEntity = this.AddToPath(entity, start, end, unused, maxDistance);
+        PathPoint entitySize = new PathPoint(Mathf.FloorToInt(entity.Width + 1f), Mathf.FloorToInt(entity.Height + 1f), Mathf.FloorToInt(entity.Width + 1f));
+        PathEntity pathEntity = this.AddToPath(entity, start, end, entitySize, maxDistance);
         this._isPathingInWater = pathingInWater;
         return pathEntity;
     }
 
-    private PathEntity AddToPath(Entity entity, PathPoint start, PathPoint end, PathPoint unused, float maxDistance) {
+    private PathEntity AddToPath(Entity entity, PathPoint start, PathPoint end, PathPoint entitySize, float maxDistance) {
         // Seeds the start: nothing travelled yet, and the squared distance to end serves as both
         // the next-step and the target estimate.
         start.TotalPathDistance = 0f;
@@ -99,7 +99,7 @@ internal partial class PathFinder  {
                 closest = current;
             }
             current.IsFirst = true;
-            int count = this.FindPathOptions(entity, current, unused, end, maxDistance);
+            int count = this.FindPathOptions(entity, current, entitySize, end, maxDistance);
             for (int i = 0; i < count; i++) {
                 PathPoint option = this._pathOptions[i];
                 float total = current.TotalPathDistance + current.SqrDistanceTo(option);
@@ -119,79 +119,79 @@ internal partial class PathFinder  {
         return closest == start ? null : this.CreateEntityPath(start, closest);
     }
 
-    private int FindPathOptions(Entity entity, PathPoint currentPoint, PathPoint pathPoint1, PathPoint targetPoint, float maxDistance) {
-        int num = 0;
-        // b is the step-up height passed to GetSafePoint: 1 when the check one block above the
+    private int FindPathOptions(Entity entity, PathPoint currentPoint, PathPoint entitySize, PathPoint targetPoint, float maxDistance) {
+        int count = 0;
+        // stepUp is the step-up height passed to GetSafePoint: 1 when the check one block above the
         // current point returns 1.
-        byte b = 0;
-        if (this.GetCollideBlockType(entity, -currentPoint.X, currentPoint.Y + 1, currentPoint.Z, pathPoint1) == 1) {
-            b = 1;
+        byte stepUp = 0;
+        if (this.GetCollideBlockType(entity, -currentPoint.X, currentPoint.Y + 1, currentPoint.Z, entitySize) == 1) {
+            stepUp = 1;
         }
-        PathPoint safePoint = this.GetSafePoint(entity, currentPoint.X, currentPoint.Y, currentPoint.Z + 1, pathPoint1, b);
-        PathPoint safePoint2 = this.GetSafePoint(entity, currentPoint.X - 1, currentPoint.Y, currentPoint.Z, pathPoint1, b);
-        PathPoint safePoint3 = this.GetSafePoint(entity, currentPoint.X + 1, currentPoint.Y, currentPoint.Z, pathPoint1, (int)b);
-        PathPoint safePoint4 = this.GetSafePoint(entity, currentPoint.X, currentPoint.Y, currentPoint.Z - 1, pathPoint1, (int)b);
+        PathPoint pointPlusZ = this.GetSafePoint(entity, currentPoint.X, currentPoint.Y, currentPoint.Z + 1, entitySize, stepUp);
+        PathPoint pointMinusX = this.GetSafePoint(entity, currentPoint.X - 1, currentPoint.Y, currentPoint.Z, entitySize, stepUp);
+        PathPoint pointPlusX = this.GetSafePoint(entity, currentPoint.X + 1, currentPoint.Y, currentPoint.Z, entitySize, (int)stepUp);
+        PathPoint pointMinusZ = this.GetSafePoint(entity, currentPoint.X, currentPoint.Y, currentPoint.Z - 1, entitySize, (int)stepUp);
         // Squared so it can be compared with SqrDistanceTo without a square root, e.g. 16 becomes
         // 256.
         maxDistance *= maxDistance;
-        if (safePoint != null && !safePoint.IsFirst && safePoint.SqrDistanceTo(targetPoint) < maxDistance) {
-            this._pathOptions[num++] = safePoint;
+        if (pointPlusZ != null && !pointPlusZ.IsFirst && pointPlusZ.SqrDistanceTo(targetPoint) < maxDistance) {
+            this._pathOptions[count++] = pointPlusZ;
         }
-        if (safePoint2 != null && !safePoint2.IsFirst && safePoint2.SqrDistanceTo(targetPoint) < maxDistance) {
-            this._pathOptions[num++] = safePoint2;
+        if (pointMinusX != null && !pointMinusX.IsFirst && pointMinusX.SqrDistanceTo(targetPoint) < maxDistance) {
+            this._pathOptions[count++] = pointMinusX;
         }
-        if (safePoint3 != null && !safePoint3.IsFirst && safePoint3.SqrDistanceTo(targetPoint) < maxDistance) {
-            this._pathOptions[num++] = safePoint3;
+        if (pointPlusX != null && !pointPlusX.IsFirst && pointPlusX.SqrDistanceTo(targetPoint) < maxDistance) {
+            this._pathOptions[count++] = pointPlusX;
         }
-        if (safePoint4 != null && !safePoint4.IsFirst && safePoint4.SqrDistanceTo(targetPoint) < maxDistance) {
-            this._pathOptions[num++] = safePoint4;
+        if (pointMinusZ != null && !pointMinusZ.IsFirst && pointMinusZ.SqrDistanceTo(targetPoint) < maxDistance) {
+            this._pathOptions[count++] = pointMinusZ;
         }
-        return num;
+        return count;
     }
 
-    private PathPoint GetSafePoint(Entity entity, int x, int y, int z, PathPoint pathPoint, int distance) {
-        PathPoint pathPoint2 = null;
-        // pathPoint supplies the box size through its X, Y and Z, not a position.
-        int num = this.GetCollideBlockType(entity, -x, y, z, pathPoint);
+    private PathPoint GetSafePoint(Entity entity, int x, int y, int z, PathPoint entitySize, int distance) {
+        PathPoint safePoint = null;
+        // entitySize supplies the box size through its X, Y and Z, not a position.
+        int collideType = this.GetCollideBlockType(entity, -x, y, z, entitySize);
         // A result of 2 returns at once, with no drop check below it.
-        if (num == 2) {
+        if (collideType == 2) {
             return this.OpenPoint(x, y, z);
         }
-        if (num == 1) {
-            pathPoint2 = this.OpenPoint(x, y, z);
+        if (collideType == 1) {
+            safePoint = this.OpenPoint(x, y, z);
         }
-        if (pathPoint2 == null && distance > 0 && num != -3 && num != -4 && this.GetCollideBlockType(entity, -x, y + distance, z, pathPoint) == 1) {
-            pathPoint2 = this.OpenPoint(x, y + distance, z);
+        if (safePoint == null && distance > 0 && collideType != -3 && collideType != -4 && this.GetCollideBlockType(entity, -x, y + distance, z, entitySize) == 1) {
+            safePoint = this.OpenPoint(x, y + distance, z);
             y += distance;
         }
-        if (pathPoint2 != null) {
-            int num2 = 0;
-            int num3 = 0;
+        if (safePoint != null) {
+            int fallDistance = 0;
+            int collideTypeBelow = 0;
             // Lowers the point while the box below is open (1). With SafeDistance 3 from y 10:
-            // open at 9, 8 and 7 moves the point to 7; if 6 is open too, num2 has reached 3 and
+            // open at 9, 8 and 7 moves the point to 7; if 6 is open too, fallDistance has reached 3 and
             // the candidate is rejected.
             while (y > 0) {
-                num3 = this.GetCollideBlockType(entity, -x, y - 1, z, pathPoint);
-                if (this._isPathingInWater && num3 == -1) {
+                collideTypeBelow = this.GetCollideBlockType(entity, -x, y - 1, z, entitySize);
+                if (this._isPathingInWater && collideTypeBelow == -1) {
                     return null;
                 }
-                if (num3 != 1) {
+                if (collideTypeBelow != 1) {
                     break;
                 }
-                if (num2++ >= entity.SafeDistance) {
+                if (fallDistance++ >= entity.SafeDistance) {
                     return null;
                 }
                 y--;
                 if (y > 0) {
-                    pathPoint2 = this.OpenPoint(x, y, z);
+                    safePoint = this.OpenPoint(x, y, z);
                 }
             }
             // The fall ended on lava the entity cannot handle, so the candidate is rejected.
-            if (num3 == -2) {
+            if (collideTypeBelow == -2) {
                 return null;
             }
         }
-        return pathPoint2;
+        return safePoint;
     }
 
     private PathPoint OpenPoint(int x, int y, int z) {
@@ -205,21 +205,21 @@ internal partial class PathFinder  {
         return pathPoint;
     }
 
-    public int GetCollideBlockType(Entity entity, int x, int y, int z, PathPoint pathPoint) {
-        return PathFinder.GetCollideBlockType(entity, x, y, z, pathPoint, this._isPathingInWater, this._isMovementBlockAllowed, this._isWoddenDoorAllowed);
+    public int GetCollideBlockType(Entity entity, int x, int y, int z, PathPoint entitySize) {
+        return PathFinder.GetCollideBlockType(entity, x, y, z, entitySize, this._isPathingInWater, this._isMovementBlockAllowed, this._isWoddenDoorAllowed);
     }
 
     /// <summary>
-    /// Scans the box from (x, y, z) with extent pathPoint.X × Y × Z, e.g. size (2, 3, 2) checks 12
+    /// Scans the box from (x, y, z) with extent entitySize.X × Y × Z, e.g. size (2, 3, 2) checks 12
     /// blocks. Codes: 0 blocked, -1 ids 8 or 9 with water pathing on, -2 unhandled lava, 1 clear, 2
     /// clear but containing ids 8 or 9. The first blocking block ends the scan; a zero extent
     /// checks nothing and returns 1.
     /// </summary>
-    public static int GetCollideBlockType(Entity entity, int x, int y, int z, PathPoint pathPoint, bool pathingInWater, bool movementBlockAllowed, bool woddenDoorAllowed) {
-        bool flag = false;
-        for (int i = x; i < x + pathPoint.X; i++) {
-            for (int i2 = y; i2 < y + pathPoint.Y; i2++) {
-                for (int i3 = z; i3 < z + pathPoint.Z; i3++) {
+    public static int GetCollideBlockType(Entity entity, int x, int y, int z, PathPoint entitySize, bool pathingInWater, bool movementBlockAllowed, bool woddenDoorAllowed) {
+        bool containsWater = false;
+        for (int i = x; i < x + entitySize.X; i++) {
+            for (int i2 = y; i2 < y + entitySize.Y; i2++) {
+                for (int i3 = z; i3 < z + entitySize.Z; i3++) {
                     BlockData blockData = Map.Instance.GetBlockData(i, i2, i3);
                     int id = blockData.Id;
                     if (id > 0) {
@@ -231,7 +231,7 @@ internal partial class PathFinder  {
                             if (pathingInWater) {
                                 return -1;
                             }
-                            flag = true;
+                            containsWater = true;
                         }
                         // Obstacles block unless movementBlockAllowed is set and the id is 62;
                         // lava-material obstacles give -2 instead, or are passed over when the
@@ -251,7 +251,7 @@ internal partial class PathFinder  {
                 }
             }
         }
-        if (!flag) {
+        if (!containsWater) {
             return 1;
         }
         return 2;
@@ -260,20 +260,20 @@ internal partial class PathFinder  {
     private PathEntity CreateEntityPath(PathPoint start, PathPoint end) {
         // Counts the chain from end through Previous, then fills an array of that size backwards
         // so the earliest point is at index 0 and end is last: A ← B ← end gives [A, B, end].
-        int num = 1;
+        int count = 1;
         PathPoint previous = end;
         while (previous.Previous != null) {
             previous = previous.Previous;
-            num++;
+            count++;
         }
-        PathPoint[] array = new PathPoint[num];
+        PathPoint[] points = new PathPoint[count];
         previous = end;
-        num--;
-        array[num] = end;
+        count--;
+        points[count] = end;
         while (previous.Previous != null) {
             previous = previous.Previous;
-            array[--num] = previous;
+            points[--count] = previous;
         }
-        return new PathEntity(array);
+        return new PathEntity(points);
     }
 }     /* class PathFinder */

@@ -404,10 +404,10 @@ public abstract class LivingEntity : Entity
 
         // Damage is the distance past the three safe blocks, rounded up. A fall of 4.5 gives
         // ceil(1.5) = 2, while a fall of exactly 3 gives 0 and deals nothing.
-        int safefallingblock = Mathf.CeilToInt(fallDistance - SafeFallingBlockCount);
-        if (safefallingblock > 0)
+        int damage = Mathf.CeilToInt(fallDistance - SafeFallingBlockCount);
+        if (damage > 0)
         {
-            DamageEntity(safefallingblock, null);
+            DamageEntity(damage, null);
         }
     }
     
@@ -558,7 +558,7 @@ public abstract class LivingEntity : Entity
             // A player with gravity off skips the swimming branch and uses normal movement.
             if (!(this is PlayerEntity) || IsGravity)
             {
-                var d4 = Position.y;
+                var startY = Position.y;
                 MoveFlying(strafe, forward, 0.02f);
                 MoveEntity(Motion.x, Motion.y, Motion.z);
                 // Water damps all motion by 0.8 each tick and adds a 0.02 sink.
@@ -569,7 +569,7 @@ public abstract class LivingEntity : Entity
                     // When moving into a wall, the body is boosted up 0.3 if
                     // IsOffsetPositionInLiquid accepts the spot 0.6 above its starting height this
                     // tick.
-                    if (IsOffsetPositionInLiquid(Motion.x, Motion.y + 0.6f - Position.y + d4, Motion.z))
+                    if (IsOffsetPositionInLiquid(Motion.x, Motion.y + 0.6f - Position.y + startY, Motion.z))
                     {
                         Motion.y = 0.3f;
                     }
@@ -583,7 +583,7 @@ public abstract class LivingEntity : Entity
         {
             if (!(this is PlayerEntity) || IsGravity)
             {
-                var d4 = Position.y;
+                var startY = Position.y;
                 MoveFlying(strafe, forward, 0.02f);
                 MoveEntity(Motion.x, Motion.y, Motion.z);
                 // Lava damps by 0.5 instead of water's 0.8, so movement there is slower.
@@ -591,7 +591,7 @@ public abstract class LivingEntity : Entity
                 Motion.y -= 0.02f;
                 if (IsCollidedHorizontally)
                 {
-                    if (IsOffsetPositionInLiquid(Motion.x, Motion.y + 0.6f - Position.y + d4, Motion.z))
+                    if (IsOffsetPositionInLiquid(Motion.x, Motion.y + 0.6f - Position.y + startY, Motion.z))
                     {
                         Motion.y = 0.3f;
                     }
@@ -602,51 +602,51 @@ public abstract class LivingEntity : Entity
 
         // The friction factor is 0.91 in the air. On the ground, the block below (found with the
         // same negated x) scales it by its slipperiness, and 0.546 is used when there is no block.
-        var f2 = 0.91f;
+        var friction = 0.91f;
 
         if (IsGrounded)
         {
-            f2 = 0.54600006f;
+            friction = 0.54600006f;
             
             var block = Map.GetBlock(Mathf.FloorToInt(-Position.x), Mathf.FloorToInt(BoundingBox.MinY) - 1, Mathf.FloorToInt(Position.z));
             if (block != null)
             {
-                f2 = block.Slipperiness*0.91f;
+                friction = block.Slipperiness*0.91f;
             }
         }
 
-        // 0.16277136 is 0.546 cubed, so default ground friction gives f3 = 1 and an acceleration
-        // of exactly LandMovementFactor. A block with slipperiness 0.98 gives f2 of about 0.892
-        // and f3 of about 0.23, so the push is much weaker.
-        var f3 = 0.16277136f/(f2*f2*f2);
+        // 0.16277136 is 0.546 cubed, so default ground friction gives accelerationScale = 1 and an acceleration
+        // of exactly LandMovementFactor. A block with slipperiness 0.98 gives friction of about 0.892
+        // and accelerationScale of about 0.23, so the push is much weaker.
+        var accelerationScale = 0.16277136f/(friction*friction*friction);
 
-        // On the ground the push is LandMovementFactor times f3; in the air it is the fixed
+        // On the ground the push is LandMovementFactor times accelerationScale; in the air it is the fixed
         // JumpMovementFactor.
-        float f4;
+        float acceleration;
         if (IsGrounded)
         {
-            f4 = LandMovementFactor;
-            f4 *= f3;
+            acceleration = LandMovementFactor;
+            acceleration *= accelerationScale;
         }
         else
         {
-            f4 = JumpMovementFactor;
+            acceleration = JumpMovementFactor;
         }
 
-        MoveFlying(strafe, forward, f4);
+        MoveFlying(strafe, forward, acceleration);
         // Friction is recomputed after MoveFlying by the same rule, then applied after MoveEntity
         // below.
-        f2 = 0.91f;
+        friction = 0.91f;
 
         if (IsGrounded)
         {
 
-            f2 = 0.54600006f;
+            friction = 0.54600006f;
             
             var block = Map.GetBlock(Mathf.FloorToInt(-Position.x), Mathf.FloorToInt(BoundingBox.MinY) - 1, Mathf.FloorToInt(Position.z));
             if (block != null)
             {
-                f2 = block.Slipperiness*0.91f;
+                friction = block.Slipperiness*0.91f;
             }
         }
 
@@ -654,26 +654,26 @@ public abstract class LivingEntity : Entity
         // distance is cleared, so climbing down never causes fall damage.
         if (IsOnLadder)
         {
-            var f5 = 0.15f;
+            var maxLadderSpeed = 0.15f;
 
-            if (Motion.x < -f5)
+            if (Motion.x < -maxLadderSpeed)
             {
-                Motion.x = -f5;
+                Motion.x = -maxLadderSpeed;
             }
 
-            if (Motion.x > f5)
+            if (Motion.x > maxLadderSpeed)
             {
-                Motion.x = f5;
+                Motion.x = maxLadderSpeed;
             }
 
-            if (Motion.z < -f5)
+            if (Motion.z < -maxLadderSpeed)
             {
-                Motion.z = -f5;
+                Motion.z = -maxLadderSpeed;
             }
 
-            if (Motion.z > f5)
+            if (Motion.z > maxLadderSpeed)
             {
-                Motion.z = f5;
+                Motion.z = maxLadderSpeed;
             }
 
             FallDistance = 0f;
@@ -684,9 +684,9 @@ public abstract class LivingEntity : Entity
             }
 
             // A sneaking player holds position on the ladder instead of sliding down.
-            var flag = IsSneaking && this is PlayerEntity;
+            var isSneakingPlayer = IsSneaking && this is PlayerEntity;
 
-            if (flag && Motion.y < 0.0f)
+            if (isSneakingPlayer && Motion.y < 0.0f)
             {
                 Motion.y = 0.0f;
             }
@@ -709,14 +709,14 @@ public abstract class LivingEntity : Entity
         // instead of drifting.
         if (Mathf.Approximately(strafe, 0f) && Mathf.Approximately(forward, 0f) && !IsGravity)
         {
-            f2 = 0f;
+            friction = 0f;
         }
         
         // Vertical speed is damped by 0.98 under gravity, and otherwise by the same friction as
         // horizontal motion.
-        Motion.y *= IsGravity ? 0.98f : f2;
-        Motion.x *= f2;
-        Motion.z *= f2;
+        Motion.y *= IsGravity ? 0.98f : friction;
+        Motion.x *= friction;
+        Motion.z *= friction;
     }
 
     public virtual void SetStrafingAndForward(float strafing,float forward)
@@ -814,21 +814,21 @@ public abstract class LivingEntity : Entity
         if (greatestDist >= 0.01f)
         {
             // Worked example: xDist 0.25 and zDist 0 give greatest 0.25 and a square root of 0.5,
-            // so xDist becomes 0.5. Then num is 2, clamped to 1, and scaling by 0.05 gives 0.025,
+            // so xDist becomes 0.5. Then pushScale is 2, clamped to 1, and scaling by 0.05 gives 0.025,
             // so the two bodies are pushed 0.025 apart along x.
             greatestDist = Mathf.Sqrt(greatestDist);
             xDist /= greatestDist;
             zDist /= greatestDist;
 
-            var num = 1.0f/greatestDist;
+            var pushScale = 1.0f/greatestDist;
 
-            if (num > 1.0f)
+            if (pushScale > 1.0f)
             {
-                num = 1.0f;
+                pushScale = 1.0f;
             }
 
-            xDist *= num;
-            zDist *= num;
+            xDist *= pushScale;
+            zDist *= pushScale;
 
             xDist *= 0.05f;
             zDist *= 0.05f;

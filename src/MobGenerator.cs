@@ -135,10 +135,10 @@ public class MobGenerator : IDisposable
         return maxCount - count;
     }
 
-    private int GetSpawnHeight(Chunk c, Random rnd, int x, int z)
+    private int GetSpawnHeight(Chunk chunk, Random rnd, int x, int z)
     {
-        byte heights = c.HeightMap[x][z];
-        var column = Chunk.ToWorldPosition(c.Position, x, 0, z); // the map takes world columns
+        byte columnHeight = chunk.HeightMap[x][z];
+        var column = Chunk.ToWorldPosition(chunk.Position, x, 0, z); // the map takes world columns
         x = column.x;
         z = column.z;
         
@@ -146,7 +146,7 @@ public class MobGenerator : IDisposable
         {
             try
             {
-                for (int y = 1; y < heights; y++)
+                for (int y = 1; y < columnHeight; y++)
                 {
                     Block block = _map.GetBlock(x, y, z);
                     if (block != null && block.Id == BlockIdentifier.WoodenLog)
@@ -167,12 +167,12 @@ public class MobGenerator : IDisposable
             catch (InvalidOperationException e)
             {
                 Debug.LogError(e.Message);
-                return heights;
+                return columnHeight;
             }
         }
         else
         {
-            for (int y = heights; y > 1; y--)
+            for (int y = columnHeight; y > 1; y--)
             {
                 Block block = _map.GetBlock(x, y - 1, z);
                 if (block == null)
@@ -194,7 +194,7 @@ public class MobGenerator : IDisposable
             }
         }
 
-        return heights;
+        return columnHeight;
     }
     
     public static void IncrementMobsCount(CreatureType type)
@@ -275,7 +275,7 @@ public class MobGenerator : IDisposable
             
             var entityBoundingBoxes = _map.GetCollidingBoundingBoxes(creature, aabb);
 
-            bool points = true;
+            bool isSpaceClear = true;
             for (int i = 0; i < entityBoundingBoxes.Count; i++)
             {
                 AABB boundingBox = entityBoundingBoxes[i];
@@ -284,33 +284,33 @@ public class MobGenerator : IDisposable
                     Mathf.Approximately(boundingBoxCenter.x, aabb.Center.x) &&
                     Mathf.Approximately(boundingBoxCenter.z, aabb.Center.z))
                 {
-                    points = false;
+                    isSpaceClear = false;
                     break;
                 }
             }
 
-            bool light = false;
-            if (points)
+            bool isLightSuitable = false;
+            if (isSpaceClear)
             {
                 Vector3i boundingBoxCenter = Vector3i.Unity2MapPosition(aabb.Center);
                 BlockData localBlock = _map.GetBlockData(boundingBoxCenter);
 
-                int requiredSpawnLight = Mathf.Max(1, 
+                int spawnLight = Mathf.Max(1, 
                     localBlock.SkyLight + SunLightController.CurrentLightLevelOffset, localBlock.BlockLight);
 
                 if (localBlock.Block == null &&
-                    requiredSpawnLight >= creature.GetMinRequiredSpawnLight() &&
-                    requiredSpawnLight <= creature.GetMaxRequiredSpawnLight() &&
-                    requiredSpawnLight != 0)
+                    spawnLight >= creature.GetMinRequiredSpawnLight() &&
+                    spawnLight <= creature.GetMaxRequiredSpawnLight() &&
+                    spawnLight != 0)
                 {
-                    light = true;
+                    isLightSuitable = true;
                 }
             }
 
-            bool distance = Vector3i.DistanceSquared(Chunk.ToWorldPosition(chunk.Position, localPos), Player.Instance.Position3i)
+            bool isFarFromPlayer = Vector3i.DistanceSquared(Chunk.ToWorldPosition(chunk.Position, localPos), Player.Instance.Position3i)
                             > _minMobGenerationDistanceSqr;
 
-            if (points && light && distance)
+            if (isSpaceClear && isLightSuitable && isFarFromPlayer)
             {
                 spawnList.Add(new Assets.Scripts.Tools.Tuple<Mob, Vector3>(
                     creature,
@@ -318,7 +318,7 @@ public class MobGenerator : IDisposable
             }
         }
 
-        Action tempAction = delegate
+        Action spawnAction = delegate
                             {
                                 for (int i = 0; i < spawnList.Count; i++)
                                 {
@@ -333,41 +333,40 @@ public class MobGenerator : IDisposable
 
         if (ThreadProcessor.IsMainThread)
         {
-            tempAction();
+            spawnAction();
         }
         else
         {
             ThreadProcessor.AddTask(
-                tempAction,
+                spawnAction,
                 ThreadProcessor.Priority.MainThread);
         }
     }
 
     public static Mob ForceSpawnMob(Mob mob, Vector3 position)
     {
-        var mobInstance = mob;
-        if (mobInstance == null)
+        if (mob == null)
         {
             return null;
         }
 
-        Mob instantiate = EntityList.Instantiate(mob, position);
-        Vector3i positionVector3I = Vector3i.Unity2MapPosition(position);
+        Mob spawnedMob = EntityList.Instantiate(mob, position);
+        Vector3i blockPos = Vector3i.Unity2MapPosition(position);
         Map map = NGUITools.FindActive<Map>().First();
-        instantiate.SetPosition(map.GetChunk(Chunk.ToChunkPosition(positionVector3I)), Vector3i.Map2UnityPosition(positionVector3I));
-        return instantiate;
+        spawnedMob.SetPosition(map.GetChunk(Chunk.ToChunkPosition(blockPos)), Vector3i.Map2UnityPosition(blockPos));
+        return spawnedMob;
     }
 
     public static bool CanInstantiateMob(string id)
     {
-        var dictionary = EntityList.Instance.AllEntities.ToDictionary(x => x.Id);
+        var entitiesById = EntityList.Instance.AllEntities.ToDictionary(x => x.Id);
 
-        if (!dictionary.ContainsKey(id))
+        if (!entitiesById.ContainsKey(id))
         {
             return true;
         }
 
-        var mobPrefab = dictionary[id] as Mob;
+        var mobPrefab = entitiesById[id] as Mob;
 
         if (mobPrefab == null)
         {
@@ -404,7 +403,7 @@ public class SavannaTreeDecorator : IDecorator
             return;
         }
 
-        int tempTrunkHeight = random.Next(8, 10);
+        int trunkHeight = random.Next(8, 10);
         
         block = new BlockData(_trunk, 0, 1, 1)
         {
@@ -413,14 +412,14 @@ public class SavannaTreeDecorator : IDecorator
         };
 
         // Build up tree trunk
-        for (int y = blockY; y <= blockY + tempTrunkHeight; y++)
+        for (int y = blockY; y <= blockY + trunkHeight; y++)
         {
             var localPos = Chunk.ToLocalPosition(blockX, y, blockZ);
             blocks[localPos.z + (localPos.y << 4) + (localPos.x << 11)] = block;
 
         }
 
-        GenerateLeaves(blocks, heights, blockX, blockY, blockZ, tempTrunkHeight);
+        GenerateLeaves(blocks, heights, blockX, blockY, blockZ, trunkHeight);
     }
 
     private void GenerateLeaves(BlockData[] blocks, byte[][] heights,
@@ -428,7 +427,7 @@ public class SavannaTreeDecorator : IDecorator
     {
         int foliageCoord = blockY + trunkHeight + 2;
 
-        int j1 = 3;
+        int radius = 3;
 
         BlockData block = new BlockData(_leaves, 0, 1, 1)
         {
@@ -438,34 +437,34 @@ public class SavannaTreeDecorator : IDecorator
 
         for (int y = blockY + trunkHeight; y <= foliageCoord; y++)
         {
-            for (int x = blockX - j1; x <= blockX + j1; x++)
+            for (int x = blockX - radius; x <= blockX + radius; x++)
             {
-                for (int z = blockZ - j1; z <= blockZ + j1; z++)
+                for (int z = blockZ - radius; z <= blockZ + radius; z++)
                 {
-                    int l1 = z + (y << 4) + (x << 11);
+                    int blockIndex = z + (y << 4) + (x << 11);
 
-                    if (l1 < blocks.Length && l1 >= 0)
+                    if (blockIndex < blocks.Length && blockIndex >= 0)
                     {
-                        blocks[l1] = block; //Create leaves blocks
+                        blocks[blockIndex] = block; //Create leaves blocks
                     }
 
-                    var arr = Chunk.ToLocalPosition(x, 0, z);
-                    int index = arr.x;
-                    byte height = heights[index][arr.z];
+                    var localPos = Chunk.ToLocalPosition(x, 0, z);
+                    int index = localPos.x;
+                    byte height = heights[index][localPos.z];
 
                     if (y >= height)
                     {
-                        int l2 = index << 11;
+                        int location = index << 11;
                         for (int h = height; h < y; h++)
                         {
-                            blocks[arr.z + (h << 4) + l2].SkyLight = 0; //Darken blocks under the tree
+                            blocks[localPos.z + (h << 4) + location].SkyLight = 0; //Darken blocks under the tree
                         }
 
-                        heights[index][arr.z] = (byte) (y + 1); // Update height data
+                        heights[index][localPos.z] = (byte) (y + 1); // Update height data
                     }
                 }
             }
-            j1--;
+            radius--;
         }
     }
 

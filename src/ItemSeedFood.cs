@@ -11,39 +11,39 @@ class ItemSeedFood : ItemFood, IPlantable
 
     public override void OnItemUse(Map map, ItemStack itemStack, Ray ray)
     {
-        Vector3i? nullable, nullable2;
-        map.GetPositions(ray, out nullable, out nullable2);
-        if (nullable == null || nullable2 == null)
+        Vector3i? placePosition, hitPosition;
+        map.GetPositions(ray, out placePosition, out hitPosition);
+        if (placePosition == null || hitPosition == null)
         {
             return;
         }
         var blockSide = RayBoxCollision.GetBlockSide(map, ray);
-        Vector3i vector4 = nullable.Value;
-        Vector3i vector5 = nullable2.Value;
+        Vector3i placeCell = placePosition.Value;
+        Vector3i targetPosition = hitPosition.Value;
         var block = BlockSet.Instance[GetBlockId(itemStack.Item)];
-        var block2 = map.GetBlock(vector5);
+        var targetBlock = map.GetBlock(targetPosition);
 
-        if (block2 == null)
+        if (targetBlock == null)
         {
             return;
         }
-        if (block2.Material.Replaceable)
+        if (targetBlock.Material.Replaceable)
         {
-            vector4 = vector5;
-            vector5 += Vector3i.Down;
+            placeCell = targetPosition;
+            targetPosition += Vector3i.Down;
             blockSide = CardinalDirections.Top;
         }
-        var blockData = map.GetBlockData(vector4);
-        if (itemStack.StackSize <= 0 || (vector4.y >= 127))
+        var oldBlockData = map.GetBlockData(placeCell);
+        if (itemStack.StackSize <= 0 || (placeCell.y >= 127))
         {
             return;
         }
-        if (block.CanBePlaced(map, blockSide, vector5))
+        if (block.CanBePlaced(map, blockSide, targetPosition))
         {
-            var blockMetaData = block.GetMetaData(block.IsPlacedRelativePlayer() ? Player.Instance.GetPlayerDirection() : blockSide, map, vector5);
+            var blockMetaData = block.GetMetaData(block.IsPlacedRelativePlayer() ? Player.Instance.GetPlayerDirection() : blockSide, map, targetPosition);
             BlockData bd = new BlockData(block, 0, 1, 1);
             bd.SetData(blockMetaData.DataLo);
-            var collisionBoundingBox = block.GetCollisionBoundingBox(bd, vector4.x, vector4.y, vector4.z, map);
+            var collisionBoundingBox = block.GetCollisionBoundingBox(bd, placeCell.x, placeCell.y, placeCell.z, map);
             var entitiesWithinAABB = map.GetEntitiesWithinAABB(typeof(LivingEntity), collisionBoundingBox);
             if (entitiesWithinAABB.Count != 0)
             {
@@ -53,12 +53,12 @@ class ItemSeedFood : ItemFood, IPlantable
             {
                 return;
             }
-            map.SetBlockAndRecompute(bd, vector4, true);
-            map.OnSetBlock(vector4, block.Id, (blockData.Block != null) ? blockData.Id : (byte)0, bd.Data, blockData.Data);
+            map.SetBlockAndRecompute(bd, placeCell, true);
+            map.OnSetBlock(placeCell, block.Id, (oldBlockData.Block != null) ? oldBlockData.Id : (byte)0, bd.Data, oldBlockData.Data);
             itemStack.DecreaseItemCount(1);
             Player.Instance.Inventory.CheckInventoryItems();
-            block.OnBlockAdded(map, vector4.x, vector4.y, vector4.z);
-            map.NotifyBlockChange(vector4);
+            block.OnBlockAdded(map, placeCell.x, placeCell.y, placeCell.z);
+            map.NotifyBlockChange(placeCell);
         }
     }
 

@@ -8,22 +8,22 @@ class ItemHoe : ItemTool
 
     public override void OnItemUse(Map map, ItemStack itemStack, Ray ray)
     {
-        Vector3i? nullable, nullable2;
-        map.GetPositions(ray, out nullable, out nullable2);
-        if (nullable == null || nullable2 == null)
+        Vector3i? placePosition, hitPosition;
+        map.GetPositions(ray, out placePosition, out hitPosition);
+        if (placePosition == null || hitPosition == null)
         {
             return;
         }
         var blockSide = RayBoxCollision.GetBlockSide(map, ray);
-        Vector3i vector4 = nullable.Value;
-        Vector3i position = nullable2.Value;
+        Vector3i placeCell = placePosition.Value;
+        Vector3i position = hitPosition.Value;
         var block = map.GetBlock(position);
         if (block != null && blockSide == CardinalDirections.Top && (block.Id == 3 || block.Id == 2))
         {
             itemStack.DamageItem(1);
             if (map.SetBlockAndRecompute(new BlockData(60, 1, 1, 1), position, true))
             {
-                map.NotifyBlockChange(vector4);
+                map.NotifyBlockChange(placeCell);
             }
         }
     }

@@ -18,10 +18,10 @@ class ItemHoe : ItemTool
         Vector3i placeCell = placePosition.Value;
         Vector3i position = hitPosition.Value;
         var block = map.GetBlock(position);
-        if (block != null && blockSide == CardinalDirections.Top && (block.Id == 3 || block.Id == 2))
+        if (block != null && blockSide == CardinalDirections.Top && (block.Id == BlockSet.DIRT_ID || block.Id == BlockSet.DIRT_WITH_GRASS_ID))
         {
             itemStack.DamageItem(1);
-            if (map.SetBlockAndRecompute(new BlockData(60, 1, 1, 1), position, true))
+            if (map.SetBlockAndRecompute(new BlockData(BlockSet.FARMLAND_ID, 1, 1, 1), position, true))
             {
                 map.NotifyBlockChange(placeCell);
             }

@@ -20,76 +20,76 @@ internal class ItemBuilder
         float right = faceRect.xMax;
         float top = faceRect.yMin;
         float bottom = faceRect.yMax;
-        List<Vector2> vector2List = new List<Vector2>();
-        float num1 = 512 * (right - left);
-        float num2 = 512 * (bottom - top);
+        List<Vector2> uvCoords = new List<Vector2>();
+        float widthInPixels = 512 * (right - left);
+        float heightInPixels = 512 * (bottom - top);
 
-        for (int index = 0; index < num2; ++index)
+        for (int index = 0; index < heightInPixels; ++index)
         {
-            float f = index / num2;
-            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
-            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
-            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
-            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            float f = index / heightInPixels;
+            uvCoords.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            uvCoords.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            uvCoords.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            uvCoords.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
             AddVertexWithUV(meshData, new Vector3[]
             {
-                new Vector3(0f, f + 1f / num2, 0f),
-                new Vector3(1f, f + 1f / num2, 0f),
-                new Vector3(1f, f + 1f / num2, -0.0625f),
-                new Vector3(0f, f + 1f / num2, -0.0625f)
-            }, vector2List);
-            vector2List.Clear();
+                new Vector3(0f, f + 1f / heightInPixels, 0f),
+                new Vector3(1f, f + 1f / heightInPixels, 0f),
+                new Vector3(1f, f + 1f / heightInPixels, -0.0625f),
+                new Vector3(0f, f + 1f / heightInPixels, -0.0625f)
+            }, uvCoords);
+            uvCoords.Clear();
         }
 
-        for (int index = 0; index < num2; ++index)
+        for (int index = 0; index < heightInPixels; ++index)
         {
-            float f = index / num2;
-            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
-            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
-            vector2List.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
-            vector2List.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            float f = index / heightInPixels;
+            uvCoords.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
+            uvCoords.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            uvCoords.Add(new Vector2(right, bottom + (top - bottom) * f - 9.765625E-4f));
+            uvCoords.Add(new Vector2(left, bottom + (top - bottom) * f - 9.765625E-4f));
             AddVertexWithUV(meshData, new Vector3[]
             {
                 new Vector3(1f, f, 0f),
                 new Vector3(0.0f, f, 0.0f),
                 new Vector3(0.0f, f, -0.0625f),
                 new Vector3(1f, f, -0.0625f)
-            }, vector2List);
-            vector2List.Clear();
+            }, uvCoords);
+            uvCoords.Clear();
         }
 
-        for (int index = 0; index < num1; ++index)
+        for (int index = 0; index < widthInPixels; ++index)
         {
-            float f = index / num1;
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            float f = index / widthInPixels;
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
             AddVertexWithUV(meshData, new Vector3[]
             {
-                new Vector3(f + 1f / num1, 1f, -0.0625f),
-                new Vector3(f + 1f / num1, 1f, 0.0f),
-                new Vector3(f + 1f / num1, 0.0f, 0.0f),
-                new Vector3(f + 1f / num1, 0.0f, -0.0625f)
-            }, vector2List);
-            vector2List.Clear();
+                new Vector3(f + 1f / widthInPixels, 1f, -0.0625f),
+                new Vector3(f + 1f / widthInPixels, 1f, 0.0f),
+                new Vector3(f + 1f / widthInPixels, 0.0f, 0.0f),
+                new Vector3(f + 1f / widthInPixels, 0.0f, -0.0625f)
+            }, uvCoords);
+            uvCoords.Clear();
         }
 
-        for (int index = 0; index < num1; ++index)
+        for (int index = 0; index < widthInPixels; ++index)
         {
-            float f = index / num1;
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
-            vector2List.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            float f = index / widthInPixels;
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
+            uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
             AddVertexWithUV(meshData, new Vector3[]
             {
                 new Vector3(f, 0.0f, -0.0625f),
                 new Vector3(f, 0.0f, 0.0f),
                 new Vector3(f, 1f, 0.0f),
                 new Vector3(f, 1f, -0.0625f)
-            }, vector2List);
-            vector2List.Clear();
+            }, uvCoords);
+            uvCoords.Clear();
         }
 
         AddVertexWithUV(meshData, new Vector3[]
@@ -105,7 +105,7 @@ internal class ItemBuilder
             new Vector2(left, bottom),
             new Vector2(right, bottom)
         });
-        vector2List.Clear();
+        uvCoords.Clear();
         AddVertexWithUV(meshData, new Vector3[]
         {
             new Vector3(0f, 0f, 0f),
@@ -119,7 +119,7 @@ internal class ItemBuilder
             new Vector2(left, top),
             new Vector2(right, top)
         });
-        vector2List.Clear();
+        uvCoords.Clear();
         BuildSimpleFaceLight(meshData);
         meshData.Rotate(Quaternion.Euler(rotation));
         meshData.Translate(offset);
@@ -141,10 +141,10 @@ internal class ItemBuilder
 
     protected static void BuildSimpleFaceLight(MeshData mesh)
     {
-        Color32 color32 = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
+        Color32 white = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
         for (int index = 0; index < mesh.vertices.Count; ++index)
         {
-            mesh.colors.Add(color32);
+            mesh.colors.Add(white);
         }
     }
 }

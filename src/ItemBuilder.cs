@@ -21,8 +21,8 @@ internal class ItemBuilder
         float top = faceRect.yMin;
         float bottom = faceRect.yMax;
         List<Vector2> uvCoords = new List<Vector2>();
-        float widthInPixels = 512 * (right - left);
-        float heightInPixels = 512 * (bottom - top);
+        float widthInPixels = Width * (right - left);
+        float heightInPixels = Height * (bottom - top);
 
         for (int index = 0; index < heightInPixels; ++index)
         {
@@ -35,8 +35,8 @@ internal class ItemBuilder
             {
                 new Vector3(0f, f + 1f / heightInPixels, 0f),
                 new Vector3(1f, f + 1f / heightInPixels, 0f),
-                new Vector3(1f, f + 1f / heightInPixels, -0.0625f),
-                new Vector3(0f, f + 1f / heightInPixels, -0.0625f)
+                new Vector3(1f, f + 1f / heightInPixels, -Thickness),
+                new Vector3(0f, f + 1f / heightInPixels, -Thickness)
             }, uvCoords);
             uvCoords.Clear();
         }
@@ -52,8 +52,8 @@ internal class ItemBuilder
             {
                 new Vector3(1f, f, 0f),
                 new Vector3(0.0f, f, 0.0f),
-                new Vector3(0.0f, f, -0.0625f),
-                new Vector3(1f, f, -0.0625f)
+                new Vector3(0.0f, f, -Thickness),
+                new Vector3(1f, f, -Thickness)
             }, uvCoords);
             uvCoords.Clear();
         }
@@ -67,10 +67,10 @@ internal class ItemBuilder
             uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, bottom));
             AddVertexWithUV(meshData, new Vector3[]
             {
-                new Vector3(f + 1f / widthInPixels, 1f, -0.0625f),
+                new Vector3(f + 1f / widthInPixels, 1f, -Thickness),
                 new Vector3(f + 1f / widthInPixels, 1f, 0.0f),
                 new Vector3(f + 1f / widthInPixels, 0.0f, 0.0f),
-                new Vector3(f + 1f / widthInPixels, 0.0f, -0.0625f)
+                new Vector3(f + 1f / widthInPixels, 0.0f, -Thickness)
             }, uvCoords);
             uvCoords.Clear();
         }
@@ -84,20 +84,20 @@ internal class ItemBuilder
             uvCoords.Add(new Vector2(right + (left - right) * f - 9.765625E-4f, top));
             AddVertexWithUV(meshData, new Vector3[]
             {
-                new Vector3(f, 0.0f, -0.0625f),
+                new Vector3(f, 0.0f, -Thickness),
                 new Vector3(f, 0.0f, 0.0f),
                 new Vector3(f, 1f, 0.0f),
-                new Vector3(f, 1f, -0.0625f)
+                new Vector3(f, 1f, -Thickness)
             }, uvCoords);
             uvCoords.Clear();
         }
 
         AddVertexWithUV(meshData, new Vector3[]
         {
-            new Vector3(0f, 1f, -0.0625f),
-            new Vector3(1f, 1f, -0.0625f),
-            new Vector3(1f, 0f, -0.0625f),
-            new Vector3(0f, 0f, -0.0625f)
+            new Vector3(0f, 1f, -Thickness),
+            new Vector3(1f, 1f, -Thickness),
+            new Vector3(1f, 0f, -Thickness),
+            new Vector3(0f, 0f, -Thickness)
         }, new List<Vector2>()
         {
             new Vector2(right, top),

@@ -48,10 +48,10 @@ public class LadderBlock : AsymmetricBlock
 
     public override bool CanBePlaced(Map map, CardinalDirections side, Vector3i hitPosition)
     {
-        bool flag = side != CardinalDirections.Bottom && side != CardinalDirections.Top;
+        bool isSideFace = side != CardinalDirections.Bottom && side != CardinalDirections.Top;
         Block block = map.GetBlock(hitPosition);
         bool isSupport = !block.Transparent && block.Material != BlockMaterial.Leaves && block.Id != 60 && block.Id != 44;
-        return flag && isSupport && base.CanBePlaced(map, side, hitPosition);
+        return isSideFace && isSupport && base.CanBePlaced(map, side, hitPosition);
     }
 
     public override bool IsPlacedRelativePlayer()
@@ -83,23 +83,23 @@ public class LadderBlock : AsymmetricBlock
     public override void OnNeighborBlockChange(Map map, Vector3i position)
     {
         byte data = map.GetBlockData(position).Data;
-        bool flag = false;
+        bool shouldBreak = false;
         switch (GetDirection(data))
         {
             case CardinalDirections.East:
-                flag = map.GetBlock(position + (Vector3i)CardinalDirections.West) == null;
+                shouldBreak = map.GetBlock(position + (Vector3i)CardinalDirections.West) == null;
                 break;
             case CardinalDirections.West:
-                flag = map.GetBlock(position + (Vector3i)CardinalDirections.East) == null;
+                shouldBreak = map.GetBlock(position + (Vector3i)CardinalDirections.East) == null;
                 break;
             case CardinalDirections.North:
-                flag = map.GetBlock(position + (Vector3i)CardinalDirections.South) == null;
+                shouldBreak = map.GetBlock(position + (Vector3i)CardinalDirections.South) == null;
                 break;
             case CardinalDirections.South:
-                flag = map.GetBlock(position + (Vector3i)CardinalDirections.North) == null;
+                shouldBreak = map.GetBlock(position + (Vector3i)CardinalDirections.North) == null;
                 break;
         }
-        if (flag)
+        if (shouldBreak)
         {
             HarvestBlock(map, position);
             BreakBlock(map, position);

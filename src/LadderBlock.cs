@@ -50,7 +50,7 @@ public class LadderBlock : AsymmetricBlock
     {
         bool isSideFace = side != CardinalDirections.Bottom && side != CardinalDirections.Top;
         Block block = map.GetBlock(hitPosition);
-        bool isSupport = !block.Transparent && block.Material != BlockMaterial.Leaves && block.Id != 60 && block.Id != 44;
+        bool isSupport = !block.Transparent && block.Material != BlockMaterial.Leaves && block.Id != BlockSet.FARMLAND_ID && block.Id != BlockSet.SLAB_ID;
         return isSideFace && isSupport && base.CanBePlaced(map, side, hitPosition);
     }
 

@@ -148,19 +148,19 @@ public class CropsBlock : FlowerBlock
 
     private float GetGrowRate(Map map, Vector3i pos)
     {
-        float num = 1f;
+        float rate = 1f;
 
-        int blockId1 = map.GetBlockData(pos.x, pos.y, pos.z - 1).Id;
-        int blockId2 = map.GetBlockData(pos.x, pos.y, pos.z + 1).Id;
-        int blockId3 = map.GetBlockData(pos.x - 1, pos.y, pos.z).Id;
-        int blockId4 = map.GetBlockData(pos.x + 1, pos.y, pos.z).Id;
-        int blockId5 = map.GetBlockData(pos.x - 1, pos.y, pos.z - 1).Id;
-        int blockId6 = map.GetBlockData(pos.x + 1, pos.y, pos.z - 1).Id;
-        int blockId7 = map.GetBlockData(pos.x + 1, pos.y, pos.z + 1).Id;
-        int blockId8 = map.GetBlockData(pos.x - 1, pos.y, pos.z + 1).Id;
-        bool flag1 = blockId3 == Id || blockId4 == Id;
-        bool flag2 = blockId1 == Id || blockId2 == Id;
-        bool flag3 = blockId5 == Id || blockId6 == Id || blockId7 == Id || blockId8 == Id;
+        int northId = map.GetBlockData(pos.x, pos.y, pos.z - 1).Id;
+        int southId = map.GetBlockData(pos.x, pos.y, pos.z + 1).Id;
+        int westId = map.GetBlockData(pos.x - 1, pos.y, pos.z).Id;
+        int eastId = map.GetBlockData(pos.x + 1, pos.y, pos.z).Id;
+        int northWestId = map.GetBlockData(pos.x - 1, pos.y, pos.z - 1).Id;
+        int northEastId = map.GetBlockData(pos.x + 1, pos.y, pos.z - 1).Id;
+        int southEastId = map.GetBlockData(pos.x + 1, pos.y, pos.z + 1).Id;
+        int southWestId = map.GetBlockData(pos.x - 1, pos.y, pos.z + 1).Id;
+        bool hasNeighborX = westId == Id || eastId == Id;
+        bool hasNeighborZ = northId == Id || southId == Id;
+        bool hasNeighborDiagonal = northWestId == Id || northEastId == Id || southEastId == Id || southWestId == Id;
 
         for (int x = pos.x - 1; x <= pos.x + 1; ++x)
         {
@@ -178,12 +178,12 @@ public class CropsBlock : FlowerBlock
                 }
                 if (x != pos.x || z != pos.z)
                     grow /= 4f;
-                num += grow;
+                rate += grow;
             }
         }
-        if (flag3 || flag1 && flag2)
-            num /= 2f;
-        return num;
+        if (hasNeighborDiagonal || hasNeighborX && hasNeighborZ)
+            rate /= 2f;
+        return rate;
     }
 
     public override bool CanThisPlantGrowOnThisBlockId(byte id)

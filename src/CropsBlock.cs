@@ -106,7 +106,7 @@ public class CropsBlock : FlowerBlock
 
         if (blockMetaData == 7 && Random.Range(0, 3) > 0)
         {
-            list.Add(new ItemStack((byte)153, (byte)Random.Range(1, 3)));
+            list.Add(new ItemStack(BlockSet.Seeds, (byte)Random.Range(1, 3)));
         }
 
         return list;
@@ -114,12 +114,12 @@ public class CropsBlock : FlowerBlock
 
     public override byte IdDropped(byte blockMetaData)
     {
-        return blockMetaData != 7 ? (byte)153 : (byte)155;
+        return blockMetaData != 7 ? BlockSet.Seeds : BlockSet.Wheat;
     }
 
     public override bool CanBePlaced(Map map, CardinalDirections side, Vector3i hitPosition)
     {
-        return base.CanBePlaced(map, side, hitPosition) && side == CardinalDirections.Top && map.GetBlock(hitPosition).Id == 60;
+        return base.CanBePlaced(map, side, hitPosition) && side == CardinalDirections.Top && map.GetBlock(hitPosition).Id == BlockSet.FARMLAND_ID;
     }
 
     public override void UpdateTick(Map map, Vector3i pos)
@@ -188,7 +188,7 @@ public class CropsBlock : FlowerBlock
 
     public override bool CanThisPlantGrowOnThisBlockId(byte id)
     {
-        return id == 60;
+        return id == BlockSet.FARMLAND_ID;
     }
 
     public override bool Build(Vector3i localPos, Vector3i worldPos, Map map, MeshData mesh, bool onlyLight,  BlockData blockData, Block block, CubeFace? onlyFace = new CubeFace?())

@@ -17,8 +17,8 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
 
     public override bool CanBePlaced(Map map, CardinalDirections side, Vector3i hitPosition)
     {
-        bool flag = !(map.GetBlock(hitPosition) is FurnaceBlock);
-        return base.CanBePlaced(map, side, hitPosition) && side != CardinalDirections.Bottom && flag;
+        bool isNotOnFurnace = !(map.GetBlock(hitPosition) is FurnaceBlock);
+        return base.CanBePlaced(map, side, hitPosition) && side != CardinalDirections.Bottom && isNotOnFurnace;
     }
 
     public override byte IdDropped(byte blockMetaData)
@@ -38,14 +38,14 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
         data.SetData(map.GetBlockData(x, y, z).Data);
         if (!isBurning)
         {
-            Vector3i vector3i = new Vector3i(x, y, z);
-            Chunk chunk = map.GetChunk(Chunk.ToChunkPosition(vector3i));
+            Vector3i position = new Vector3i(x, y, z);
+            Chunk chunk = map.GetChunk(Chunk.ToChunkPosition(position));
             int count = chunk.NeedParticlesBlockList.Count;
-            vector3i = vector3i.InvertX();
+            position = position.InvertX();
             for (int i = 0; i < count; i++)
             {
                 InteractableItem item = chunk.NeedParticlesBlockList[i];
-                if (item.Position == vector3i)
+                if (item.Position == position)
                 {
                     chunk.OnRemoveNeedParticlesBlock(item);
                     break;
@@ -80,27 +80,27 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
             Vector3 position = default(Vector3);
             int rotation = 0;
             byte data = map.GetBlockData(-x, y, z).Data;
-            float x2 = x;
-            float y2 = (float)y - 0.16f;
-            float z2 = z;
-            float num = 0.45f;
+            float particleX = x;
+            float particleY = (float)y - 0.16f;
+            float particleZ = z;
+            float faceOffset = 0.45f;
             if (data == 4)
             {
-                position.Set(x2, y2, z2 - num);
+                position.Set(particleX, particleY, particleZ - faceOffset);
                 rotation = 180;
             }
             else if (data == 5)
             {
-                position.Set(x2, y2, z2 + num);
+                position.Set(particleX, particleY, particleZ + faceOffset);
             }
             else if (data == 2)
             {
-                position.Set(x2 - num, y2, z2);
+                position.Set(particleX - faceOffset, particleY, particleZ);
                 rotation = 270;
             }
             else if (data == 3)
             {
-                position.Set(x2 + num, y2, z2);
+                position.Set(particleX + faceOffset, particleY, particleZ);
                 rotation = 90;
             }
             ParticleGenerator.Instance.GenerateParticle(ParticleGenerator.Instance.FurnaceParticle, map, position, rotation);

@@ -23,7 +23,7 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
 
     public override byte IdDropped(byte blockMetaData)
     {
-        return BlockSet[61].Id;
+        return BlockSet[BlockSet.FURNACE_ID].Id;
     }
 
     public TileEntity CreateNewTileEntity(Map map)
@@ -34,7 +34,7 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
 
     public static void UpdateFurnaceBlockState(bool isBurning, Map map, int x, int y, int z)
     {
-        BlockData data = (!isBurning) ? new BlockData(61, 0, 1, 1) : new BlockData(119, 0, 1, 1);
+        BlockData data = (!isBurning) ? new BlockData(BlockSet.FURNACE_ID, 0, 1, 1) : new BlockData(BlockSet.FURNACE_ACTIVE_ID, 0, 1, 1);
         data.SetData(map.GetBlockData(x, y, z).Data);
         if (!isBurning)
         {
@@ -54,7 +54,7 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
         }
         else
         {
-            BlockSet[119].OnBlockAdded(map, x, y, z);
+            BlockSet[BlockSet.FURNACE_ACTIVE_ID].OnBlockAdded(map, x, y, z);
         }
         map.SetBlockAndRecompute(data, new Vector3i(x, y, z), updateData: false);
     }

@@ -28,8 +28,7 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
 
     public TileEntity CreateNewTileEntity(Map map)
     {
-        FurnaceTileEntity furnaceTileEntity = new FurnaceTileEntity();
-        return furnaceTileEntity;
+        return new FurnaceTileEntity();
     }
 
     public static void UpdateFurnaceBlockState(bool isBurning, Map map, int x, int y, int z)

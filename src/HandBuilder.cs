@@ -65,11 +65,11 @@ internal class HandBuilder : CubicBlockBuilder
         var faceRect = GetFace(face);
         int index = (int)face;
         var vertices = new Vector3[4];
-        Quaternion quaternion = Quaternion.Euler(26.3F, 342, 146);
+        Quaternion rotation = Quaternion.Euler(26.3F, 342, 146);
         for (int i = 0; i < vertices.Length; i++)
         {
             Vector3 vertex = Vertices[index][i];
-            vertices[i] = quaternion * vertex;
+            vertices[i] = rotation * vertex;
         }
 
         BuildUtils.AddVertices(mesh.vertices, vertices, position);
@@ -110,10 +110,10 @@ internal class HandBuilder : CubicBlockBuilder
 
     private static Vector2 GetOffset(int skinID)
     {
-        int num = skinID / 4;
-        int num2 = skinID - num * 4;
-        int num3 = skinID / 4;
-        return new Vector2((float)(num2 * 16), (float)(num3 * 8));
+        int skinRow = skinID / 4;
+        int column = skinID - skinRow * 4;
+        int row = skinID / 4;
+        return new Vector2((float)(column * 16), (float)(row * 8));
     }
 
     private static Rect GetFace(CubeFace face)

@@ -139,6 +139,6 @@ internal class HandBuilder : CubicBlockBuilder
 
     private static Rect ConvertCoords(short x, short y, Vector2 offset, float scaleX = 1f, float scaleY = 1f)
     {
-        return NGUIMath.ConvertToTexCoords(new Rect(x + (float)offset.x, y + (float)offset.y, scaleX, scaleY), 64, 64);
+        return NGUIMath.ConvertToTexCoords(new Rect(x + offset.x, y + offset.y, scaleX, scaleY), 64, 64);
     }
 }

@@ -119,17 +119,17 @@ public class CubicBlockBuilder
             {
                 // Vector3 is a struct, so Clone gives independent corners, and the rotation leaves
                 // the block's shared vertex table untouched.
-                var vertice = (Vector3[])vertices[i].Clone();
+                var faceVertices = (Vector3[])vertices[i].Clone();
                 if (direction != CardinalDirections.North)
                 {
                     var rot = DirectionToRotation(direction);
-                    for (var j = 0; j < vertice.Length; j++)
+                    for (var j = 0; j < faceVertices.Length; j++)
                     {
-                        var vert = rot * vertice[j];
-                        vertice[j] = vert;
+                        var vert = rot * faceVertices[j];
+                        faceVertices[j] = vert;
                     }
                 }
-                BuildFace(face, block, (Vector3)localPos, mesh, vertice, blockData.Data);
+                BuildFace(face, block, (Vector3)localPos, mesh, faceVertices, blockData.Data);
             }
             var faceT = block.TransformFace(face, direction);
             var alphaCoords = worldPos + block.GetAlphaCoords(faceT);

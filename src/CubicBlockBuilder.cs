@@ -125,8 +125,7 @@ public class CubicBlockBuilder
                     var rot = DirectionToRotation(direction);
                     for (var j = 0; j < faceVertices.Length; j++)
                     {
-                        var vert = rot * faceVertices[j];
-                        faceVertices[j] = vert;
+                        faceVertices[j] = rot * faceVertices[j];
                     }
                 }
                 BuildFace(face, block, (Vector3)localPos, mesh, faceVertices, blockData.Data);

@@ -40,24 +40,24 @@ public class ChunkletBuilder
             {
                 for (var x = 0; x < 16; x++)
                 {
-                    var block = chunk.GetBlock(x, chunkletWorldBottomY + y, z);
-                    if (!block.IsBlockVisible)
+                    var blockData = chunk.GetBlock(x, chunkletWorldBottomY + y, z);
+                    if (!blockData.IsBlockVisible)
                         continue;
-                    var b = block.Block;
+                    var block = blockData.Block;
                     var localPos = new Vector3i(x, y, z);
                     var worldPos = Chunklet.ToWorldPosition(chunklet.Position, localPos);
                     // Each block dispatches to its own builder. The builder appends to
                     // chunkletMesh and returns false when none of its faces is visible.
-                    var built = b.Build(localPos.InvertXCoord(), worldPos, map, chunkletMesh, onlyLight, block, b);
+                    var built = block.Build(localPos.InvertXCoord(), worldPos, map, chunkletMesh, onlyLight, blockData, block);
                     if (built)
                         continue;
 
                     //Block is invisible
-                    block.FacesMask &= unchecked((byte)~64);
+                    blockData.FacesMask &= unchecked((byte)~64);
 
                     // Stores the block back at the same coordinates with bit 64 of FacesMask
                     // cleared and its other bits unchanged.
-                    chunk.SetBlockLite(block, x, chunkletWorldBottomY + y, z);
+                    chunk.SetBlockLite(blockData, x, chunkletWorldBottomY + y, z);
                 }
             }
         }
@@ -136,19 +136,19 @@ public class ChunkletBuilder
     /// </summary>
     private static void BuildSideInternal(Chunklet chunklet, MeshData chunkletMesh, CardinalDirections side, Chunk chunk, int x, int chunkletWorldBottomY, int y, int z, Map map)
     {
-        var block = chunk.GetBlock(x, chunkletWorldBottomY + y, z);
-        if (!block.IsBlockVisible)
+        var blockData = chunk.GetBlock(x, chunkletWorldBottomY + y, z);
+        if (!blockData.IsBlockVisible)
             return;
-        var b = block.Block;
+        var block = blockData.Block;
         var localPos = new Vector3i(x, y, z);
         var worldPos = Chunklet.ToWorldPosition(chunklet.Position, localPos);
-        var built = b.Build(localPos.InvertXCoord(), worldPos, map, chunkletMesh, false, block, b, (CubeFace)side);
+        var built = block.Build(localPos.InvertXCoord(), worldPos, map, chunkletMesh, false, blockData, block, (CubeFace)side);
         if (built)
             return;
 
         //Block is invisible
-        block.FacesMask &= unchecked((byte)~64);
+        blockData.FacesMask &= unchecked((byte)~64);
 
-        chunk.SetBlockLite(block, x, chunkletWorldBottomY + y, z);
+        chunk.SetBlockLite(blockData, x, chunkletWorldBottomY + y, z);
     }
 }

@@ -160,10 +160,10 @@ public abstract class Chunklet
 		{
 			for (int i = 0, len = Vector3i.Directions.Length; i < len; i++)
 			{
-				var neighbodPos = Position + Vector3i.Directions[i];
+				var neighborPos = Position + Vector3i.Directions[i];
 				// A neighbour with no loaded data counts as solid, so only a loaded, non-solid
 				// neighbour makes this false.
-				if (Map.GetChunkletData(neighbodPos) != null && !Map.GetChunkletData(neighbodPos).IsSolid)
+				if (Map.GetChunkletData(neighborPos) != null && !Map.GetChunkletData(neighborPos).IsSolid)
 				{
 					return false;
 				}
@@ -270,8 +270,8 @@ public abstract class Chunklet
 		for (int i = 0; i < Chunk.Entities.Count; i++)
 		{
 			var entity = Chunk.Entities[i];
-			var p = Vector3i.Unity2MapPosition(entity.SafePosition);
-			if (ToChunkletPosition(p) == Position)
+			var entityPos = Vector3i.Unity2MapPosition(entity.SafePosition);
+			if (ToChunkletPosition(entityPos) == Position)
 			{	if (enable) 
 					entity.Enable();
 				else 

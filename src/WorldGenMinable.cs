@@ -14,56 +14,56 @@ public class WorldGenMinable : IDecorator
 
     public void Decorate(BlockData[] blocks, byte[][] heights, byte[][] biomes, System.Random random, int x, int y, int z)
     {
-        float num = (float)random.NextDouble() * Mathf.PI;
-        float blockDelta = Mathf.Sin(num) * _numberOfBlocks / 8.0f;
-        float d1 = (float)(x + 8.0F + blockDelta);
-        float d2 = (float)(x + 8.0F - blockDelta);
-        float num2 = Mathf.Cos(num) * _numberOfBlocks / 8.0f;
-        float d3 = (float)(z + 8.0F + num2);
-        float d4 = (float)(z + 8.0F - num2);
-        float d5 = (float)(y + random.Next(3) - 2);
-        float d6 = (float)(y + random.Next(3) - 2);
+        float angle = (float)random.NextDouble() * Mathf.PI;
+        float blockDelta = Mathf.Sin(angle) * _numberOfBlocks / 8.0f;
+        float startX = x + 8.0F + blockDelta;
+        float endX = x + 8.0F - blockDelta;
+        float blockDeltaZ = Mathf.Cos(angle) * _numberOfBlocks / 8.0f;
+        float startZ = z + 8.0F + blockDeltaZ;
+        float endZ = z + 8.0F - blockDeltaZ;
+        float startY = (float)(y + random.Next(3) - 2);
+        float endY = (float)(y + random.Next(3) - 2);
 
         for (int i = 0; i <= _numberOfBlocks; ++i)
         {
-            float d7 = d1 + (d2 - d1) * i / _numberOfBlocks;
-            float d8 = d5 + (d6 - d5) * i / _numberOfBlocks;
-            float d9 = d3 + (d4 - d3) * i / _numberOfBlocks;
+            float centerX = startX + (endX - startX) * i / _numberOfBlocks;
+            float centerY = startY + (endY - startY) * i / _numberOfBlocks;
+            float centerZ = startZ + (endZ - startZ) * i / _numberOfBlocks;
             float d10 = (float)random.NextDouble() * _numberOfBlocks / 16.0f;
-            float num3 = ((Mathf.Sin(i * Mathf.PI / _numberOfBlocks) + 1.0F) * d10 + 1.0F) / 2.0f;
-            int blockMinX = Mathf.FloorToInt((float)(d7 - num3));
-            int blockMinY = Mathf.Max(Mathf.FloorToInt((float)(d8 - num3)), 1);
-            int blockMinZ = Mathf.FloorToInt((float)(d9 - num3));
-            int blockMaxX = Mathf.FloorToInt((float)(d7 + num3));
-            int blockMaxY = Mathf.FloorToInt((float)(d8 + num3));
-            int blockMaxZ = Mathf.FloorToInt((float)(d9 + num3));
+            float radius = ((Mathf.Sin(i * Mathf.PI / _numberOfBlocks) + 1.0F) * d10 + 1.0F) / 2.0f;
+            int blockMinX = Mathf.FloorToInt(centerX - radius);
+            int blockMinY = Mathf.Max(Mathf.FloorToInt(centerY - radius), 1);
+            int blockMinZ = Mathf.FloorToInt(centerZ - radius);
+            int blockMaxX = Mathf.FloorToInt(centerX + radius);
+            int blockMaxY = Mathf.FloorToInt(centerY + radius);
+            int blockMaxZ = Mathf.FloorToInt(centerZ + radius);
 
-            for (int d13 = blockMinX; d13 <= blockMaxX; ++d13)
+            for (int blockX = blockMinX; blockX <= blockMaxX; ++blockX)
             {
-                float d14 = (d13 + 0.5F - d7) / num3;
-                d14 *= d14;
+                float xDistSq = (blockX + 0.5F - centerX) / radius;
+                xDistSq *= xDistSq;
 
-                if (d14 >= 1.0F) continue;
-                for (int d15 = blockMinZ; d15 <= blockMaxZ; ++d15)
+                if (xDistSq >= 1.0F) continue;
+                for (int blockZ = blockMinZ; blockZ <= blockMaxZ; ++blockZ)
                 {
-                    float d16 = (d15 + 0.5F - d9) / num3;
-                    d16 *= d16;
+                    float zDistSq = (blockZ + 0.5F - centerZ) / radius;
+                    zDistSq *= zDistSq;
 
-                    if (d14 + d16 >= 1.0F) continue;
+                    if (xDistSq + zDistSq >= 1.0F) continue;
 
-                    for (int d17 = blockMinY; d17 <= blockMaxY; ++d17)
+                    for (int blockY = blockMinY; blockY <= blockMaxY; ++blockY)
                     {
-                        Vector3i localPos = Chunk.ToLocalPosition(d13, d17, d15);
-                        if (d17 >= heights[localPos.x][localPos.z] - 1)
+                        Vector3i localPos = Chunk.ToLocalPosition(blockX, blockY, blockZ);
+                        if (blockY >= heights[localPos.x][localPos.z] - 1)
                         {
                             continue;
                         }
-                        float d18 = (d17 + 0.5F - d8) / num3;
-                        d18 *= d18;
+                        float yDistSq = (blockY + 0.5F - centerY) / radius;
+                        yDistSq *= yDistSq;
 
                         int index = localPos.z + (localPos.y << 4) + (localPos.x << 11);
                         BlockData tempData = blocks[index];
-                        if (!(d14 + d18 + d16 < 1.0F) || tempData.Id == BlockSet.AIR_ID || tempData.Id == (byte) ItemId.TerrainBedrock)
+                        if (!(xDistSq + yDistSq + zDistSq < 1.0F) || tempData.Id == BlockSet.AIR_ID || tempData.Id == (byte) ItemId.TerrainBedrock)
                             continue;
                         blocks[index] = new BlockData(_minableBlockId, 0, 1, 1);
                     }

@@ -60,7 +60,7 @@ public class StandardTerrainMediumCaves : ITerrainGenerationMethod
                     height = 96;
                 }
 
-                bool flag = true;
+                bool aboveSurface = true;
 
                 var indexBedrock = new BlockData(_bedrock, 0, 1, 1) { SkyLight = 1 };
                 _blocks[blockZ + blockXLocal] = indexBedrock;
@@ -98,13 +98,13 @@ public class StandardTerrainMediumCaves : ITerrainGenerationMethod
                     Block indexBlocks = null;
                     if (noise2 < 0.5f)
                     {
-                        if (!flag)
+                        if (!aboveSurface)
                         {
                             indexBlocks = y >= (height - 3) ? blockFill : _stone;
                         }
                         else
                         {
-                            flag = false;
+                            aboveSurface = false;
                             indexBlocks = blockTop;
 
                             chunkContent.HeightMap[blockX][blockZ] = (byte)(y + 1);
@@ -113,7 +113,7 @@ public class StandardTerrainMediumCaves : ITerrainGenerationMethod
 
                     var blockC = new BlockData(indexBlocks, 0, 1, 1)
                     {
-                        SkyLight = flag ? (byte)15 : (byte)1,
+                        SkyLight = aboveSurface ? (byte)15 : (byte)1,
                         BlockLight = 1
                     };
                     _blocks[blockZ + (y << 4) + blockXLocal] = blockC;

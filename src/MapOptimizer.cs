@@ -291,17 +291,17 @@ public class MapOptimizer : MonoBehaviour
         lookBounds.GetVectorsIntoList(ref _chunkletBoundsList);
         for (var i = 0; i < _chunkletBoundsList.Count; i++)
         {
-            var chunklets = _chunkletBoundsList[i];
+            var chunkletPos = _chunkletBoundsList[i];
             total ++;
-            if (_map.GetChunkletData(chunklets).IsSolid)
+            if (_map.GetChunkletData(chunkletPos).IsSolid)
             {
                 solids ++;
             }
-            if (_map.GetChunkletData(chunklets).IsEmpty)
+            if (_map.GetChunkletData(chunkletPos).IsEmpty)
             {
                 empties ++;
             }
-            if (_map.GetChunkletData(chunklets).IsSurroundedBySolids)
+            if (_map.GetChunkletData(chunkletPos).IsSurroundedBySolids)
             {
                 surrBySolids ++;
             }
@@ -320,7 +320,7 @@ public class MapOptimizer : MonoBehaviour
             var blockData = startChunk.GetBlock(localStartPos.x, posY - 1, localStartPos.z);
             Block topBlock =
                 BiomeGenBase.BiomeList[(int)startChunk.Biomes[localStartPos.x][localStartPos.z]].TopBlock;
-            if (blockData.Id == 17)
+            if (blockData.Id == BlockIdentifier.WoodenLog)
             {
                 return 0; // not correct  startPosition !!!
             }
@@ -388,28 +388,28 @@ public class MapOptimizer : MonoBehaviour
         Vector3i centerPos = Chunklet.ToChunkletPosition(playerTransform.Position);
         var visibleOrder = new List<Vector3i>();
         var lookBounds = new ChunkletsBounds3i(centerPos, _lookDistance);
-        foreach (var chunklets in GetVisibleChunklets(playerTransform, lookBounds))
+        foreach (var chunkletPos in GetVisibleChunklets(playerTransform, lookBounds))
         {
             if (IsPlayerTransformChanged(playerTransform))
             {
                 return null;
             }
-            Load4ChunksAround((Vector2i)chunklets, playerTransform);
+            Load4ChunksAround((Vector2i)chunkletPos, playerTransform);
             if (IsPlayerTransformChanged(playerTransform))
             {
                 return null;
             }
-            visibleOrder.Add(chunklets);
-            var chunkletsData = _map.GetChunkletData(chunklets);
-            chunkletsData.Enable();
+            visibleOrder.Add(chunkletPos);
+            var chunklet = _map.GetChunkletData(chunkletPos);
+            chunklet.Enable();
 
-            if (chunkletsData.IsVisible && chunkletsData.IsMeshEmpty && !chunkletsData.IsBuilding)
+            if (chunklet.IsVisible && chunklet.IsMeshEmpty && !chunklet.IsBuilding)
             {
                 if (IsPlayerTransformChanged(playerTransform))
                 {
                     return null;
                 }
-                chunkletsData.BuildSync(CardinalDirections.None);
+                chunklet.BuildSync(CardinalDirections.None);
             }
         }
         return visibleOrder;
@@ -494,21 +494,21 @@ public class MapOptimizer : MonoBehaviour
                 break;
             }
 
-            foreach (var chunklets in GetSurroundings(center, distance))
+            foreach (var chunkletPos in GetSurroundings(center, distance))
             {
                 if (IsPlayerTransformChanged(playerTransform))
                 {
                     break;
                 }
 
-                var bounds = new Bounds3i(Chunklet.ToChunkletBounds(chunklets).Center, Chunklet.SIZE_X / 2);
-                if (!lookBounds.Contains(chunklets) 
+                var bounds = new Bounds3i(Chunklet.ToChunkletBounds(chunkletPos).Center, Chunklet.SIZE_X / 2);
+                if (!lookBounds.Contains(chunkletPos) 
                     || !IsInCameraFrustrum(bounds))
                 {
                     continue;
                 }
 
-                yield return chunklets;
+                yield return chunkletPos;
             }
         }
     }

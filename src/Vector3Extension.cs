@@ -3,14 +3,14 @@ using UnityEngine;
 public static class Vector3Extension
 {
     private const float Epsilon = 0.1f;
-    public static bool EqualTo(this Vector3 obj, Vector3 vector3)
+    public static bool EqualTo(this Vector3 obj, Vector3 vec)
     {
-        return (Mathf.Abs(obj.x - vector3.x) < Epsilon && Mathf.Abs(obj.y - vector3.y) < Epsilon && Mathf.Abs(obj.z - vector3.z) < Epsilon);
+        return (Mathf.Abs(obj.x - vec.x) < Epsilon && Mathf.Abs(obj.y - vec.y) < Epsilon && Mathf.Abs(obj.z - vec.z) < Epsilon);
     }
 
-    public static bool EqualToByPrecision(this Vector3 obj, Vector3 vector3, float precision)
+    public static bool EqualToByPrecision(this Vector3 obj, Vector3 vec, float precision)
     {
-        return (Mathf.Abs(obj.x - vector3.x) < precision && Mathf.Abs(obj.y - vector3.y) < precision && Mathf.Abs(obj.z - vector3.z) < precision);
+        return (Mathf.Abs(obj.x - vec.x) < precision && Mathf.Abs(obj.y - vec.y) < precision && Mathf.Abs(obj.z - vec.z) < precision);
     }
 
     public static Vector3 InvertXCoord(this Vector3 obj)

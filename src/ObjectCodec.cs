@@ -79,11 +79,11 @@ public class ObjectCodec {
     public static RoomsPacket DecodeRoomsPacket(BEBinaryReader dis, int length) {
         var fromIndex = dis.ReadInt32();
         var count = dis.ReadInt32();
-        var flag = dis.ReadInt16();
-        var flags = dis.ReadByte();
+        var initRoomlistSize = dis.ReadInt16();
+        var sortType = dis.ReadByte();
         var list = new List<RoomPack>();
-        var num = 11;
-        while (dis.PeekChar() != -1 && length != 0 && num < length) {
+        var bytesRead = 11;
+        while (dis.PeekChar() != -1 && length != 0 && bytesRead < length) {
             RoomPack roomPack = new RoomPack{
             Id = dis.ReadInt32(),
             Name = IOUtils.getStr(dis),
@@ -93,10 +93,10 @@ public class ObjectCodec {
             EntrancesNumber = dis.ReadInt32(),
             Rating = dis.ReadInt32(),
             IsReadOnly = ((int)dis.ReadByte() == 1)};
-            num += 20 + ((roomPack.Name != null) ? roomPack.Name.Length : 0);
+            bytesRead += 20 + ((roomPack.Name != null) ? roomPack.Name.Length : 0);
             list.Add(roomPack);
         }
-        return new RoomsPacket(list, fromIndex, count, flags, flag);
+        return new RoomsPacket(list, fromIndex, count, sortType, initRoomlistSize);
     }
 
     public static void encode(BEBinaryWriter byteBuffer, PlayerInfo player, string clientVersion) {
@@ -384,9 +384,9 @@ public class ObjectCodec {
         return byteBufferToArray(packBuffer);
     }
 
-    public static byte[] EncodeBool(bool flag) {
+    public static byte[] EncodeBool(bool value) {
         var packBuffer = PreparePackBuffer();
-        packBuffer.Write(flag);
+        packBuffer.Write(value);
         return byteBufferToArray(packBuffer);
     }
 }

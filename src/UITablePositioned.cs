@@ -54,58 +54,58 @@ public class UITablePositioned : UIWidgetContainer
     {
         float x = 0f;
         float y = 0f;
-        int num1 = (columns <= 0 ? 1 : children.Count / columns + 1);
-        int num2 = (columns <= 0 ? children.Count : columns);
-        Bounds[,] bounds1 = new Bounds[num1, num2];
-        Bounds[] bounds2 = new Bounds[num2];
-        Bounds[] bounds3 = new Bounds[num1];
-        int index1 = 0;
-        int index2 = 0;
-        for (int index3 = 0, childrenCount = children.Count; index3 < childrenCount; ++index3)
+        int rowCount = (columns <= 0 ? 1 : children.Count / columns + 1);
+        int columnCount = (columns <= 0 ? children.Count : columns);
+        Bounds[,] cellBounds = new Bounds[rowCount, columnCount];
+        Bounds[] columnBounds = new Bounds[columnCount];
+        Bounds[] rowBounds = new Bounds[rowCount];
+        int column = 0;
+        int row = 0;
+        for (int i = 0, childrenCount = children.Count; i < childrenCount; ++i)
         {
-            Transform child = children[index3];
+            Transform child = children[i];
             Bounds b = NGUIMath.CalculateRelativeWidgetBounds(child);
             Vector3 localScale = child.localScale;
             b.min = Vector3.Scale(b.min, localScale);
             b.max = Vector3.Scale(b.max, localScale);
-            bounds1[index2, index1] = b;
-            bounds2[index1].Encapsulate(b);
-            bounds3[index2].Encapsulate(b);
-            if (++index1 >= columns && columns > 0)
+            cellBounds[row, column] = b;
+            columnBounds[column].Encapsulate(b);
+            rowBounds[row].Encapsulate(b);
+            if (++column >= columns && columns > 0)
             {
-                index1 = 0;
-                ++index2;
+                column = 0;
+                ++row;
             }
         }
-        int index4 = 0;
-        int index5 = 0;
-        for (int index3 = 0, childrenCount = children.Count; index3 < childrenCount; ++index3)
+        int placeColumn = 0;
+        int placeRow = 0;
+        for (int i = 0, childrenCount = children.Count; i < childrenCount; ++i)
         {
-            Transform child = children[index3];
-            Bounds bounds4 = bounds1[index5, index4];
-            Bounds bounds5 = bounds2[index4];
-            Bounds bounds6 = bounds3[index5];
+            Transform child = children[i];
+            Bounds childBounds = cellBounds[placeRow, placeColumn];
+            Bounds childColumnBounds = columnBounds[placeColumn];
+            Bounds childRowBounds = rowBounds[placeRow];
             Vector3 localPosition = child.localPosition;
-            localPosition.x = x + bounds4.extents.x - bounds4.center.x;
-            localPosition.x += bounds4.min.x - bounds5.min.x + padding.x;
+            localPosition.x = x + childBounds.extents.x - childBounds.center.x;
+            localPosition.x += childBounds.min.x - childColumnBounds.min.x + padding.x;
             if (direction == Direction.Down)
             {
-                localPosition.y = -y - bounds4.extents.y - bounds4.center.y;
-                localPosition.y += (bounds4.max.y - bounds4.min.y - bounds6.max.y + bounds6.min.y) * 0.5f - padding.y;
+                localPosition.y = -y - childBounds.extents.y - childBounds.center.y;
+                localPosition.y += (childBounds.max.y - childBounds.min.y - childRowBounds.max.y + childRowBounds.min.y) * 0.5f - padding.y;
             }
             else
             {
-                localPosition.y = y + bounds4.extents.y - bounds4.center.y;
-                localPosition.y -= (bounds4.max.y - bounds4.min.y - bounds6.max.y + bounds6.min.y) * 0.5f - padding.y;
+                localPosition.y = y + childBounds.extents.y - childBounds.center.y;
+                localPosition.y -= (childBounds.max.y - childBounds.min.y - childRowBounds.max.y + childRowBounds.min.y) * 0.5f - padding.y;
             }
-            x += bounds5.max.x - bounds5.min.x + padding.x*2;
+            x += childColumnBounds.max.x - childColumnBounds.min.x + padding.x*2;
             child.localPosition = localPosition;
-            if (++index4 >= columns && columns > 0)
+            if (++placeColumn >= columns && columns > 0)
             {
-                index4 = 0;
-                ++index5;
+                placeColumn = 0;
+                ++placeRow;
                 x = 0f;
-                y += bounds6.size.y + padding.y * 2;
+                y += childRowBounds.size.y + padding.y * 2;
             }
         }
         RepositionPivot(children);

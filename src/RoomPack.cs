@@ -53,11 +53,11 @@ public class RoomPack : IComparable<RoomPack>
         
         public int Compare(RoomPack o1, RoomPack o2)
         {
-            int i1 = o1.Name.IndexOf(_searchKey, StringComparison.OrdinalIgnoreCase);
-            int i2 = o2.Name.IndexOf(_searchKey, StringComparison.OrdinalIgnoreCase);
+            int keyIndex1 = o1.Name.IndexOf(_searchKey, StringComparison.OrdinalIgnoreCase);
+            int keyIndex2 = o2.Name.IndexOf(_searchKey, StringComparison.OrdinalIgnoreCase);
 
-            if (i1 > i2) return 1;
-            if (i1 < i2) return -1;
+            if (keyIndex1 > keyIndex2) return 1;
+            if (keyIndex1 < keyIndex2) return -1;
 
             return string.Compare(o1.Name, o2.Name, StringComparison.OrdinalIgnoreCase);
         }

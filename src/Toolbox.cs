@@ -185,10 +185,10 @@ public class Toolbox : MonoBehaviour
         for (var i = 0; i < Hotkeys.Count; i++)
         {
             ToolBtn hotkey = CreateEmptyBtn(Hotkeys.Items.gameObject, i);
-            ItemStack is2 = hotbar[i];
-            if (is2 != null && is2.Item != null)
+            ItemStack itemStack = hotbar[i];
+            if (itemStack != null && itemStack.Item != null)
             {
-                hotkey.Init(is2, GetAtlas(is2), is2.StackSize, 1);
+                hotkey.Init(itemStack, GetAtlas(itemStack), itemStack.StackSize, 1);
             }
             else
             {
@@ -211,14 +211,14 @@ public class Toolbox : MonoBehaviour
             for (var i = 0; i < 27; i++)
             {
                 var btn = CreateButton(Chest.ChestPalette, i);
-                btn.Pressed += (toolBtn, b) => ChestOnPressed(toolBtn, b, false);
+                btn.Pressed += (toolBtn, state) => ChestOnPressed(toolBtn, state, false);
                 btn.Pressing += ChestOnPressing;
                
             }
             for (var i = 0; i < inventory.MaxSize; i++)
             {
                 var btn = CreateButton(Chest.InventoryPalette, i);
-                btn.Pressed += (toolBtn, b) => ChestOnPressed(toolBtn, b, true);
+                btn.Pressed += (toolBtn, state) => ChestOnPressed(toolBtn, state, true);
                 btn.Pressing += ChestOnPressing;
 
             }
@@ -386,8 +386,8 @@ public class Toolbox : MonoBehaviour
             return;
         Audio.PlayButtonClick();
         DoSelect(btn.ItemStack);
-        var isHotbarContains = HotkeysItems.All(h => h.ItemStack != btn.ItemStack);
-        if (isHotbarContains)
+        var isNotOnHotbar = HotkeysItems.All(h => h.ItemStack != btn.ItemStack);
+        if (isNotOnHotbar)
         {
             var itemStacks = HotkeysItems.Select(h => h.ItemStack).ToList();
             var index = itemStacks.FirstEmpty(itemStacks.Count - 1);
@@ -450,7 +450,7 @@ public class Toolbox : MonoBehaviour
     public void SetActiveHotkey(int index)
     {
         var btn = index <= -1 
-            ? HotkeysItems.FirstOrDefault(i => i.ItemStack == null) 
+            ? HotkeysItems.FirstOrDefault(h => h.ItemStack == null) 
             : GetHotkey(index);
         
         if (btn!= null)            
@@ -580,10 +580,10 @@ public class Toolbox : MonoBehaviour
         for (int i = 0; i < HotkeysItems.Count; i++)
         {
             ToolBtn hotkey = HotkeysItems[i];
-            ItemStack is2 = hotbar[i];
-            if (is2 != null && is2.Item != null)
+            ItemStack itemStack = hotbar[i];
+            if (itemStack != null && itemStack.Item != null)
             {
-                hotkey.Init(is2, GetAtlas(is2), is2.StackSize, 1);
+                hotkey.Init(itemStack, GetAtlas(itemStack), itemStack.StackSize, 1);
             }
             else
             {
@@ -595,10 +595,10 @@ public class Toolbox : MonoBehaviour
     public void UpdatePosition()
     {
         Container.Invalidate(true);
-        var n = Hotkeys.BackOuter.GetVector2Scale();
-        float topScreenPos1;
+        var hotkeysBackLocalScale = Hotkeys.BackOuter.GetVector2Scale();
+        float hotbarsTopY;
         var topScreenPos = CurrentCamera.WorldToScreenPoint(Hotkeys.BackOuter.cachedTransform.position);
-        topScreenPos1 = topScreenPos.y + n.y * transform.localScale.y / Tools.NGUIScreenRatio * 0.5f;
-        OnInitialized(topScreenPos1);
+        hotbarsTopY = topScreenPos.y + hotkeysBackLocalScale.y * transform.localScale.y / Tools.NGUIScreenRatio * 0.5f;
+        OnInitialized(hotbarsTopY);
     }
 }

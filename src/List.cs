@@ -51,11 +51,11 @@ public class List : MonoBehaviour
         var receivedCount = roomPack.Count;
         roomPack.RemoveAll(rp => alreadyPersistingItems.Contains(rp.Id));
 
-        var num = alreadyPersistingItems.Count;
+        var itemIndex = alreadyPersistingItems.Count;
         foreach (var room in roomPack)
         {
             var ri = NGUITools.AddChild(Table.gameObject, itemPrefab.gameObject).GetComponent<RoomListItem>();
-            ri.name = (num++).ToString("00000");
+            ri.name = (itemIndex++).ToString("00000");
 
             ri.Text = room.Name;
             ri.HasPassword = room.HasPassword;

@@ -77,11 +77,11 @@ public class SearchWnd : InputWnd
         }
         else
         {
-            int num = alreadyPersistingItems.Count;
+            int itemNumber = alreadyPersistingItems.Count;
             foreach (RoomPack room in roomPack)
             {
                 RoomListItem item = Instantiate(ListItem);
-                item.name = (++num).ToString("00000");
+                item.name = (++itemNumber).ToString("00000");
                 item.Text = room.Name;
                 item.HasPassword = room.HasPassword;
                 item.IsReadOnly = room.IsReadOnly;

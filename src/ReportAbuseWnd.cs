@@ -82,12 +82,12 @@ public class ReportAbuseWnd : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
 
-        foreach (Transform o in Table.GetChildList())
+        foreach (Transform child in Table.GetChildList())
         {
-            Destroy(o.gameObject);
+            Destroy(child.gameObject);
         }
 
-        var num = 0;
+        var itemNumber = 0;
         foreach (var enemy in _enemies)
         {
             if (string.IsNullOrEmpty(enemy.Name)) continue;
@@ -95,7 +95,7 @@ public class ReportAbuseWnd : MonoBehaviour
             var skin = SkinHelper.GetSkin(enemy.SkinId);
             item.Sprite = skin.Id;
             item.Text = enemy.Name;
-            item.name = (++num).ToString("0000");
+            item.name = (++itemNumber).ToString("0000");
             item.SetValue(enemy);
             item.transform.parent = Table.transform;
             item.transform.localScale = Vector3.one;
@@ -107,8 +107,8 @@ public class ReportAbuseWnd : MonoBehaviour
         Table.Reposition();
 
         var screenWidth = Tools.NGUIScreenResolution.x;
-        var boound = NGUIMath.CalculateRelativeWidgetBounds(Table.transform);
-        var tableWidth = boound.size.x;
+        var tableBounds = NGUIMath.CalculateRelativeWidgetBounds(Table.transform);
+        var tableWidth = tableBounds.size.x;
         Messages.transform.localPosition = new Vector3(
             Panel.transform.parent.localPosition.x + tableWidth + screenWidth * 0.03f,
             Panel.transform.parent.localPosition.y - screenWidth * 0.02f,

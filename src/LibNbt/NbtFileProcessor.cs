@@ -206,10 +206,10 @@ namespace LibNbt
                 }
                 // The first byte is the root tag's type id, and 0x0A, the compound id, is the only
                 // one accepted.
-                int version = fileStream.ReadByte();
-                if (compressed && version == -1) break;
+                int rootTagType = fileStream.ReadByte();
+                if (compressed && rootTagType == -1) break;
 
-                if (version == 0x0A) //Compound
+                if (rootTagType == 0x0A) //Compound
                 {
                     var tag = new NbtCompound();
                     tag.ReadTag(fileStream);
@@ -386,9 +386,9 @@ namespace LibNbt
 
                         memory.Seek(0, SeekOrigin.Begin);
 
-                        using (var memory2 = new MemoryStream())
+                        using (var compressedMemory = new MemoryStream())
                         {
-                            using (var zipStream = new GZipOutputStream(memory2))
+                            using (var zipStream = new GZipOutputStream(compressedMemory))
                             {
                                 int bytesRead;
                                 while ((bytesRead = memory.Read(buffer, 0, buffer.Length)) != 0)
@@ -399,7 +399,7 @@ namespace LibNbt
                             // This is read after the gzip stream is disposed so that its trailer
                             // is included; MemoryStream.ToArray still works even if that disposal
                             // closed the stream.
-                            FileContents = memory2.ToArray();
+                            FileContents = compressedMemory.ToArray();
                         }
                     }
                     // Copies in BufferSize slices, and the last slice takes whatever remains.

@@ -582,7 +582,7 @@ public class PlayerInput : UnityEngine.MonoBehaviour
                 }
             }
             else if (Player.Instance.IsFoodInHand() && Player.Instance.IsHungry ||
-                     Player.Instance.Inventory.CurrentItem != null && Player.Instance.Inventory.CurrentItem.ItemId == 158)
+                     Player.Instance.Inventory.CurrentItem != null && Player.Instance.Inventory.CurrentItem.ItemId == BlockSet.BucketMilk)
             {
                  //block air, but potential for breaking (food or item)
                  _breakTime = 2f;

@@ -148,22 +148,22 @@ public class NetworkReader
 											break;
 										case GameEventType.PlayersInfoResponse:
 										case GameEventType.PlayerInfoUpdated:
-											var playersInfoEvent = ( (PlayersInfoEvent)message ).PlayersInfo;
+											var playersInfo = ( (PlayersInfoEvent)message ).PlayersInfo;
 											if (PlayerInfos == null)
 											{
-												PlayerInfos = playersInfoEvent.ToDictionary( pl => pl.Id );
+												PlayerInfos = playersInfo.ToDictionary( pl => pl.Id );
                                         }
 											else
 											{
-												for (int j = 0; j < playersInfoEvent.Count; j++)
+												for (int j = 0; j < playersInfo.Count; j++)
 												{
-													if (PlayerInfos.ContainsKey(playersInfoEvent[j].Id))
+													if (PlayerInfos.ContainsKey(playersInfo[j].Id))
 													{
-														PlayerInfos[playersInfoEvent[j].Id] = playersInfoEvent[j];
+														PlayerInfos[playersInfo[j].Id] = playersInfo[j];
                                                     }
 													else
 													{
-														PlayerInfos.Add(playersInfoEvent[j].Id, playersInfoEvent[j]);
+														PlayerInfos.Add(playersInfo[j].Id, playersInfo[j]);
 													}
 												}
 											}

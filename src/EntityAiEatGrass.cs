@@ -15,6 +15,7 @@ public class EntityAiEatGrass : EntityAIBase
 {
     private readonly LivingEntity _entity;
     private bool _eatAnimationPlaying;
+    private Coroutine _eatCoroutine;
 
     public EntityAiEatGrass(LivingEntity livingEntity)
     {
@@ -29,9 +30,9 @@ public class EntityAiEatGrass : EntityAIBase
         // One chance in 50 per check for a child and one in 500 for an adult.
         if (Random.Range(0, _entity.IsChild ? 50 : 500) != 0)
             return false;
-        var blockData = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position));
-        var blockData2 = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position) + Vector3i.Down);
-        return blockData.Id == 121 || blockData2.Id == 2;
+        var blockAtFeet = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position));
+        var blockBelow = MapInstance.GetBlockData(Vector3i.Unity2MapPosition(_entity.Position) + Vector3i.Down);
+        return blockAtFeet.Id == 121 || blockBelow.Id == 2;
     }
 
     public override bool ContinueExecuting()
@@ -46,13 +47,15 @@ public class EntityAiEatGrass : EntityAIBase
         _entity.PathNavigate.ClearPathEntity();
         // StartCoroutine runs up to the first yield at once, so the flag is already true when the
         // scheduler next calls ContinueExecuting.
-        if (!_eatAnimationPlaying) _entity.StartCoroutine(PlayEatAnimations());
+        if (!_eatAnimationPlaying) _eatCoroutine = _entity.StartCoroutine(PlayEatAnimations());
     }
 
     public override void ResetTask()
     {
         Logger.Log(Logger.LogComponents.AI, "stop ai grass task : " + _entity.name);
         _eatAnimationPlaying = false;
+        if (_eatCoroutine != null) _entity.StopCoroutine(_eatCoroutine);
+        _eatCoroutine = null;
         _entity.Model.Stop();
     }
 
@@ -64,8 +67,8 @@ public class EntityAiEatGrass : EntityAIBase
         {
             if (eatAnim.Equals("EatEnd"))
             {
-                var blockData = MapInstance.GetBlockData(_entity.Position3i);
-                if (blockData.Id == 121)
+                var blockAtFeet = MapInstance.GetBlockData(_entity.Position3i);
+                if (blockAtFeet.Id == 121)
                 {
                     MapInstance.RemoveBlock(_entity.Position3i);
                     _entity.EatGrassBonus();
@@ -77,8 +80,8 @@ public class EntityAiEatGrass : EntityAIBase
                 }
             }
             yield return new WaitForSeconds(_entity.Model.Play(eatAnim));
-            // ResetTask clears the flag, so this check fails and the loop stops after the current
-            // animation.
+            // When the flag is cleared or a path is set, this check fails and the loop stops after
+            // the current animation.
             if (!ContinueExecuting())
             {
                 break;

@@ -17,35 +17,34 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
 
     public override bool CanBePlaced(Map map, CardinalDirections side, Vector3i hitPosition)
     {
-        bool flag = !(map.GetBlock(hitPosition) is FurnaceBlock);
-        return base.CanBePlaced(map, side, hitPosition) && side != CardinalDirections.Bottom && flag;
+        bool isNotOnFurnace = !(map.GetBlock(hitPosition) is FurnaceBlock);
+        return base.CanBePlaced(map, side, hitPosition) && side != CardinalDirections.Bottom && isNotOnFurnace;
     }
 
     public override byte IdDropped(byte blockMetaData)
     {
-        return BlockSet[61].Id;
+        return BlockSet[BlockSet.FURNACE_ID].Id;
     }
 
     public TileEntity CreateNewTileEntity(Map map)
     {
-        FurnaceTileEntity furnaceTileEntity = new FurnaceTileEntity();
-        return furnaceTileEntity;
+        return new FurnaceTileEntity();
     }
 
     public static void UpdateFurnaceBlockState(bool isBurning, Map map, int x, int y, int z)
     {
-        BlockData data = (!isBurning) ? new BlockData(61, 0, 1, 1) : new BlockData(119, 0, 1, 1);
+        BlockData data = (!isBurning) ? new BlockData(BlockSet.FURNACE_ID, 0, 1, 1) : new BlockData(BlockSet.FURNACE_ACTIVE_ID, 0, 1, 1);
         data.SetData(map.GetBlockData(x, y, z).Data);
         if (!isBurning)
         {
-            Vector3i vector3i = new Vector3i(x, y, z);
-            Chunk chunk = map.GetChunk(Chunk.ToChunkPosition(vector3i));
+            Vector3i position = new Vector3i(x, y, z);
+            Chunk chunk = map.GetChunk(Chunk.ToChunkPosition(position));
             int count = chunk.NeedParticlesBlockList.Count;
-            vector3i = vector3i.InvertX();
+            position = position.InvertX();
             for (int i = 0; i < count; i++)
             {
                 InteractableItem item = chunk.NeedParticlesBlockList[i];
-                if (item.Position == vector3i)
+                if (item.Position == position)
                 {
                     chunk.OnRemoveNeedParticlesBlock(item);
                     break;
@@ -54,7 +53,7 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
         }
         else
         {
-            BlockSet[119].OnBlockAdded(map, x, y, z);
+            BlockSet[BlockSet.FURNACE_ACTIVE_ID].OnBlockAdded(map, x, y, z);
         }
         map.SetBlockAndRecompute(data, new Vector3i(x, y, z), updateData: false);
     }
@@ -80,27 +79,27 @@ public class FurnaceBlock : DirectionalBlock, ITileEntityProvider
             Vector3 position = default(Vector3);
             int rotation = 0;
             byte data = map.GetBlockData(-x, y, z).Data;
-            float x2 = x;
-            float y2 = (float)y - 0.16f;
-            float z2 = z;
-            float num = 0.45f;
+            float particleX = x;
+            float particleY = (float)y - 0.16f;
+            float particleZ = z;
+            float faceOffset = 0.45f;
             if (data == 4)
             {
-                position.Set(x2, y2, z2 - num);
+                position.Set(particleX, particleY, particleZ - faceOffset);
                 rotation = 180;
             }
             else if (data == 5)
             {
-                position.Set(x2, y2, z2 + num);
+                position.Set(particleX, particleY, particleZ + faceOffset);
             }
             else if (data == 2)
             {
-                position.Set(x2 - num, y2, z2);
+                position.Set(particleX - faceOffset, particleY, particleZ);
                 rotation = 270;
             }
             else if (data == 3)
             {
-                position.Set(x2 + num, y2, z2);
+                position.Set(particleX + faceOffset, particleY, particleZ);
                 rotation = 90;
             }
             ParticleGenerator.Instance.GenerateParticle(ParticleGenerator.Instance.FurnaceParticle, map, position, rotation);

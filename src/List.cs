@@ -48,13 +48,14 @@ public class List : MonoBehaviour
         BottomItemLoader.Enabled = false;
 
         var alreadyPersistingItems = Table.transform.GetComponentsInChildren<RoomListItem>().Select(i => i.GetValue<RoomPack>().Id).ToList();
+        var receivedCount = roomPack.Count;
         roomPack.RemoveAll(rp => alreadyPersistingItems.Contains(rp.Id));
 
-        var num = alreadyPersistingItems.Count;
+        var itemIndex = alreadyPersistingItems.Count;
         foreach (var room in roomPack)
         {
             var ri = NGUITools.AddChild(Table.gameObject, itemPrefab.gameObject).GetComponent<RoomListItem>();
-            ri.name = (num++).ToString("00000");
+            ri.name = (itemIndex++).ToString("00000");
 
             ri.Text = room.Name;
             ri.HasPassword = room.HasPassword;
@@ -66,7 +67,7 @@ public class List : MonoBehaviour
 
         Table.Reposition();
 
-        if (roomPack.Count == 50)
+        if (receivedCount == 50)
             Panel.BottomReached += PanelOnBottomReached;
     }
 

@@ -63,6 +63,10 @@ public class NetworkReader
 						break;
 					}
 				}
+				if ( numBytesGet == 0 )
+				{
+					throw new IOException( "Connection closed by remote host" );
+				}
 				_readBuffer.Position = readIndex;
 
 			}
@@ -118,10 +122,15 @@ public class NetworkReader
 							{
 								message = EventParser.Parse( _reader );
 							}
-							catch
+							catch (Exception e)
 							{
 								Logger.Log( ( BufferEnd - _readBuffer.Position ).ToString(), " >= ", eventLength.ToString() );
-								throw;
+								Logger.LogError( e.ToString() );
+								if ( _stream.CanRead )
+								{
+									ThreadProcessor.AddTask( () => _controller.OnConnectionLost(true), ThreadProcessor.Priority.MainThread );
+								}
+								return;
 							}
 							
 							if ( message != null )
@@ -139,22 +148,22 @@ public class NetworkReader
 											break;
 										case GameEventType.PlayersInfoResponse:
 										case GameEventType.PlayerInfoUpdated:
-											var playersInfoEvent = ( (PlayersInfoEvent)message ).PlayersInfo;
+											var playersInfo = ( (PlayersInfoEvent)message ).PlayersInfo;
 											if (PlayerInfos == null)
 											{
-												PlayerInfos = playersInfoEvent.ToDictionary( pl => pl.Id );
+												PlayerInfos = playersInfo.ToDictionary( pl => pl.Id );
                                         }
 											else
 											{
-												for (int j = 0; j < playersInfoEvent.Count; j++)
+												for (int j = 0; j < playersInfo.Count; j++)
 												{
-													if (PlayerInfos.ContainsKey(playersInfoEvent[j].Id))
+													if (PlayerInfos.ContainsKey(playersInfo[j].Id))
 													{
-														PlayerInfos[playersInfoEvent[j].Id] = playersInfoEvent[j];
+														PlayerInfos[playersInfo[j].Id] = playersInfo[j];
                                                     }
 													else
 													{
-														PlayerInfos.Add(playersInfoEvent[j].Id, playersInfoEvent[j]);
+														PlayerInfos.Add(playersInfo[j].Id, playersInfo[j]);
 													}
 												}
 											}

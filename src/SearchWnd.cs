@@ -61,6 +61,7 @@ public class SearchWnd : InputWnd
         roomPack.Sort(new RoomPack.RoomComparatorByName(_lastSearchText));
         BottomItemLoader.Enabled = false;
         var alreadyPersistingItems = ResultTable.transform.GetComponentsInChildren<RoomListItem>().Select(i => i.GetValue<RoomPack>().Id).ToList();
+        var receivedCount = roomPack.Count;
         roomPack.RemoveAll(rp => alreadyPersistingItems.Contains(rp.Id));
 
         if (roomPack.Count == 0)
@@ -76,11 +77,11 @@ public class SearchWnd : InputWnd
         }
         else
         {
-            int num = alreadyPersistingItems.Count;
+            int itemNumber = alreadyPersistingItems.Count;
             foreach (RoomPack room in roomPack)
             {
                 RoomListItem item = Instantiate(ListItem);
-                item.name = (++num).ToString("00000");
+                item.name = (++itemNumber).ToString("00000");
                 item.Text = room.Name;
                 item.HasPassword = room.HasPassword;
                 item.IsReadOnly = room.IsReadOnly;
@@ -91,7 +92,7 @@ public class SearchWnd : InputWnd
                 item.transform.localScale = Vector3.one;
                 item.OnClick += ListItemOnClick;
             }
-            if (roomPack.Count == 50) ResultPanel.BottomReached += ResultPanelOnBottomReached;
+            if (receivedCount == 50) ResultPanel.BottomReached += ResultPanelOnBottomReached;
         }
         ResultTable.Reposition();
         ResultPanel.StopScroll();

@@ -658,23 +658,6 @@ public class Chunk
 
     public void GetEntitiesOfTypeWithinAAAB(Type type, AABB aabb, List<Entity> list)
     {
-        int chunkMinIndex = Mathf.FloorToInt((aabb.MinY - 2.0f) / 16.0f);
-        int chunkMaxIndex = Mathf.FloorToInt((aabb.MaxY + 2.0f) / 16.0f);
-
-        if (chunkMinIndex < 0)
-        {
-            chunkMinIndex = 0;
-        }
-        else if (chunkMinIndex >= Entities.Count)
-            chunkMinIndex = Entities.Count - 1;
-
-        if (chunkMaxIndex >= Entities.Count)
-        {
-            chunkMaxIndex = Entities.Count - 1;
-        }
-        else if (chunkMaxIndex < 0)
-            chunkMaxIndex = 0;
-
         for (var j = 0; j < Entities.Count; ++j)
         {
             Entity entity = Entities[j];

@@ -64,8 +64,6 @@ public class AutoSaver : MonoBehaviour
             _timer.StopTimer();
             var line = string.Format("Autosaved {0:0} ms", _timer.ElapsedTime);
 
-            Saving = false;
-
             Logger.Log(Logger.LogComponents.Chunk, line);
         }
         finally

@@ -255,9 +255,10 @@ public class GameSceneTests
 			var player = Player.Instance;
 			Host.Frames(250);	// past the start
 			var sheep = MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Sheep"), player.Position + new Vector3(0f, 0.5f, 0f));
+			player.SetCurrentItem(new ItemStack(52, 1));	// a diamond sword fells it at one blow, before its panic can carry it past the 16 blocks where a soul shows
 			for (int i = 0; i < 20 && sheep.Health > 0; i++)
 			{
-				player.AttackTarget(sheep);	// an empty hand
+				player.AttackTarget(sheep);
 				Host.Frames(30);
 			}
 			SoulFx soul = null;

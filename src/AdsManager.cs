@@ -526,14 +526,14 @@ public static class AdsManager
             return;
         }
 
-        if (AdConfigs[AdsTypes.Fullscreen].Any(a => a.Locations.Any(l => l.LocationType == location && l.Enabled) || a.Locations.Count == 0) && DisplayWeightedRandomFullscreenAd()) {
-            return;
-        }
-
         var configs = AdConfigs[AdsTypes.Fullscreen].Where(a => 
             a.Locations.Any(l => l.LocationType == location && l.Enabled) || a.Locations.Count==0).OrderBy(ad => ad.Weight).Reverse().ToList();
 
         configs.Sort(new AdConfigComparer<AdConfig>());
+
+        if (configs.Count > 0 && DisplayWeightedRandomFullscreenAd()) {
+            return;
+        }
 
         Logger.Log(Logger.LogComponents.Advertisement, "AdsManager - Showing Fullscreen Ad");
 

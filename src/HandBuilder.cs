@@ -110,9 +110,8 @@ internal class HandBuilder : CubicBlockBuilder
 
     private static Vector2 GetOffset(int skinID)
     {
-        int skinRow = skinID / 4;
-        int column = skinID - skinRow * 4;
         int row = skinID / 4;
+        int column = skinID - row * 4;
         return new Vector2((float)(column * 16), (float)(row * 8));
     }
 

@@ -39,7 +39,6 @@ public class EntityAiLeapAtTarget : EntityAIBase
     {
         var targetPos = _leapTarget.Position;
         var dx = targetPos.x - _leaper.Position.x;
-        targetPos = _leapTarget.Position;
         var dz = targetPos.z - _leaper.Position.z;
         var horizontalDistance = Mathf.Sqrt(dx * dx + dz * dz);
         // Adds 0.4 times the unit horizontal direction plus a fifth of the current motion; for a

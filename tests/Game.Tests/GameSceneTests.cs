@@ -353,7 +353,6 @@ public class GameSceneTests
 		}
 	}
 
-	// The first free cell above the ground of a column in the loaded window.
 	// Fuel taken back from a furnace leaves its chunk to be saved, as putting it in does: else a reload gives it back twice.
 	[Fact]
 	public void FuelTakenBackFromAFurnaceMarksItsChunkForSaving()
@@ -404,6 +403,7 @@ public class GameSceneTests
 		}
 	}
 
+	// The first free cell above the ground of a column in the loaded window.
 	private static Vector3i Ground(Vector3i column)
 	{
 		var local = Chunk.ToLocalPosition(column);

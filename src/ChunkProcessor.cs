@@ -22,6 +22,8 @@ public class ChunkProcessor : FileBase
     private FileContents _loadFileContents;
     private FileContents _saveFileContents;
     private ManualResetEvent _sync;
+    private readonly object _loadLocker = new object();
+    private readonly object _saveLocker = new object();
 
     public ChunkProcessor()
     {
@@ -73,7 +75,7 @@ public class ChunkProcessor : FileBase
             throw new ArgumentException("Must give coords");
         }
 
-        lock (_loadFileContents)
+        lock (_loadLocker)
         {
             var groupedByRegionChunks = GroupCoordsByRegion(coords);
             var chunks = new List<Chunk>(groupedByRegionChunks.Count);
@@ -103,6 +105,7 @@ public class ChunkProcessor : FileBase
 
                 if (_loadFileContents.Contents == null)
                 {
+                    _sync.Set();
                     throw new InvalidOperationException("_fileContents.Contents == null");
                 }
                 _loadFileContents.Contents.Seek(0, SeekOrigin.Begin);
@@ -446,7 +449,7 @@ public class ChunkProcessor : FileBase
     {
         Logger.Log(Logger.LogComponents.FileProcessor, "ChunkProcessor -SaveChunks - enter");
         if (chunks.Count == 0) return;
-        lock (_saveFileContents)
+        lock (_saveLocker)
         {
             var groupedByRegionChunks = GroupChunksByRegion(chunks);
             foreach (var coordsRecord in groupedByRegionChunks)
@@ -836,7 +839,7 @@ public class ChunkProcessor : FileBase
             _loadFileContents = new FileContents();
         }
 
-        lock (_loadFileContents)
+        lock (_loadLocker)
         {
             var f = GetFileCoords(Vector2i.Zero);
 

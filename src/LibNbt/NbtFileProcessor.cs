@@ -74,11 +74,14 @@ namespace LibNbt
             string filename = position.ToString();
             // Positions with the same ToString share one lock object; the first request creates it
             // and later requests return that same instance.
-            if (!_fileNameLocker.ContainsKey(filename))
+            lock (_fileNameLocker)
             {
-                _fileNameLocker[filename] = new object();
+                if (!_fileNameLocker.ContainsKey(filename))
+                {
+                    _fileNameLocker[filename] = new object();
+                }
+                return _fileNameLocker[filename];
             }
-            return _fileNameLocker[filename];
         }
 
         #endregion
@@ -358,7 +361,7 @@ namespace LibNbt
                 var file = new FileInfo(fileName);
                 if (file.Directory != null && !file.Directory.Exists)
                     file.Directory.Create();
-                using (FileStream f = File.OpenWrite(fileName))
+                using (FileStream f = File.Create(fileName))
                 {
                     var buffer = new byte[BufferSize];
                     int bytesRead;

@@ -49,6 +49,7 @@ public class NbtTests
 	public void GzipFileRoundTripsAndMissingTagsReadAsAbsent()
 	{
 		var path = Path.Combine(NewDir(), "level.dat");
+		File.WriteAllBytes(path, new byte[4096]);	// an earlier, longer save of the same file
 		var saver = new NbtFileProcessor();
 		saver.CreateFile().RootTag.Tags.Add(new NbtCompound("Data", new List<NbtTag>
 		{
@@ -59,6 +60,9 @@ public class NbtTests
 			})
 		}));
 		saver.SaveCompressedFile(path);
+		var fresh = Path.Combine(NewDir(), "level.dat");
+		saver.SaveCompressedFile(fresh);
+		Assert.Equal(new FileInfo(fresh).Length, new FileInfo(path).Length);	// nothing of the earlier save is left behind
 
 		var loader = new NbtFileProcessor();
 		using (var stream = File.OpenRead(path))

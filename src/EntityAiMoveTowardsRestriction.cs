@@ -1,6 +1,6 @@
 /*
- * Picks a random block position toward the zero vector, passing limits 16 and 7, then paths there
- * and stays active until the navigator has no path.
+ * When the mob is outside its home distance, picks a random block position toward the zero vector,
+ * passing limits 16 and 7, then paths there and stays active until the navigator has no path.
  */
 using UnityEngine;
 
@@ -20,6 +20,10 @@ public class EntityAiMoveTowardsRestriction : EntityAIBase
     }
     public override bool ShouldExecute()
     {
+        if (_entity.IsWithinHomeDistance(_entity.Position3i))
+        {
+            return false;
+        }
         // The coordinates are kept for StartExecuting, which the scheduler calls only after this
         // returns true.
         Vector3? new_pos = RandomPositionGenerator.FindRandomTargetBlockTowards(_entity, 16, 7, new Vector3());

@@ -55,11 +55,9 @@ public class EntityAiPanic : EntityAIBase
     }
     public override void UpdateTask()
     {
-        // Returning here skips the countdown, so the timer only runs while a revenge target is
-        // set.
+        _panicTimer--;
         if (_entity.RevengeTarget == null)
             return;
-        _panicTimer--;
         if (!_entity.PathNavigate.NoPath())
         {
             return;

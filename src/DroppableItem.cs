@@ -102,6 +102,15 @@ public class DroppableItem : Entity
 		AtlasResources.Instance.UpdateAtlas += OnAtlasUpdated;
 	}
 
+	protected override void DestroyInternal()
+	{
+		base.DestroyInternal();
+		if (AtlasResources.Instance != null)
+		{
+			AtlasResources.Instance.UpdateAtlas -= OnAtlasUpdated;
+		}
+	}
+
 	private void SearchForOtherItemsNearby()
 	{
 		var entities = Map.Instance.GetEntitiesWithinAABB(GetType(), BoundingBox.Expand(0.5f, 0.0f, 0.5f));

@@ -696,7 +696,7 @@ public abstract class InventoryPlayer : IInventory
     }
 
     /// <summary>
-    /// Puts the item stack into its armor slot and returns the old armor to the inventory.
+    /// Puts the item stack into its armor slot and returns the old armor to the inventory, or drops it when the inventory is full.
     /// </summary>
     /// <param name="itemStack"></param>
     public void WearArmor(ItemStack itemStack)
@@ -704,9 +704,9 @@ public abstract class InventoryPlayer : IInventory
         var index = (byte) GetArmorType(itemStack.Item);
         var oldarmor = ArmorInventory[index];
         ArmorInventory[index] = itemStack;
-        if (oldarmor != null)
+        if (oldarmor != null && !AddItemStackToInventory(oldarmor))
         {
-            AddItemStackToInventory(oldarmor);
+            Entity.Map.SurvivalController.AddDroppableItem(oldarmor, Player.transform.position, true);
         }
         DoNotifyInventoryChanged();
     }

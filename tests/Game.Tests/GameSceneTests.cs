@@ -73,6 +73,12 @@ public class GameSceneTests
 			WaitFrames();
 			Assert.Equal(Toolbox.WindowType.None, ToolboxWnd.ActiveWindow);
 			Assert.False(Host.Find("UI/Toolbox/InventoryWnd(Clone)").activeInHierarchy);
+
+			var inventory = Player.Instance.Inventory;
+			inventory.WearArmor(new ItemStack(145, 1));	// an iron chest plate on
+			while (inventory.AddItemStackToInventory(new ItemStack(3, 64))) { }	// a full inventory
+			inventory.WearArmor(new ItemStack(133, 1));	// a leather one over it: the iron one has no room and drops
+			Assert.Contains(Object.FindObjectsOfType<DroppableItem>(), d => d.ItemStack.ItemId == 145);
 		}
 		finally
 		{
@@ -194,6 +200,12 @@ public class GameSceneTests
 			for (int i = 0; i < 2000 && !Array.Exists(mobs, moved); i += 50)
 				Host.Frames(50);
 			Assert.Contains(mobs, moved);	// wandered
+			player.AttackTarget(mobs[0]);	// a blow by hand: the pig panics and then calms down
+			Host.Frames(30);
+			Assert.Equal(2f, mobs[0].SpeedModifier);
+			for (int i = 0; i < 900 && mobs[0].SpeedModifier != 1f; i++)
+				Host.Frame();
+			Assert.Equal(1f, mobs[0].SpeedModifier);
 
 			var zombie = MobGenerator.ForceSpawnMob(EntityList.Instance.GetMobPrefabById("Zombie"), player.Position + new Vector3(0f, 0.5f, 0f));	// where the player stands: free of blocks
 			Assert.NotNull(zombie);

@@ -185,7 +185,7 @@ public static class AdsManager
             mmdid.Append(GenerateSHA1(androidId));
 
             var goalid = "YOUR_CONVERSION_GOAL_ID";
-            url = string.Format("http://cvt.mydas.mobi/handleConversion?goalid={0}&mmdid={1}&uip={2}", goalid, mmdid, Network.player.ipAddress);
+            url = string.Format("https://cvt.mydas.mobi/handleConversion?goalid={0}&mmdid={1}&uip={2}", goalid, mmdid, Network.player.ipAddress);
             Logger.Log(Logger.LogComponents.Network, "Request: " + url);
         }
         catch (Exception ex)

@@ -579,7 +579,7 @@ public class Block
         return GetCollisionBoundingBox(blockData, pos.x, pos.y, pos.z, map);
     }
 
-    public virtual void VelocityToAddToEntity(Map map, int x, int y, int z, Entity entity, Vector3 velocityVector)
+    public virtual void VelocityToAddToEntity(Map map, int x, int y, int z, Entity entity, ref Vector3 velocityVector)
     {
     }
 

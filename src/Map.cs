@@ -889,7 +889,7 @@ public class Map : MonoBehaviour, IEnumerable<Chunk>
                     if (block != null && block.Material == blockMaterial)
                     {
                         isInMaterial = true;
-                        block.VelocityToAddToEntity(this, ix, iy, iz, entity, velocity);
+                        block.VelocityToAddToEntity(this, ix, iy, iz, entity, ref velocity);
                     }
                 }
             }
